@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+
+namespace Umi.Energy
+{
+    public static class MetricNames
+    {
+        public const string Cooling = "GARLETOR/Cooling";
+        public const string Heating = "GARLETOR/Heating";
+        public const string HotWater = "GARLETOR/Domestic Hot Water";
+        public const string Equipment = "GARLETOR/Equipment";
+        public const string Lighting = "GARLETOR/Lighting";
+        /// <summary>
+        /// Falsecoloring indexes this series directly by its literal text, so renaming it here must
+        /// be done there too.
+        /// </summary>
+        public const string TotalArea = "GARLETOR Energy/Total Area";
+        public const string TotalEnergy = "GARLETOR/Total Operational Energy";
+        public const string WindowRadiation = "GARLETOR/Window Radiation";
+
+        public const string EPlusDomesticHotWaterName = "Water Use Equipment Heating Energy";
+        public const string EPlusHeatingLoadName = "Zone Ideal Loads Supply Air Total Heating Energy";
+        public const string EPlusCoolingLoadName = "Zone Ideal Loads Supply Air Total Cooling Energy";
+        public const string EPlusTemperatureName = "Zone Operative Temperature";
+
+        public const string ThermalComfortDisplayName = "Overheating";
+
+        /// <summary>
+        /// Keys are the metric combo box texts; a new dictionary is built on every access.
+        /// </summary>
+        public static Dictionary<string, string> InterfaceToDatabaseNameMap
+        {
+            get
+            {
+                // "Overheating" is not listed, so Falsecoloring handles it separately.
+                return new Dictionary<string, string>()
+                {
+                    ["Cooling"]          = Cooling,
+                    ["Heating"]          = Heating,
+                    ["Domestic Hot Water"] = HotWater,
+                    ["Equipment"]        = Equipment,
+                    ["Lighting"]         = Lighting,
+                    ["Total Energy"]     = TotalEnergy,
+                };
+            }
+        }
+
+        /// <summary>
+        /// Maps EnergyPlus output variable names, after units are stripped, to stored result names.
+        /// </summary>
+        public static Dictionary<string, string> EPlusToDatabaseNameMap
+        {
+            get
+            {
+                return new Dictionary<string, string>()
+                {
+                    ["Zone Lights Electric Energy"] = Lighting,
+                    ["Zone Electric Equipment Electric Energy"] = Equipment,
+                    [EPlusHeatingLoadName] = Heating,
+                    [EPlusCoolingLoadName] = Cooling,
+                    [EPlusDomesticHotWaterName] = HotWater,
+                    ["Zone Windows Total Transmitted Solar Radiation Energy"] = WindowRadiation
+                };
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Umi.SiteAnalysis;
+
+public partial class ModuleControl
+{
+    private readonly ModuleControlViewModel view;
+    public ModuleControl()
+    {
+        InitializeComponent();
+        // Must follow InitializeComponent; the cast throws if DataContext holds another type.
+        view = (ModuleControlViewModel)DataContext;
+    }
+}
