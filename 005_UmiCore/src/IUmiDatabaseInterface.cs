@@ -28,6 +28,7 @@ namespace Umi.Core
         public IList<UmiObject> GetObjects(IEnumerable<string> metricNames);
         public IList<UmiObject> GetObjects(string metricName, IEnumerable<string> objectIds);
         public IList<UmiObject> GetObjects(IEnumerable<string> metricNames, IEnumerable<string> objectIds);
+        public IList<ObjectT> GetObjects<ObjectT>() where ObjectT : IUmiObject, new();
         /// <summary>
         /// ObjectT needs a parameterless constructor so rows can be turned into new instances.
         /// </summary>
