@@ -6,7 +6,7 @@ namespace Umi.RhinoServices
     /// Bit flags, so layers can be combined and tested with bitwise operations.
     /// </summary>
     [Flags]
-    public enum UmiLayer : short
+    public enum UmiLayer
     {
         None = 0,
 
@@ -27,6 +27,24 @@ namespace Umi.RhinoServices
         WaterBodies = 128,
 
         IrrigatedLand = 256,
+
+        SiteBoundary = 512,
+
+        ThermalBoundaries = 1024,
+
+        Site = 2048,
+
+        Underground = 4096,
+
+        Walls = 8192,
+
+        Roof = 16384,
+
+        Window = 32768,
+
+        Zones = 65536,
+
+        Ceiling = 131072,
 
         /// <summary>
         /// Every layer except Buildings.

@@ -33,6 +33,13 @@ namespace Umi.RhinoServices
                 { UmiLayer.Trees, "Trees" },
                 { UmiLayer.WaterBodies, "Water bodies" },
                 { UmiLayer.IrrigatedLand, "Irrigated land" },
+                { UmiLayer.Site, "Site" },
+                { UmiLayer.Underground, "Underground" },
+                { UmiLayer.Walls, "Walls" },
+                { UmiLayer.Roof, "Roof" },
+                { UmiLayer.Window, "Window" },
+                { UmiLayer.Zones, "Zones" },
+                { UmiLayer.Ceiling, "Ceiling" },
             };
 
         /// <summary>

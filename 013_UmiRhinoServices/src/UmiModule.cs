@@ -208,9 +208,7 @@ public abstract class UmiModule : PlugIn, ISummaryProvider
 
         if (format is null)
         {
-            // The parameter name reported is "image" even though the failing argument is the
-            // format.
-            throw new ArgumentNullException("image", $"UMI internal error: The module {this.Name} tried to set a module icon, but specified no format for it.");
+            throw new ArgumentNullException("format", $"UMI internal error: The module {this.Name} tried to set a module icon, but specified no format for it.");
         }
 
         // Rewound so the decoder reads from the start of the stream.
@@ -240,7 +238,7 @@ public abstract class UmiModule : PlugIn, ISummaryProvider
         {
             // The message blames project loading for every event, including saving and simulation
             // completion.
-            RhinoApp.WriteLine($"UMI internal error: A module of type '{this.GetType().Name}' threw an exception while loading the project (${e.Message}). Please report this to the module's author.");
+            RhinoApp.WriteLine($"UMI internal error: A module of type '{this.GetType().Name}' threw an exception while loading the project ({e.Message}). Please report this to the module's author.");
         }
     }
 

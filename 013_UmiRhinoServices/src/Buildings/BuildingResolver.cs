@@ -23,7 +23,7 @@ namespace Umi.RhinoServices.Buildings
         /// Lazy: nothing is resolved until the result is enumerated, and creating settings happens
         /// at that time too. Ids with no Rhino object are skipped.
         /// </summary>
-        public IEnumerable<IUmiBuilding> ResolveBuildings(IEnumerable<Guid> objectIds, IMutableObjectSettingsCache<CommonBuildingSettings> settingsCache, Library templateLibrary, bool createSettingsIfMissing) {
+        public IEnumerable<IUmiBuilding> ResolveBuildings(IEnumerable<Guid> objectIds, IMutableObjectSettingsCache<CommonBuildingSettings> settingsCache, Library templateLibrary, bool createSettingsIfMissing = true) {
             Func<Guid, CommonBuildingSettings> getSettings = createSettingsIfMissing ? new Func<Guid, CommonBuildingSettings>(settingsCache.GetOrCreate) : settingsCache.TryGet;
 
             foreach (Guid guid in objectIds) {

@@ -58,10 +58,8 @@ namespace Umi.RhinoServices.Buildings
         }
 
         public IEnumerable<IUmiBuilding> ForObjects(IEnumerable<Guid> objectIds, bool visible = true) {
-            // This condition looks inverted, so read it carefully: visible true searches All and
-            // visible false searches only Visible buildings. Results follow the store's order, not
-            // the order of the ids.
-            return (visible ? All : Visible).Join(objectIds, b => b.Id, id => id, (b, id) => b);
+            // Results follow the store's order, not the order of the ids.
+            return (visible ? Visible : All).Join(objectIds, b => b.Id, id => id, (b, id) => b);
         }
 
         public IEnumerable<IUmiBuilding> Selected(RhinoDoc doc) {

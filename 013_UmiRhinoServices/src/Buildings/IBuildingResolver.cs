@@ -13,6 +13,6 @@ namespace Umi.RhinoServices.Buildings
         /// <summary>
         /// createSettingsIfMissing controls whether ids with no settings get new ones.
         /// </summary>
-        IEnumerable<IUmiBuilding> ResolveBuildings(IEnumerable<Guid> ids, IMutableObjectSettingsCache<CommonBuildingSettings> settingsCache, Library templateLibrary, bool createSettingsIfMissing);
+        IEnumerable<IUmiBuilding> ResolveBuildings(IEnumerable<Guid> ids, IMutableObjectSettingsCache<CommonBuildingSettings> settingsCache, Library templateLibrary, bool createSettingsIfMissing = true);
     }
 }

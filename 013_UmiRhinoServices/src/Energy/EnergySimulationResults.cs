@@ -80,7 +80,7 @@ namespace Umi.RhinoServices.Energy
                         (MetricName.WindowRadiation, WindowRadiationKwh),
                         (MetricName.TotalEnergy, totalOperationalEnergy),
                     }
-                    .Where(x => x.Item2 != null)
+                    .Where(x => x.Item2.Length != 0)
                     .ToDictionary(x => x.Item1, x => ToSeries(x.Item1, x.Item2));
 
                 var totalAreaSeries = new UmiDataSeries

@@ -31,8 +31,8 @@ namespace Umi.RhinoServices.Energy
         void RequestCancellation();
 
         /// <summary>
-        /// When synchronous is false, the run continues as CurrentSimulationTask.
+        /// When runSynchronously is false, the run continues as CurrentSimulationTask.
         /// </summary>
-        Result Run(RhinoDoc doc, UmiContext context, IReadOnlyCollection<IUmiBuilding> buildings, RunMode mode, bool synchronous);
+        Result Run(RhinoDoc doc, UmiContext context, IReadOnlyCollection<IUmiBuilding> buildings, RunMode mode, bool runSynchronously);
     }
 }

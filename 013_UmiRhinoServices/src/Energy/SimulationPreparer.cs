@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Basilisk.UmiAdapter;
 using Rhino;
 using Rhino.Commands;
 using Rhino.Geometry;

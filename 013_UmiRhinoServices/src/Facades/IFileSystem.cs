@@ -11,7 +11,7 @@ namespace Umi.RhinoServices.Facades
         /// <summary>
         /// overwrite replaces an existing destination file.
         /// </summary>
-        void Copy(string source, string destination, bool overwrite);
+        void Copy(string src, string dst, bool overwrite);
 
         FileStream Create(string path);
 

@@ -41,8 +41,7 @@ namespace Umi.RhinoServices.ModuleProjectSettings
             }
             catch
             {
-                // Any read failure gives new T(), not the createDefault delegate.
-                return new T();
+                return createDefault();
             }
         }
 

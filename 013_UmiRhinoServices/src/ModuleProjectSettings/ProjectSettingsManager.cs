@@ -29,7 +29,7 @@ namespace Umi.RhinoServices.ModuleProjectSettings
                                     .Where(h => !DuplicateSettingsTypes.Contains(h.SettingsObjectType))
                                     .ToDictionary(h => h.SettingsObjectType);
 
-            foreach (var (t, h) in validHandlers)
+            foreach (var (t, h) in validHandlers.Select(p => (p.Key, p.Value)))
             {
                 // A missing, unreadable or malformed file never fails construction; that module
                 // simply starts from its defaults.

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Rhino;
-using Umi.RhinoServices.Windowing;
 
 namespace Umi.RhinoServices.Progress
 {

@@ -32,7 +32,7 @@ namespace Umi.RhinoServices.Validation
         /// <param name="buildings">The buildings to validate.</param>
         /// <param name="rules">The rules that the buildings are validated against.</param>
         /// <returns>False if validation fails (the current command should not execute); True if successful.</returns>
-        public (bool successful, IEnumerable<IUmiBuilding> downselectedBuildings) Validate(IEnumerable<IUmiBuilding> buildings, params IBuildingValidationRule[] rules)
+        public (bool isValid, IEnumerable<IUmiBuilding> validBuildings) Validate(IEnumerable<IUmiBuilding> buildings, params IBuildingValidationRule[] rules)
         {
             // Rules run in order and each one sees only the buildings that passed the rules before
             // it, so a building ignored by one rule is not checked by later ones.

@@ -5,7 +5,7 @@ namespace Umi.RhinoServices.Workspaces
     /// </summary>
     public interface IWorkspaceService
     {
-        IWorkspace CreateNew(WorkspaceLifetime lifetime);
+        IWorkspace CreateNew(WorkspaceLifetime lifetime = WorkspaceLifetime.Transient);
 
         IWorkspace CreateNewAt(string root, WorkspaceLifetime lifetime);
 

@@ -18,6 +18,21 @@ namespace Umi.RhinoServices.Workspaces
         /// <summary>
         /// Valid for as long as the project lasts.
         /// </summary>
-        Project = 1
+        Project = 1,
+
+        /// <summary>
+        /// Disposed by the client, like Manual.
+        /// </summary>
+        Transient = Manual,
+
+        Temporary = Manual,
+
+        /// <summary>
+        /// Holds an opened project's files; kept for the session, since opening the project's
+        /// document closes the previous project.
+        /// </summary>
+        Computation = Session,
+
+        ProjectSession = Project
     }
 }

@@ -65,8 +65,8 @@ namespace Umi.RhinoServices.Workspaces
                     {
                         var directory = transientWorkspacePrefix + Path.GetRandomFileName();
                         var path = Path.Combine(root, directory);
-                        // Transient workspaces are not added to any list, so disposing them is
-                        // left to the caller.
+                        // Transient (also Manual and Temporary) workspaces are not added to any
+                        // list, so disposing them is left to the caller.
                         return workspaceFactory.CreateNewWorkspace(path);
                     }
                 default:

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Shell;
 
-namespace Lordario.RhinoServices.Progress
+namespace Umi.RhinoServices.Progress
 {
     public class ProgressWindowViewModel : INotifyPropertyChanged
     {

@@ -1,8 +1,8 @@
-namespace Lordario.RhinoServices.Workspaces;
+namespace Umi.RhinoServices.Workspaces;
 
 using System;
 using System.IO;
-using Lordario.RhinoServices.Facades;
+using Umi.RhinoServices.Facades;
 
 internal class Workspace(IFileSystem fileSystem, string path) : IWorkspace
 {

@@ -1,0 +1,183 @@
+// Stand-in for RhinoCommon (the Rhino host): commands, their registry and the host's own file commands, and plug-ins.
+using System.Reflection;
+using Rhino.DocObjects;
+using Rhino.Input;
+using Rhino.PlugIns;
+
+namespace Rhino.Commands
+{
+    public enum Result { Success = 0, Cancel = 1, Nothing = 2, Failure = 3, UnknownCommand = 4, CancelModelessDialog = 5, ExitRhino = 0x0FFFFFFF }
+    public enum RunMode { Interactive = 0, Scripted = 1 }
+
+    [Flags]
+    public enum Style { None = 0, Hidden = 1, ScriptRunner = 2, Transparent = 4, DoNotRepeat = 8, NotUndoable = 16 }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class CommandStyleAttribute : Attribute
+    {
+        public CommandStyleAttribute(Style styles) { Styles = styles; }
+        public Style Styles { get; }
+    }
+
+    public class CommandEventArgs : EventArgs
+    {
+        internal CommandEventArgs(Command c, RhinoDoc doc, Result r) { CommandEnglishName = c.EnglishName; CommandId = c.Id; Document = doc; CommandResult = r; }
+        public string CommandEnglishName { get; }
+        public string CommandLocalName => CommandEnglishName;
+        public Guid CommandId { get; }
+        public RhinoDoc Document { get; }
+        public Result CommandResult { get; }
+    }
+
+    /// <summary>A command registers itself by name when constructed; RhinoApp.RunScript finds it there.</summary>
+    public abstract class Command
+    {
+        static readonly List<Command> registry = new();
+        static readonly List<Command> running = new();
+
+        protected Command()
+        {
+            lock (registry) registry.Add(this);
+        }
+
+        public abstract string EnglishName { get; }
+        public virtual string LocalName => EnglishName;
+        public virtual Guid Id => GetType().GUID;
+        public PlugIn PlugIn { get; internal set; }
+        protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
+
+        public static event EventHandler<CommandEventArgs> BeginCommand;
+        public static event EventHandler<CommandEventArgs> EndCommand;
+
+        internal Result Run(RhinoDoc doc, RunMode mode)
+        {
+            BeginCommand?.Invoke(this, new CommandEventArgs(this, doc, Result.Nothing));
+            running.Add(this);
+            var r = Result.Failure;
+            try { r = RunCommand(doc, mode); }
+            catch (Exception e) { RhinoApp.WriteLine($"{EnglishName}: {e.GetType().Name}: {e.Message}"); }
+            finally { running.Remove(this); }
+            EndCommand?.Invoke(this, new CommandEventArgs(this, doc, r));
+            return r;
+        }
+
+        internal static Command Find(string name)
+        {
+            HostCommands.Register();
+            lock (registry) return registry.LastOrDefault(c => string.Equals(c.EnglishName, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>Ids of the running commands, innermost first.</summary>
+        public static Guid[] GetCommandStack() => Enumerable.Reverse(running).Select(c => c.Id).ToArray();
+        public static bool InCommand() => running.Count > 0;
+        public static bool IsCommand(string name) => Find(name) != null;
+        public static string LookupCommandName(Guid commandId, bool englishName)
+        {
+            lock (registry) return registry.FirstOrDefault(c => c.Id == commandId)?.EnglishName;
+        }
+    }
+
+    /// <summary>Selects the visible objects the filter accepts.</summary>
+    public abstract class SelCommand : Command
+    {
+        protected abstract bool SelFilter(RhinoObject rhObj);
+        protected sealed override Result RunCommand(RhinoDoc doc, RunMode mode)
+        {
+            var ids = doc.Objects.Where(o => o.Visible && SelFilter(o)).Select(o => o.Id).ToList();
+            doc.Objects.Select(ids);
+            RhinoApp.WriteLine(ids.Count == 1 ? "1 object added to selection." : $"{ids.Count} objects added to selection.");
+            return Result.Success;
+        }
+    }
+
+    /// <summary>The host's own commands that the plug-ins script: New, Open, Save, SaveAs, and the selection commands.</summary>
+    internal class HostCommands : Command
+    {
+        static bool registered;
+        readonly string name;
+        readonly Func<RhinoDoc, Result> run;
+        HostCommands(string name, Func<RhinoDoc, Result> run) { this.name = name; this.run = run; }
+        public override string EnglishName => name;
+        protected override Result RunCommand(RhinoDoc doc, RunMode mode) => run(doc);
+        public override Guid Id => new(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(name)));
+
+        internal static void Register()
+        {
+            if (registered) return;
+            registered = true;
+            _ = new[]
+            {
+                new HostCommands("New", _ => { RhinoDoc.Replace(null); return Result.Success; }),
+                new HostCommands("Open", _ =>
+                {
+                    var path = RhinoApp.NextToken();
+                    if (string.IsNullOrEmpty(path)) return Result.Cancel;
+                    if (!File.Exists(path)) { RhinoApp.WriteLine($"File not found: {path}"); return Result.Failure; }
+                    RhinoDoc.Replace(path);
+                    return Result.Success;
+                }),
+                new HostCommands("Save", Save),
+                new HostCommands("SaveAs", Save),
+                new HostCommands("SelAll", d => { d.Objects.Select(d.Objects.Where(o => o.Visible).Select(o => o.Id)); return Result.Success; }),
+                new HostCommands("SelNone", d => { d.Objects.UnselectAll(); return Result.Success; }),
+                new HostCommands("SelName", d =>
+                {
+                    var n = RhinoApp.NextToken();
+                    if (n == null) return Result.Cancel;
+                    d.Objects.Select(d.Objects.GetObjectList(new ObjectEnumeratorSettings { NameFilter = n }).Select(o => o.Id));
+                    return Result.Success;
+                }),
+            };
+        }
+
+        /// <summary>Saves to the path given on the line, else to the document's own path.</summary>
+        static Result Save(RhinoDoc doc)
+        {
+            var path = RhinoApp.NextToken();
+            if (string.IsNullOrEmpty(path) || path.Equals("_Enter", StringComparison.OrdinalIgnoreCase)) path = doc.Path;
+            if (string.IsNullOrEmpty(path)) return Result.Cancel;
+            doc.Save(path);
+            return Result.Success;
+        }
+    }
+}
+
+namespace Rhino.PlugIns
+{
+    public enum LoadReturnCode { ErrorNoDialog = -1, ErrorShowDialog = 0, Success = 1 }
+    public enum PlugInLoadTime { Disabled = 0, AtStartup = 1, WhenNeeded = 2 }
+
+    public abstract class PlugIn
+    {
+        public string Name => GetType().Assembly.GetCustomAttribute<AssemblyTitleAttribute>()?.Title ?? GetType().Assembly.GetName().Name;
+        public Guid Id => Guid.TryParse(GetType().Assembly.GetCustomAttribute<System.Runtime.InteropServices.GuidAttribute>()?.Value, out var g) ? g : GetType().GUID;
+        public virtual PlugInLoadTime LoadTime => PlugInLoadTime.WhenNeeded;
+        protected virtual LoadReturnCode OnLoad(ref string errorMessage) => LoadReturnCode.Success;
+
+        /// <summary>What the host does to load a plug-in: creates the commands its assembly declares, then calls OnLoad.</summary>
+        public static LoadReturnCode Load(PlugIn plugIn, out string errorMessage)
+        {
+            errorMessage = "";
+            foreach (var t in Types(plugIn.GetType().Assembly).Where(t => typeof(Commands.Command).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
+            {
+                try { ((Commands.Command)Activator.CreateInstance(t)).PlugIn = plugIn; }
+                catch (Exception e) { RhinoApp.WriteLine($"Command {t.Name} could not be created: {(e.InnerException ?? e).Message}"); }
+            }
+            try
+            {
+                return plugIn.OnLoad(ref errorMessage);
+            }
+            catch (Exception e)
+            {
+                errorMessage = (e.InnerException ?? e).ToString();
+                return LoadReturnCode.ErrorNoDialog;
+            }
+        }
+
+        static Type[] Types(Assembly a)
+        {
+            try { return a.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
+        }
+    }
+}

@@ -1,0 +1,57 @@
+// Stand-in for RhinoCommon (the Rhino host): views, viewports and display conduits; nothing is drawn.
+using System.Drawing;
+using Rhino.Geometry;
+
+namespace Rhino.Display
+{
+    public class RhinoView
+    {
+        public RhinoViewport ActiveViewport { get; } = new();
+        public RhinoViewport MainViewport => ActiveViewport;
+        public void Redraw() { }
+    }
+
+    public class RhinoViewport
+    {
+        public string Name => "Perspective";
+        public bool ZoomBoundingBox(BoundingBox box) => box.IsValid;
+        public bool ZoomExtents() => true;
+    }
+
+    public enum PointStyle { Simple = 0, ControlPoint = 1, RoundControlPoint = 2, ActivePoint = 3, RoundActivePoint = 4, VariableDot = 5, RoundDot = 6 }
+
+    public class DisplayMaterial : IDisposable
+    {
+        public DisplayMaterial() { }
+        public DisplayMaterial(Color diffuse) { Diffuse = diffuse; }
+        public DisplayMaterial(Color diffuse, double transparency) { Diffuse = diffuse; Transparency = transparency; }
+        public Color Diffuse { get; set; } = Color.White;
+        public Color Emission { get; set; } = Color.Black;
+        public double Transparency { get; set; }
+        public void Dispose() { }
+    }
+
+    public class DisplayPipeline
+    {
+        public void DrawPoint(Point3d point, PointStyle style, int radius, Color color) { }
+        public void DrawLineArrow(Line line, Color color, int thickness, double size) { }
+        public void DrawCurve(Curve curve, Color color, int thickness) { }
+        public void DrawBrepShaded(Brep brep, DisplayMaterial material) { }
+        public void DrawMeshShaded(Mesh mesh, DisplayMaterial material) { }
+    }
+
+    public class DrawEventArgs : EventArgs
+    {
+        public DisplayPipeline Display { get; } = new();
+        public RhinoViewport Viewport { get; } = new();
+        public RhinoDoc RhinoDoc => Rhino.RhinoDoc.ActiveDoc;
+    }
+
+    /// <summary>Holds its Enabled state; the host never draws, so the overrides are not called.</summary>
+    public abstract class DisplayConduit
+    {
+        public bool Enabled { get; set; }
+        protected virtual void PostDrawObjects(DrawEventArgs e) { }
+        protected virtual void DrawForeground(DrawEventArgs e) { }
+    }
+}
