@@ -453,7 +453,7 @@ namespace EmbodiedUmi
 
             for (int i = 0; i < bldng.Faces.Count; i++)
             {
-                Brep breppart = bldng.Faces.ExtractFace(i);
+                Brep breppart = bldng.Faces[i].DuplicateFace(false);
                 Mesh bm = Mesh.CreateFromBrep(breppart, MeshingParameters.Default)[0];
                 Point3d mm = bm.PointAt(0, 0.5, 0.5, 0.5, 0.5);
 

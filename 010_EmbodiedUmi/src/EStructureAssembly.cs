@@ -49,7 +49,7 @@ namespace EmbodiedUmi
                 {
                     // TotalweightL is accumulated only in FromSLTemplate. AddMaterial leaves it at
                     // 0, which makes this ratio infinite.
-                    thisE += (thisenergy / item.Mat.GetEenergyAtYear(0) * (thisquantity / this.TotalweightL));
+                    thisE += (thisenergy / item.Mat.GetEenergyAtYear(0) * (thisquantity * thisdensity / this.TotalweightL));
                 }
                 
             }
@@ -77,7 +77,7 @@ namespace EmbodiedUmi
 
                 if (thisenergy != 0)
                 {
-                    thisE += (thisenergy / item.Mat.GetEenergyAtYear(0) * (thisquantity / this.TotalweightH));
+                    thisE += (thisenergy / item.Mat.GetEenergyAtYear(0) * (thisquantity * thisdensity / this.TotalweightH));
                 }
 
             }
@@ -105,7 +105,7 @@ namespace EmbodiedUmi
 
                 if (thiscarbon != 0)
                 {
-                    thisE += (thiscarbon / item.Mat.GetEcarbonAtYear(0) * (thisquantity / this.TotalweightL));
+                    thisE += (thiscarbon / item.Mat.GetEcarbonAtYear(0) * (thisquantity * item.Mat.Density / this.TotalweightL));
                 }
             }
             cumulativec += (this.AssemblyCarbon * thisE);
@@ -131,7 +131,7 @@ namespace EmbodiedUmi
 
                 if (thiscarbon != 0)
                 {
-                    thisE += (thiscarbon / item.Mat.GetEcarbonAtYear(0) * (thisquantity / this.TotalweightH));
+                    thisE += (thiscarbon / item.Mat.GetEcarbonAtYear(0) * (thisquantity * item.Mat.Density / this.TotalweightH));
                 }
             }
             cumulativec += (this.AssemblyCarbon * thisE);

@@ -357,7 +357,7 @@ namespace EmbodiedUmi
                     var anyData = false;
                     foreach (var s in selected)
                     {
-                        if (results.TryGetValue(s.Id.ToString(), out _)) break;
+                        if (results.TryGetValue(s.Id.ToString(), out _)) continue;
                         anyData = true;
                         break;
                     }

@@ -1,31 +1,24 @@
 // Stand-in for RhinoCommon (the Rhino host): commands, their registry and the host's own file commands, and plug-ins.
 using System.Reflection;
 using Rhino.DocObjects;
-using Rhino.Input;
-using Rhino.PlugIns;
 
 namespace Rhino.Commands
 {
-    public enum Result { Success = 0, Cancel = 1, Nothing = 2, Failure = 3, UnknownCommand = 4, CancelModelessDialog = 5, ExitRhino = 0x0FFFFFFF }
+    public enum Result { Success = 0, Cancel = 1, Nothing = 2, Failure = 3 }
     public enum RunMode { Interactive = 0, Scripted = 1 }
 
     [Flags]
-    public enum Style { None = 0, Hidden = 1, ScriptRunner = 2, Transparent = 4, DoNotRepeat = 8, NotUndoable = 16 }
+    public enum Style { ScriptRunner = 2 }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CommandStyleAttribute : Attribute
     {
-        public CommandStyleAttribute(Style styles) { Styles = styles; }
-        public Style Styles { get; }
+        public CommandStyleAttribute(Style styles) { }
     }
 
     public class CommandEventArgs : EventArgs
     {
-        internal CommandEventArgs(Command c, RhinoDoc doc, Result r) { CommandEnglishName = c.EnglishName; CommandId = c.Id; Document = doc; CommandResult = r; }
-        public string CommandEnglishName { get; }
-        public string CommandLocalName => CommandEnglishName;
-        public Guid CommandId { get; }
-        public RhinoDoc Document { get; }
+        internal CommandEventArgs(Result r) { CommandResult = r; }
         public Result CommandResult { get; }
     }
 
@@ -41,23 +34,19 @@ namespace Rhino.Commands
         }
 
         public abstract string EnglishName { get; }
-        public virtual string LocalName => EnglishName;
-        public virtual Guid Id => GetType().GUID;
-        public PlugIn PlugIn { get; internal set; }
+        internal virtual Guid Id => GetType().GUID;
         protected abstract Result RunCommand(RhinoDoc doc, RunMode mode);
 
-        public static event EventHandler<CommandEventArgs> BeginCommand;
         public static event EventHandler<CommandEventArgs> EndCommand;
 
         internal Result Run(RhinoDoc doc, RunMode mode)
         {
-            BeginCommand?.Invoke(this, new CommandEventArgs(this, doc, Result.Nothing));
-            running.Add(this);
+            lock (running) running.Add(this);
             var r = Result.Failure;
             try { r = RunCommand(doc, mode); }
             catch (Exception e) { RhinoApp.WriteLine($"{EnglishName}: {e.GetType().Name}: {e.Message}"); }
-            finally { running.Remove(this); }
-            EndCommand?.Invoke(this, new CommandEventArgs(this, doc, r));
+            finally { lock (running) running.Remove(this); }
+            EndCommand?.Invoke(this, new CommandEventArgs(r));
             return r;
         }
 
@@ -68,9 +57,8 @@ namespace Rhino.Commands
         }
 
         /// <summary>Ids of the running commands, innermost first.</summary>
-        public static Guid[] GetCommandStack() => Enumerable.Reverse(running).Select(c => c.Id).ToArray();
-        public static bool InCommand() => running.Count > 0;
-        public static bool IsCommand(string name) => Find(name) != null;
+        public static Guid[] GetCommandStack() { lock (running) return Enumerable.Reverse(running).Select(c => c.Id).ToArray(); }
+        public static bool InCommand() { lock (running) return running.Count > 0; }
         public static string LookupCommandName(Guid commandId, bool englishName)
         {
             lock (registry) return registry.FirstOrDefault(c => c.Id == commandId)?.EnglishName;
@@ -90,7 +78,8 @@ namespace Rhino.Commands
         }
     }
 
-    /// <summary>The host's own commands that the plug-ins script: New, Open, Save, SaveAs, and the selection commands.</summary>
+    /// <summary>The host's own commands: New, Open, Save and SaveAs, which the plug-ins script, and SelAll, SelNone and SelName
+    /// for a command line to select objects with.</summary>
     internal class HostCommands : Command
     {
         static bool registered;
@@ -99,7 +88,7 @@ namespace Rhino.Commands
         HostCommands(string name, Func<RhinoDoc, Result> run) { this.name = name; this.run = run; }
         public override string EnglishName => name;
         protected override Result RunCommand(RhinoDoc doc, RunMode mode) => run(doc);
-        public override Guid Id => new(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(name)));
+        internal override Guid Id => new(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(name)));
 
         internal static void Register()
         {
@@ -144,13 +133,12 @@ namespace Rhino.Commands
 
 namespace Rhino.PlugIns
 {
-    public enum LoadReturnCode { ErrorNoDialog = -1, ErrorShowDialog = 0, Success = 1 }
-    public enum PlugInLoadTime { Disabled = 0, AtStartup = 1, WhenNeeded = 2 }
+    public enum LoadReturnCode { ErrorNoDialog = -1, Success = 1 }
+    public enum PlugInLoadTime { AtStartup = 1, WhenNeeded = 2 }
 
     public abstract class PlugIn
     {
         public string Name => GetType().Assembly.GetCustomAttribute<AssemblyTitleAttribute>()?.Title ?? GetType().Assembly.GetName().Name;
-        public Guid Id => Guid.TryParse(GetType().Assembly.GetCustomAttribute<System.Runtime.InteropServices.GuidAttribute>()?.Value, out var g) ? g : GetType().GUID;
         public virtual PlugInLoadTime LoadTime => PlugInLoadTime.WhenNeeded;
         protected virtual LoadReturnCode OnLoad(ref string errorMessage) => LoadReturnCode.Success;
 
@@ -160,7 +148,7 @@ namespace Rhino.PlugIns
             errorMessage = "";
             foreach (var t in Types(plugIn.GetType().Assembly).Where(t => typeof(Commands.Command).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
             {
-                try { ((Commands.Command)Activator.CreateInstance(t)).PlugIn = plugIn; }
+                try { Activator.CreateInstance(t); }
                 catch (Exception e) { RhinoApp.WriteLine($"Command {t.Name} could not be created: {(e.InnerException ?? e).Message}"); }
             }
             try

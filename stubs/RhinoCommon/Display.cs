@@ -7,24 +7,18 @@ namespace Rhino.Display
     public class RhinoView
     {
         public RhinoViewport ActiveViewport { get; } = new();
-        public RhinoViewport MainViewport => ActiveViewport;
         public void Redraw() { }
     }
 
     public class RhinoViewport
     {
-        public string Name => "Perspective";
         public bool ZoomBoundingBox(BoundingBox box) => box.IsValid;
-        public bool ZoomExtents() => true;
     }
 
-    public enum PointStyle { Simple = 0, ControlPoint = 1, RoundControlPoint = 2, ActivePoint = 3, RoundActivePoint = 4, VariableDot = 5, RoundDot = 6 }
+    public enum PointStyle { RoundActivePoint = 4, VariableDot = 5 }
 
     public class DisplayMaterial : IDisposable
     {
-        public DisplayMaterial() { }
-        public DisplayMaterial(Color diffuse) { Diffuse = diffuse; }
-        public DisplayMaterial(Color diffuse, double transparency) { Diffuse = diffuse; Transparency = transparency; }
         public Color Diffuse { get; set; } = Color.White;
         public Color Emission { get; set; } = Color.Black;
         public double Transparency { get; set; }
@@ -43,7 +37,6 @@ namespace Rhino.Display
     public class DrawEventArgs : EventArgs
     {
         public DisplayPipeline Display { get; } = new();
-        public RhinoViewport Viewport { get; } = new();
         public RhinoDoc RhinoDoc => Rhino.RhinoDoc.ActiveDoc;
     }
 

@@ -13,12 +13,8 @@ namespace Rhino.Geometry
         public Interval Domain(int direction) => direction == 0 ? U : V;
         public Point3d PointAt(double u, double v) => Frame.PointAt(u, v);
         public Vector3d NormalAt(double u, double v) => Frame.ZAxis;
-        public bool TryGetPlane(out Plane plane) => TryGetPlane(out plane, RhinoMath.ZeroTolerance);
         public bool TryGetPlane(out Plane plane, double tolerance) { plane = Frame; return true; }
-        public bool IsPlanar() => true;
-        public bool ClosestPoint(Point3d testPoint, out double u, out double v) => Frame.ClosestParameter(testPoint, out u, out v);
         public override bool HasBrepForm => true;
-        public Brep ToBrep() => Brep.CreateFromSurface(this);
         internal virtual List<List<Point3d>> LoopPts() => new() { new List<Point3d> { Frame.PointAt(U.T0, V.T0), Frame.PointAt(U.T1, V.T0), Frame.PointAt(U.T1, V.T1), Frame.PointAt(U.T0, V.T1) } };
         internal override IEnumerable<Point3d> Points() => LoopPts()[0];
         internal override void Xf(Transform x)
@@ -31,16 +27,15 @@ namespace Rhino.Geometry
 
     public class PlaneSurface : Surface
     {
-        public PlaneSurface(Plane plane, Interval xExtents, Interval yExtents) { Frame = plane; U = xExtents; V = yExtents; }
+        internal PlaneSurface(Plane plane, Interval xExtents, Interval yExtents) { Frame = plane; U = xExtents; V = yExtents; }
     }
 
-    public enum BrepLoopType { Unknown, Outer, Inner, Slit, CurveOnSurface, PointOnSurface }
+    public enum BrepLoopType { Outer = 1, Inner = 2 }
 
     public class BrepLoop
     {
-        internal BrepLoop(BrepFace face, List<Point3d> points, BrepLoopType type) { Face = face; Pts = points; LoopType = type; }
+        internal BrepLoop(List<Point3d> points, BrepLoopType type) { Pts = points; LoopType = type; }
         internal readonly List<Point3d> Pts;
-        public BrepFace Face { get; }
         public BrepLoopType LoopType { get; }
         public Curve To3dCurve() => new PolylineCurve(Pts.Append(Pts[0]));
     }
@@ -64,19 +59,15 @@ namespace Rhino.Geometry
             var k = Enumerable.Range(0, Outer.Count).FirstOrDefault(i => Outer[i].DistanceTo(Outer[(i + 1) % Outer.Count]) > 1e-12);
             var x = Outer[(k + 1) % Outer.Count] - Outer[k];
             Frame = new Plane(Outer[0], x, Vector3d.CrossProduct(n, x));
-            var b = new Box(Frame, Outer);
-            U = b.X; V = b.Y;
+            (U, V) = Poly.Extents(Frame, Outer);
         }
-        public Brep Brep { get; internal set; }
-        public int FaceIndex => Brep?.F.IndexOf(this) ?? -1;
-        public bool OrientationIsReversed => false;
-        public BrepLoop OuterLoop => new(this, Outer, BrepLoopType.Outer);
-        public BrepLoopList Loops => new(Holes.Select(h => new BrepLoop(this, h, BrepLoopType.Inner)).Prepend(OuterLoop));
+        public BrepLoop OuterLoop => new(Outer, BrepLoopType.Outer);
+        public BrepLoopList Loops => new(Holes.Select(h => new BrepLoop(h, BrepLoopType.Inner)).Prepend(OuterLoop));
         internal override List<List<Point3d>> LoopPts() => Holes.Prepend(Outer).ToList();
-        public double Area => Poly.Area(Outer) - Holes.Sum(Poly.Area);
+        internal double Area => Poly.Area(Outer) - Holes.Sum(Poly.Area);
         public Brep DuplicateFace(bool duplicateMeshes) => new(new[] { Clone() });
+        /// <summary>The untrimmed plane under the face.</summary>
         public Surface DuplicateSurface() => new PlaneSurface(Frame, U, V);
-        public bool IsPointOnFace(double u, double v) => Poly.InsideFace(PointAt(u, v), LoopPts(), Frame, RhinoMath.ZeroTolerance);
         internal BrepFace Clone() => new(new List<Point3d>(Outer), Holes.Select(h => new List<Point3d>(h)));
         internal Point3d InteriorPoint()
         {
@@ -99,16 +90,13 @@ namespace Rhino.Geometry
     public class BrepEdge : Curve
     {
         internal BrepEdge(Point3d a, Point3d b, int valence) : base(new[] { a, b }) { Valence = valence; }
-        internal int Valence { get; }
-        public bool IsNaked => Valence == 1;
+        internal readonly int Valence;
     }
 
     public class Brep : GeometryBase
     {
         internal List<BrepFace> F = new();
-        public Brep() { }
-        internal Brep(IEnumerable<BrepFace> faces) { foreach (var f in faces) Add(f); }
-        internal void Add(BrepFace f) { f.Brep = this; F.Add(f); }
+        internal Brep(IEnumerable<BrepFace> faces) { F.AddRange(faces); }
         public BrepFaceList Faces => new(this);
         public BrepSurfaceList Surfaces => new(this);
         public BrepLoopList Loops => new(F.SelectMany(f => f.Loops));
@@ -131,7 +119,6 @@ namespace Rhino.Geometry
         static string Key(Point3d p) => FormattableString.Invariant($"{Math.Round(p.X, 6)}|{Math.Round(p.Y, 6)}|{Math.Round(p.Z, 6)}");
         public override bool IsValid => F.Count > 0;
         public bool IsSurface => F.Count == 1;
-        public bool IsManifold => Edges.All(e => e.Valence <= 2);
         /// <summary>Closed when every edge is shared by exactly two face sides.</summary>
         public bool IsSolid => F.Count > 1 && Edges.All(e => e.Valence == 2);
         public override bool HasBrepForm => true;
@@ -140,9 +127,8 @@ namespace Rhino.Geometry
         public Brep DuplicateBrep() => new(F.Select(f => f.Clone()));
         public Point3d[] DuplicateVertices() => Point3d.CullDuplicates(F.SelectMany(f => f.Points()), RhinoMath.ZeroTolerance);
         public Curve[] DuplicateEdgeCurves() => DuplicateEdgeCurves(false);
-        public Curve[] DuplicateEdgeCurves(bool nakedOnly) => Edges.Where(e => !nakedOnly || e.IsNaked).Select(e => (Curve)new LineCurve(e.PointAtStart, e.PointAtEnd)).ToArray();
+        public Curve[] DuplicateEdgeCurves(bool nakedOnly) => Edges.Where(e => !nakedOnly || e.Valence == 1).Select(e => (Curve)new LineCurve(e.PointAtStart, e.PointAtEnd)).ToArray();
         public void Flip() { foreach (var f in F) f.Flip(); }
-        public SolidOrientation SolidOrientation => !IsSolid ? SolidOrientation.None : VolumeMassProperties.SignedVolume(this) >= 0 ? SolidOrientation.Outward : SolidOrientation.Inward;
 
         /// <summary>Ray parity against the faces; a point within tolerance of a face counts as inside unless strictlyIn.</summary>
         public bool IsPointInside(Point3d point, double tolerance, bool strictlyIn)
@@ -202,14 +188,14 @@ namespace Rhino.Geometry
         /// <summary>Closes each planar hole (a loop of naked edges) with a face.</summary>
         public Brep CapPlanarHoles(double tolerance)
         {
-            var naked = Edges.Where(e => e.IsNaked).Select(e => new Line(e.PointAtStart, e.PointAtEnd)).ToList();
+            var naked = Edges.Where(e => e.Valence == 1).Select(e => new Line(e.PointAtStart, e.PointAtEnd)).ToList();
             if (naked.Count == 0) return null;
             var r = DuplicateBrep();
             foreach (var pl in Poly.Chain(naked, tolerance).Where(p => p.IsClosed))
             {
                 var c = new PolylineCurve(pl);
                 if (!c.TryGetPlane(out _, tolerance)) return null;
-                r.Add(new BrepFace(Poly.Open(pl), Enumerable.Empty<List<Point3d>>()));
+                r.F.Add(new BrepFace(Poly.Open(pl), Enumerable.Empty<List<Point3d>>()));
             }
             if (!r.IsSolid) return null;
             var size = r.GetBoundingBox(true).Diagonal.Length;
@@ -223,7 +209,7 @@ namespace Rhino.Geometry
         /// <summary>One planar face per outer loop, with the loops nested in it as holes; null when no loop is closed and planar.</summary>
         public static Brep[] CreatePlanarBreps(IEnumerable<Curve> inputLoops, double tolerance)
         {
-            var loops = inputLoops.Where(c => c != null && c.IsClosed && c.IsPlanar(Math.Max(tolerance, 1e-9))).Select(c => Poly.Open(c.P)).Where(l => l.Count >= 3)
+            var loops = inputLoops.Where(c => c != null && c.IsClosed && c.TryGetPlane(out _, Math.Max(tolerance, 1e-9))).Select(c => Poly.Open(c.P)).Where(l => l.Count >= 3)
                 .OrderByDescending(Poly.Area).ToList();
             if (loops.Count == 0) return null;
             var faces = new List<(List<Point3d> outer, List<List<Point3d>> holes, Plane pl)>();
@@ -239,15 +225,10 @@ namespace Rhino.Geometry
         public static Brep CreateFromSurface(Surface surface) => new(new[] { surface is BrepFace f ? f.Clone() : new BrepFace(surface.LoopPts()[0], Enumerable.Empty<List<Point3d>>(), surface.Frame.ZAxis) });
         public static Brep CreateFromCornerPoints(Point3d corner1, Point3d corner2, Point3d corner3, Point3d corner4, double tolerance) =>
             new(new[] { new BrepFace(Poly.Open(new[] { corner1, corner2, corner3, corner4 }), Enumerable.Empty<List<Point3d>>()) });
-        public static Brep CreateFromCornerPoints(Point3d corner1, Point3d corner2, Point3d corner3, double tolerance) =>
-            new(new[] { new BrepFace(Poly.Open(new[] { corner1, corner2, corner3 }), Enumerable.Empty<List<Point3d>>()) });
-        public static Brep CreateFromBox(BoundingBox box) => CreateFromBox(new Box(box).GetCorners());
-        public static Brep CreateFromBox(Box box) => CreateFromBox(box.GetCorners());
-
-        /// <summary>Eight corners: bottom four counter-clockwise, then the top four above them.</summary>
-        public static Brep CreateFromBox(IEnumerable<Point3d> corners)
+        /// <summary>A closed box with outward faces.</summary>
+        public static Brep CreateFromBox(BoundingBox box)
         {
-            var c = corners.ToArray();
+            var c = box.GetCorners();
             int[][] q = { new[] { 0, 3, 2, 1 }, new[] { 4, 5, 6, 7 }, new[] { 0, 1, 5, 4 }, new[] { 1, 2, 6, 5 }, new[] { 2, 3, 7, 6 }, new[] { 3, 0, 4, 7 } };
             var b = new Brep(q.Select(f => new BrepFace(f.Select(i => c[i]).ToList(), Enumerable.Empty<List<Point3d>>())));
             if (VolumeMassProperties.SignedVolume(b) < 0) b.Flip();
@@ -267,29 +248,30 @@ namespace Rhino.Geometry
             _ => null
         };
 
-        /// <summary>Set operations are not rebuilt: the difference is computed only where no cutter touches a brep (the brep is kept) or a cutter holds it whole (dropped).</summary>
+        /// <summary>Booleans are not rebuilt: a brep no cutter touches is kept, one a cutter holds whole is dropped, and any
+        /// other overlap gives null, as a failed boolean does.</summary>
         public static Brep[] CreateBooleanDifference(IEnumerable<Brep> firstBreps, IEnumerable<Brep> secondBreps, double tolerance)
         {
-            var cutters = secondBreps.ToList();
             var r = new List<Brep>();
             foreach (var b in firstBreps)
             {
-                var bb = b.GetBoundingBox(true);
-                var touching = cutters.Where(c => BoundingBox.Intersection(bb, c.GetBoundingBox(true)).IsValid).ToList();
-                if (touching.Any(c => b.DuplicateVertices().All(p => c.IsPointInside(p, tolerance, false)))) continue;
-                if (touching.Any(c => Intersect.Intersection.BrepBrep(b, c, tolerance, out var cs, out var ps) && (cs.Length > 0 || ps.Length > 0)))
-                    throw new NotSupportedException("Boolean difference of intersecting breps is not rebuilt in this stand-in.");
+                var cutters = secondBreps.Where(c => BoundingBox.Intersection(b.GetBoundingBox(true), c.GetBoundingBox(true)).IsValid).ToList();
+                if (cutters.Any(c => b.DuplicateVertices().All(p => c.Holds(p, tolerance)))) continue;
+                if (cutters.Any(c => Intersect.Intersection.BrepBrep(b, c, tolerance, out var cs, out var ps) && cs.Length + ps.Length > 0
+                    || c.DuplicateVertices().Any(p => b.Holds(p, tolerance)) || b.DuplicateVertices().Any(p => c.Holds(p, tolerance)))) return null;
                 r.Add(b.DuplicateBrep());
             }
             return r.ToArray();
         }
 
+        /// <summary>Inside a solid, or on one of the faces of an open brep.</summary>
+        bool Holds(Point3d p, double tol) => IsSolid ? IsPointInside(p, tol, false)
+            : F.Any(f => Math.Abs(f.Frame.DistanceTo(p)) <= tol && Poly.InsideFace(f.Frame.ClosestPoint(p), f.LoopPts(), f.Frame, tol));
+
         internal override IEnumerable<Point3d> Points() => F.SelectMany(f => f.Points());
         internal override void Xf(Transform x) { foreach (var f in F) f.Xf(x); }
         internal override GeometryBase Copy() => DuplicateBrep();
     }
-
-    public enum SolidOrientation { Inward = -1, None = 0, Outward = 1, Unknown = 2 }
 
     /// <summary>A closed planar polyline profile swept along a straight path.</summary>
     public class Extrusion : Surface
@@ -301,7 +283,7 @@ namespace Rhino.Geometry
         {
             Profile = Poly.Open(profile); Path = path; Capped = cap;
             if (Poly.Normal(Profile) * Path < 0) Profile.Reverse();
-            Frame = new Plane(Profile[0], Path); var b = new Box(Frame, Profile); U = b.X; V = b.Y;
+            Frame = new Plane(Profile[0], Path); (U, V) = Poly.Extents(Frame, Profile);
         }
         public static Extrusion Create(Curve planarCurve, double height, bool cap)
         {
@@ -309,13 +291,7 @@ namespace Rhino.Geometry
             var n = Poly.Normal(planarCurve.P); n.Unitize();
             return new Extrusion(planarCurve.P, n * height, cap);
         }
-        public bool IsSolid => Capped;
-        public Point3d PathStart => Profile[0];
-        public Point3d PathEnd => Profile[0] + Path;
-        public Vector3d PathTangent { get { var v = Path; v.Unitize(); return v; } }
-        public override bool HasBrepForm => true;
-        public Brep ToBrep() => ToBrep(false);
-        public Brep ToBrep(bool splitKinkyFaces)
+        public Brep ToBrep()
         {
             var none = Enumerable.Empty<List<Point3d>>();
             var n = Profile.Count;
@@ -346,7 +322,6 @@ namespace Rhino.Geometry.Collections
         readonly List<BrepLoop> loops;
         internal BrepLoopList(IEnumerable<BrepLoop> l) { loops = l.ToList(); }
         public int Count => loops.Count;
-        public BrepLoop this[int index] => loops[index];
         public IEnumerator<BrepLoop> GetEnumerator() => loops.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -363,7 +338,6 @@ namespace Rhino.Geometry.Collections
             brep.F.RemoveAt(faceIndex);
             return new Brep(new[] { f });
         }
-        public void Flip(bool onlyReversedFaces) { if (!onlyReversedFaces) brep.Flip(); }
         public IEnumerator<BrepFace> GetEnumerator() => brep.F.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -373,7 +347,6 @@ namespace Rhino.Geometry.Collections
         readonly Brep brep;
         internal BrepSurfaceList(Brep b) { brep = b; }
         public int Count => brep.F.Count;
-        public Surface this[int index] => brep.F[index];
         public IEnumerator<Surface> GetEnumerator() => brep.F.Cast<Surface>().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -382,8 +355,6 @@ namespace Rhino.Geometry.Collections
     {
         readonly List<BrepEdge> edges;
         internal BrepEdgeList(List<BrepEdge> e) { edges = e; }
-        public int Count => edges.Count;
-        public BrepEdge this[int index] => edges[index];
         public IEnumerator<BrepEdge> GetEnumerator() => edges.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -17,9 +17,7 @@ namespace Rhino.Runtime
 
 namespace Rhino.Geometry
 {
-    public enum Continuity { None, C0_continuous, C1_continuous, C2_continuous, G1_continuous, G2_continuous, C0_locus_continuous, C1_locus_continuous, C2_locus_continuous, G1_locus_continuous, G2_locus_continuous, Cinfinity_continuous, Gsmooth_continuous }
-
-    public enum CurveOrientation { Undefined, Clockwise, CounterClockwise }
+    public enum Continuity { C1_locus_continuous = 7 }
 
     public abstract class GeometryBase : CommonObject
     {
@@ -28,20 +26,16 @@ namespace Rhino.Geometry
         internal abstract GeometryBase Copy();
         public virtual bool HasBrepForm => false;
         public BoundingBox GetBoundingBox(bool accurate) => new(Points());
-        public BoundingBox GetBoundingBox(Transform xform) => new(Points().Select(p => xform * p));
-        public BoundingBox GetBoundingBox(Plane plane) => new Box(plane, Points()).BoundingBox;
         public bool Transform(Transform xform) { Xf(xform); return true; }
-        public bool Translate(Vector3d v) => Transform(Geometry.Transform.Translation(v));
-        public bool Translate(double x, double y, double z) => Translate(new Vector3d(x, y, z));
-        public bool Rotate(double angleRadians, Vector3d axis, Point3d center) => Transform(Geometry.Transform.Rotation(angleRadians, axis, center));
-        public bool Scale(double factor) => Transform(Geometry.Transform.Scale(Point3d.Origin, factor));
+        public bool Translate(Vector3d translationVector) => Transform(Geometry.Transform.Translation(translationVector));
         public virtual GeometryBase Duplicate() => Copy();
+        public GeometryBase DuplicateShallow() => Copy();
     }
 
     public class Point : GeometryBase
     {
-        public Point(Point3d location) { Location = location; }
-        public Point3d Location { get; set; }
+        internal Point(Point3d location) { Location = location; }
+        public Point3d Location { get; private set; }
         internal override IEnumerable<Point3d> Points() { yield return Location; }
         internal override void Xf(Transform x) => Location = x * Location;
         internal override GeometryBase Copy() => new Point(Location);
@@ -62,7 +56,6 @@ namespace Rhino.Geometry
         public bool IsClosed => P.Count > 2 && P[0].DistanceTo(P[P.Count - 1]) <= RhinoMath.ZeroTolerance;
         public Point3d PointAtStart => P[0];
         public Point3d PointAtEnd => P[P.Count - 1];
-        public int SpanCount => P.Count - 1;
         internal double Index(double t) => Math.Max(0, Math.Min(P.Count - 1, domain.NormalizedParameterAt(t) * (P.Count - 1)));
         internal double Param(double index) => domain.ParameterAt(index / (P.Count - 1));
         public Point3d PointAt(double t)
@@ -79,10 +72,7 @@ namespace Rhino.Geometry
         }
         public double GetLength() => Enumerable.Range(0, Math.Max(0, P.Count - 1)).Sum(i => P[i].DistanceTo(P[i + 1]));
         public bool TryGetPolyline(out Polyline polyline) { polyline = new Polyline(P); return true; }
-        public bool IsPlanar() => TryGetPlane(out _);
-        public bool IsPlanar(double tolerance) => TryGetPlane(out _, tolerance);
-        public bool TryGetPlane(out Plane plane) => TryGetPlane(out plane, RhinoMath.ZeroTolerance);
-        public bool TryGetPlane(out Plane plane, double tolerance)
+        internal bool TryGetPlane(out Plane plane, double tolerance = RhinoMath.ZeroTolerance)
         {
             var n = Poly.Normal(P);
             if (n.Length < 1e-12)
@@ -96,13 +86,7 @@ namespace Rhino.Geometry
             var pl = plane;
             return P.All(p => Math.Abs(pl.DistanceTo(p)) <= Math.Max(tolerance, 1e-9));
         }
-        public CurveOrientation ClosedCurveOrientation(Vector3d upDirection)
-        {
-            if (!IsClosed) return CurveOrientation.Undefined;
-            var a = Poly.Normal(P) * upDirection;
-            return a > 0 ? CurveOrientation.CounterClockwise : a < 0 ? CurveOrientation.Clockwise : CurveOrientation.Undefined;
-        }
-        public bool Reverse() { P.Reverse(); return true; }
+        internal void Reverse() => P.Reverse();
         public PolylineCurve ToPolyline(int mainSegmentCount, int subSegmentCount, double maxAngleRadians, double maxChordLengthRatio,
             double maxAspectRatio, double tolerance, double minEdgeLength, double maxEdgeLength, bool keepStartPoint)
         {
@@ -116,10 +100,9 @@ namespace Rhino.Geometry
         }
         public NurbsCurve ToNurbsCurve() => new(P) { Domain = domain };
         public Curve DuplicateCurve() => (Curve)Copy();
-        public Curve DuplicateShallow() => (Curve)Copy();
-        public Curve Trim(Interval subDomain) => Trim(subDomain.T0, subDomain.T1);
-        public Curve Trim(double t0, double t1)
+        public Curve Trim(Interval domain)
         {
+            double t0 = domain.T0, t1 = domain.T1;
             double a = Index(t0), b = Index(t1);
             if (b - a <= 1e-12) return null;
             var pts = new List<Point3d> { PointAt(t0) };
@@ -127,13 +110,11 @@ namespace Rhino.Geometry
             pts.Add(PointAt(t1));
             return new PolylineCurve(pts);
         }
-        public Curve[] Split(double t) => Split(new[] { t });
         public Curve[] Split(IEnumerable<double> t)
         {
             var ts = t.Where(x => x > domain.Min && x < domain.Max).OrderBy(x => x).Prepend(domain.Min).Append(domain.Max).ToList();
-            return Enumerable.Range(0, ts.Count - 1).Select(i => Trim(ts[i], ts[i + 1])).Where(c => c != null).ToArray();
+            return Enumerable.Range(0, ts.Count - 1).Select(i => Trim(new Interval(ts[i], ts[i + 1]))).Where(c => c != null).ToArray();
         }
-        public bool ClosestPoint(Point3d testPoint, out double t) => ClosestPoint(testPoint, out t, 0);
         public bool ClosestPoint(Point3d testPoint, out double t, double maximumDistance)
         {
             var best = double.MaxValue; t = domain.T0;
@@ -158,8 +139,7 @@ namespace Rhino.Geometry
             return false;
         }
         public static Curve[] JoinCurves(IEnumerable<Curve> inputCurves) => JoinCurves(inputCurves, RhinoMath.SqrtEpsilon);
-        public static Curve[] JoinCurves(IEnumerable<Curve> inputCurves, double joinTolerance) => JoinCurves(inputCurves, joinTolerance, false);
-        public static Curve[] JoinCurves(IEnumerable<Curve> inputCurves, double joinTolerance, bool preserveDirection)
+        public static Curve[] JoinCurves(IEnumerable<Curve> inputCurves, double joinTolerance)
         {
             var open = inputCurves.Where(c => c != null).Select(c => new List<Curve> { c.DuplicateCurve() }).ToList();
             var done = new List<Curve>();
@@ -174,9 +154,9 @@ namespace Rhino.Geometry
                         var c = open[i][0];
                         Point3d s = chain[0].PointAtStart, e = chain[chain.Count - 1].PointAtEnd;
                         if (c.PointAtStart.DistanceTo(e) <= joinTolerance) chain.Add(c);
-                        else if (!preserveDirection && c.PointAtEnd.DistanceTo(e) <= joinTolerance) { c.Reverse(); chain.Add(c); }
+                        else if (c.PointAtEnd.DistanceTo(e) <= joinTolerance) { c.Reverse(); chain.Add(c); }
                         else if (c.PointAtEnd.DistanceTo(s) <= joinTolerance) chain.Insert(0, c);
-                        else if (!preserveDirection && c.PointAtStart.DistanceTo(s) <= joinTolerance) { c.Reverse(); chain.Insert(0, c); }
+                        else if (c.PointAtStart.DistanceTo(s) <= joinTolerance) { c.Reverse(); chain.Insert(0, c); }
                         else continue;
                         open.RemoveAt(i); grown = true;
                     }
@@ -187,8 +167,6 @@ namespace Rhino.Geometry
 
             bool Closed(List<Curve> ch) => ch.Count > 1 && ch[0].PointAtStart.DistanceTo(ch[ch.Count - 1].PointAtEnd) <= joinTolerance || ch.Count == 1 && ch[0].IsClosed;
         }
-        public static Curve CreateControlPointCurve(IEnumerable<Point3d> points, int degree) => new NurbsCurve(points);
-        public static Curve CreateInterpolatedCurve(IEnumerable<Point3d> points, int degree) => new NurbsCurve(points);
         internal override IEnumerable<Point3d> Points() => P;
         internal override void Xf(Transform x) { for (var i = 0; i < P.Count; i++) P[i] = x * P[i]; }
         internal override GeometryBase Copy()
@@ -201,18 +179,14 @@ namespace Rhino.Geometry
 
     public class PolylineCurve : Curve
     {
-        public PolylineCurve() : base(Enumerable.Empty<Point3d>()) { }
         public PolylineCurve(IEnumerable<Point3d> points) : base(points) { }
         public int PointCount => P.Count;
         public Point3d Point(int index) => P[index];
-        public void SetPoint(int index, Point3d point) => P[index] = point;
-        public Polyline ToPolyline() => new(P);
     }
 
     public class NurbsCurve : Curve
     {
-        public NurbsCurve(IEnumerable<Point3d> points) : base(points) { }
-        public static NurbsCurve Create(bool periodic, int degree, IEnumerable<Point3d> points) => new(points);
+        internal NurbsCurve(IEnumerable<Point3d> points) : base(points) { }
     }
 
     public class LineCurve : Curve
@@ -222,32 +196,23 @@ namespace Rhino.Geometry
         public Line Line { get => new(P[0], P[P.Count - 1]); set => P = new List<Point3d> { value.From, value.To }; }
     }
 
-    /// <summary>A circle or arc approximated by a 64-sided polyline.</summary>
+    /// <summary>Named by callers' type tests; no arcs are made here.</summary>
     public class ArcCurve : Curve
     {
-        public ArcCurve(Plane plane, double radius, double angleRadians) : base(Enumerable.Range(0, 65).Select(i => plane.PointAt(radius * Math.Cos(angleRadians * i / 64), radius * Math.Sin(angleRadians * i / 64)))) { }
-        public double Radius => P[0].DistanceTo(new Polyline(P.Take(P.Count - 1)).CenterPoint());
+        ArcCurve() : base(Enumerable.Empty<Point3d>()) { }
     }
 
     public class PolyCurve : Curve
     {
         readonly List<Curve> segments;
-        public PolyCurve() : base(Enumerable.Empty<Point3d>()) { segments = new List<Curve>(); }
         internal PolyCurve(IEnumerable<Curve> curves) : base(Enumerable.Empty<Point3d>())
         {
-            segments = new List<Curve>();
-            foreach (var c in curves) Append(c);
-        }
-        public int SegmentCount => segments.Count;
-        public Curve SegmentCurve(int index) => segments[index];
-        public bool Append(Curve curve)
-        {
-            segments.Add(curve);
-            P.AddRange(P.Count > 0 && curve.P[0].DistanceTo(P[P.Count - 1]) <= RhinoMath.ZeroTolerance ? curve.P.Skip(1) : curve.P);
+            segments = curves.ToList();
+            foreach (var c in segments) P.AddRange(P.Count > 0 && c.P[0].DistanceTo(P[P.Count - 1]) <= RhinoMath.ZeroTolerance ? c.P.Skip(1) : c.P);
             Domain = new Interval(0, Math.Max(1, P.Count - 1));
-            return true;
         }
-        public bool Append(Line line) => Append(new LineCurve(line));
+        internal IReadOnlyList<Curve> Segments => segments;
+        /// <summary>Segments are never nested here.</summary>
         public bool RemoveNesting() => true;
         public Curve[] Explode() => segments.Select(s => s.DuplicateCurve()).ToArray();
         internal override void Xf(Transform x) { base.Xf(x); foreach (var s in segments) s.Xf(x); }

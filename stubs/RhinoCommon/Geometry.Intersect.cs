@@ -5,22 +5,13 @@ namespace Rhino.Geometry.Intersect
 {
     public class IntersectionEvent
     {
-        public bool IsPoint => !IsOverlap;
-        public bool IsOverlap { get; internal set; }
         public Point3d PointA { get; internal set; }
-        public Point3d PointB { get; internal set; }
-        public Point3d PointA2 { get; internal set; }
-        public Point3d PointB2 { get; internal set; }
-        public double ParameterA { get; internal set; }
-        public double ParameterB { get; internal set; }
     }
 
     public class CurveIntersections : IEnumerable<IntersectionEvent>
     {
         readonly List<IntersectionEvent> events;
         internal CurveIntersections(List<IntersectionEvent> e) { events = e; }
-        public int Count => events.Count;
-        public IntersectionEvent this[int index] => events[index];
         public IEnumerator<IntersectionEvent> GetEnumerator() => events.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -125,8 +116,6 @@ namespace Rhino.Geometry.Intersect
             return lineA.PointAt(a).DistanceTo(lineB.PointAt(b)) <= Math.Max(tolerance, 1e-12);
         }
 
-        public static bool LineLine(Line lineA, Line lineB, out double a, out double b) => LineLine(lineA, lineB, out a, out b, 0, false) || true;
-
         /// <summary>Points where segments of the two polylines meet within tolerance.</summary>
         public static CurveIntersections CurveCurve(Curve curveA, Curve curveB, double tolerance, double overlapTolerance)
         {
@@ -136,9 +125,8 @@ namespace Rhino.Geometry.Intersect
                 {
                     Line la = new(curveA.P[i], curveA.P[i + 1]), lb = new(curveB.P[j], curveB.P[j + 1]);
                     if (!LineLine(la, lb, out var a, out var b, tolerance, true)) continue;
-                    Point3d pa = la.PointAt(a), pb = lb.PointAt(b);
-                    if (r.Any(e => e.PointA.DistanceTo(pa) <= tolerance)) continue;
-                    r.Add(new IntersectionEvent { PointA = pa, PointB = pb, PointA2 = pa, PointB2 = pb, ParameterA = curveA.Param(i + a), ParameterB = curveB.Param(j + b) });
+                    var pa = la.PointAt(a);
+                    if (!r.Any(e => e.PointA.DistanceTo(pa) <= tolerance)) r.Add(new IntersectionEvent { PointA = pa });
                 }
             return new CurveIntersections(r);
         }

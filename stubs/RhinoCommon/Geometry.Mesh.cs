@@ -20,16 +20,14 @@ namespace Rhino.Geometry
 
     public class MeshPoint
     {
-        public Mesh Mesh { get; internal set; }
         public int FaceIndex { get; internal set; }
         public double[] T { get; internal set; }
-        public Point3d Point { get; internal set; }
+        internal Point3d Point;
     }
 
     public class MeshingParameters : IDisposable
     {
         public static MeshingParameters Default => new();
-        public static MeshingParameters Minimal => new() { SimplePlanes = true };
         public bool SimplePlanes { get; set; }
         public double MaximumEdgeLength { get; set; }
         public double MinimumEdgeLength { get; set; }
@@ -50,7 +48,6 @@ namespace Rhino.Geometry
         public MeshTextureCoordinateList TextureCoordinates { get; } = new();
         public override bool IsValid => Faces.Count > 0 && Faces.All(f => f.Corners.All(k => k >= 0 && k < Vertices.Count));
         public override bool HasBrepForm => true;
-        public bool IsClosed => Brep.CreateFromMesh(this, true).IsSolid;
 
         internal Vector3d FaceNormal(int i)
         {
@@ -70,7 +67,7 @@ namespace Rhino.Geometry
             Faces.L.AddRange(other.Faces.L.Select(f => new MeshFace(f.A + o, f.B + o, f.C + o, f.D + o)));
             if (other.VertexColors.Count > 0 || VertexColors.Count > 0) { VertexColors.SetColor(o - 1 + other.Vertices.Count, Color.Black); for (var i = 0; i < other.VertexColors.Count; i++) VertexColors[o + i] = other.VertexColors[i]; }
             if (other.Normals.Count == other.Vertices.Count && Normals.Count == o) Normals.L.AddRange(other.Normals.L);
-            else Normals.Clear();
+            else Normals.L.Clear();
             if (other.TextureCoordinates.Count == other.Vertices.Count && TextureCoordinates.Count == o) TextureCoordinates.L.AddRange(other.TextureCoordinates.L);
         }
         public void Append(IEnumerable<Mesh> meshes) { foreach (var m in meshes) Append(m); }
@@ -88,14 +85,11 @@ namespace Rhino.Geometry
             return true;
         }
 
-        public Mesh DuplicateMesh() => (Mesh)Copy();
-
         public Point3d PointAt(int faceIndex, double t0, double t1, double t2, double t3)
         {
             var f = Faces[faceIndex];
             return new[] { (f.A, t0), (f.B, t1), (f.C, t2), (f.D, f.IsQuad ? t3 : 0) }.Aggregate(Point3d.Origin, (s, x) => s + (Point3d)Vertices[x.Item1] * x.Item2);
         }
-        public Point3d PointAt(MeshPoint meshPoint) => PointAt(meshPoint.FaceIndex, meshPoint.T[0], meshPoint.T[1], meshPoint.T[2], meshPoint.T[3]);
 
         public Vector3d NormalAt(int faceIndex, double t0, double t1, double t2, double t3)
         {
@@ -105,8 +99,6 @@ namespace Rhino.Geometry
             n.Unitize();
             return n;
         }
-
-        public Point3d ClosestPoint(Point3d testPoint) => ClosestMeshPoint(testPoint, 0)?.Point ?? Point3d.Unset;
 
         public MeshPoint ClosestMeshPoint(Point3d testPoint, double maximumDistance)
         {
@@ -121,7 +113,7 @@ namespace Rhino.Geometry
                 var t = new double[4];
                 var same = c == (Point3d)Vertices[f.C];
                 t[0] = u; if (same) { t[1] = v; t[2] = w; } else { t[2] = v; t[3] = w; }
-                best = new MeshPoint { Mesh = this, FaceIndex = face, T = t, Point = q };
+                best = new MeshPoint { FaceIndex = face, T = t, Point = q };
             }
             return maximumDistance > 0 && bd > maximumDistance ? null : best;
         }
@@ -232,15 +224,7 @@ namespace Rhino.Geometry
             return area == 0 ? null : new AreaMassProperties { Area = area, Centroid = (Point3d)(c / area) };
         }
         public static AreaMassProperties Compute(BrepFace face) => From(FaceSigned(face), face.Frame.ZAxis);
-        public static AreaMassProperties Compute(Surface surface) => surface is BrepFace f ? Compute(f) : From(Poly.Fan(surface.LoopPts()[0]), surface.Frame.ZAxis);
-        public static AreaMassProperties Compute(Mesh mesh) => From(mesh.Triangles().Select(t => (t.a, t.b, t.c)), null);
-        /// <summary>For a closed planar curve: the enclosed area.</summary>
-        public static AreaMassProperties Compute(Curve closedPlanarCurve)
-        {
-            if (!closedPlanarCurve.IsClosed) return null;
-            var loop = Poly.Open(closedPlanarCurve.P);
-            return From(Poly.Fan(loop), Poly.Normal(loop));
-        }
+
     }
 
     public class VolumeMassProperties
@@ -268,7 +252,6 @@ namespace Rhino.Geometry
         }
 
         public static VolumeMassProperties Compute(Brep brep) => brep.IsSolid ? From(brep.F.SelectMany(f => f.LoopPts().SelectMany(l => Poly.Fan(l)))) : null;
-        public static VolumeMassProperties Compute(Mesh mesh) => From(mesh.Triangles().Select(t => (t.a, t.b, t.c)));
     }
 }
 
@@ -279,13 +262,7 @@ namespace Rhino.Geometry.Collections
         internal readonly List<Point3f> L = new();
         public int Count => L.Count;
         public Point3f this[int index] { get => L[index]; set => L[index] = value; }
-        public int Add(Point3f vertex) { L.Add(vertex); return L.Count - 1; }
-        public int Add(Point3d vertex) => Add((Point3f)vertex);
-        public int Add(double x, double y, double z) => Add(new Point3d(x, y, z));
-        public int Add(float x, float y, float z) => Add(new Point3f(x, y, z));
-        public void AddVertices(IEnumerable<Point3d> vertices) { foreach (var v in vertices) Add(v); }
-        public bool SetVertex(int index, Point3d vertex) { L[index] = (Point3f)vertex; return true; }
-        public Point3d[] ToPoint3dArray() => L.Select(p => (Point3d)p).ToArray();
+        public int Add(Point3d vertex) { L.Add((Point3f)vertex); return L.Count - 1; }
         public IEnumerator<Point3f> GetEnumerator() => L.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -296,14 +273,10 @@ namespace Rhino.Geometry.Collections
         internal readonly List<MeshFace> L = new();
         internal MeshFaceList(Mesh m) { mesh = m; }
         public int Count => L.Count;
-        public int QuadCount => L.Count(f => f.IsQuad);
-        public int TriangleCount => L.Count(f => f.IsTriangle);
         public MeshFace this[int index] { get => L[index]; set => L[index] = value; }
         public MeshFace GetFace(int index) => L[index];
-        public int AddFace(MeshFace face) { L.Add(face); return L.Count - 1; }
-        public int AddFace(int a, int b, int c) => AddFace(new MeshFace(a, b, c));
-        public int AddFace(int a, int b, int c, int d) => AddFace(new MeshFace(a, b, c, d));
-        public Point3d GetFaceCenter(int faceIndex) => L[faceIndex].Corners.Aggregate(Point3d.Origin, (s, k) => s + (Point3d)mesh.Vertices[k]) / L[faceIndex].Corners.Length;
+        public int AddFace(int vertex1, int vertex2, int vertex3) => AddFace(vertex1, vertex2, vertex3, vertex3);
+        public int AddFace(int vertex1, int vertex2, int vertex3, int vertex4) { L.Add(new MeshFace(vertex1, vertex2, vertex3, vertex4)); return L.Count - 1; }
         public bool ConvertQuadsToTriangles()
         {
             var r = L.SelectMany(f => f.IsQuad ? new[] { new MeshFace(f.A, f.B, f.C), new MeshFace(f.A, f.C, f.D) } : new[] { f }).ToList();
@@ -333,8 +306,6 @@ namespace Rhino.Geometry.Collections
         internal MeshVertexNormalList(Mesh m) { mesh = m; }
         public int Count => L.Count;
         public Vector3f this[int index] { get => L[index]; set => L[index] = value; }
-        public int Add(Vector3d normal) { L.Add((Vector3f)normal); return L.Count - 1; }
-        public void Clear() => L.Clear();
         /// <summary>Each vertex normal is the unit sum of the normals of the faces around it.</summary>
         public bool ComputeNormals()
         {
@@ -357,16 +328,10 @@ namespace Rhino.Geometry.Collections
         public int Count => L.Count;
         public Color this[int index] { get => L[index]; set => L[index] = value; }
         public int Add(Color color) { L.Add(color); return L.Count - 1; }
-        public int Add(int red, int green, int blue) => Add(Color.FromArgb(red, green, blue));
         public bool SetColor(int index, Color color)
         {
             while (L.Count <= index) L.Add(Color.Black);
             L[index] = color;
-            return true;
-        }
-        public bool CreateMonotoneMesh(Color baseColor)
-        {
-            L.Clear(); L.AddRange(Enumerable.Repeat(baseColor, mesh.Vertices.Count));
             return true;
         }
         public void Clear() => L.Clear();
@@ -379,15 +344,12 @@ namespace Rhino.Geometry.Collections
         internal readonly List<Point2f> L = new();
         public int Count => L.Count;
         public Point2f this[int index] { get => L[index]; set => L[index] = value; }
-        public int Add(float s, float t) { L.Add(new Point2f(s, t)); return L.Count - 1; }
-        public int Add(double s, double t) => Add((float)s, (float)t);
         public bool SetTextureCoordinate(int index, float s, float t)
         {
             while (L.Count <= index) L.Add(new Point2f(0f, 0f));
             L[index] = new Point2f(s, t);
             return true;
         }
-        public void Clear() => L.Clear();
         public IEnumerator<Point2f> GetEnumerator() => L.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

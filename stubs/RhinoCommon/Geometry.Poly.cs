@@ -15,6 +15,13 @@ namespace Rhino.Geometry
             return n;
         }
 
+        /// <summary>The u and v ranges the points span in the plane.</summary>
+        public static (Interval u, Interval v) Extents(Plane plane, IEnumerable<Point3d> pts)
+        {
+            var c = pts.Select(p => Coord(plane, p)).ToList();
+            return (new Interval(c.Min(q => q.x), c.Max(q => q.x)), new Interval(c.Min(q => q.y), c.Max(q => q.y)));
+        }
+
         public static List<Point3d> Open(IEnumerable<Point3d> pts)
         {
             var l = new List<Point3d>();
@@ -39,7 +46,7 @@ namespace Rhino.Geometry
             var inside = false;
             for (int i = 0, j = loop.Count - 1; i < loop.Count; j = i++)
             {
-                if (new Line(loop[j], loop[i]).DistanceTo(plane.ClosestPoint(p), true) <= tol) onBoundary = true;
+                if (new Line(loop[j], loop[i]).ClosestPoint(plane.ClosestPoint(p), true).DistanceTo(plane.ClosestPoint(p)) <= tol) onBoundary = true;
                 plane.ClosestParameter(loop[i], out var xi, out var yi);
                 plane.ClosestParameter(loop[j], out var xj, out var yj);
                 if (yi > y != yj > y && x < (xj - xi) * (y - yi) / (yj - yi) + xi) inside = !inside;

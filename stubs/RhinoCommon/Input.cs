@@ -6,7 +6,7 @@ using Rhino.DocObjects.Tables;
 
 namespace Rhino.Input
 {
-    public enum GetResult { NoResult, Cancel, Nothing, Option, Number, Object = 14, String = 15 }
+    public enum GetResult { NoResult, Cancel, Nothing, Option, String = 15 }
 
     public static class RhinoGet
     {
@@ -33,12 +33,11 @@ namespace Rhino.Input
             return ToResult(r);
         }
 
-        public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber) => GetInteger(prompt, acceptNothing, ref outputNumber, int.MinValue, int.MaxValue);
-        public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber, int lowerLimit, int upperLimit)
+        public static Result GetInteger(string prompt, bool acceptNothing, ref int outputNumber)
         {
             var r = Next(acceptNothing, out var w);
             if (r != GetResult.String) return ToResult(r);
-            if (!int.TryParse(w, NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) || v < lowerLimit || v > upperLimit) return Result.Cancel;
+            if (!int.TryParse(w, NumberStyles.Integer, CultureInfo.InvariantCulture, out var v)) return Result.Cancel;
             outputNumber = v;
             return Result.Success;
         }
@@ -57,7 +56,7 @@ namespace Rhino.Input
         public static Result GetMultipleObjects(string prompt, bool acceptNothing, ObjectType filter, out ObjRef[] rhObjects)
         {
             var doc = RhinoDoc.ActiveDoc;
-            rhObjects = doc.Objects.GetSelectedObjects(false, false).Where(o => ObjectTable.Matches(o, filter)).Select(o => new ObjRef(o)).ToArray();
+            rhObjects = doc.Objects.GetSelectedObjects(false, false).Where(o => ObjectTable.Matches(o, filter)).Select(o => new ObjRef(doc, o.Id)).ToArray();
             if (rhObjects.Length > 0) return Result.Success;
             rhObjects = null;
             return acceptNothing ? Result.Nothing : Result.Cancel;
@@ -71,8 +70,6 @@ namespace Rhino.Input.Custom
     {
         internal string[] List;
         public string EnglishName { get; internal set; }
-        public string LocalName => EnglishName;
-        public int Index { get; internal set; }
         public int CurrentListOptionIndex { get; internal set; }
     }
 
@@ -80,7 +77,7 @@ namespace Rhino.Input.Custom
     {
         readonly List<CommandLineOption> options = new();
         bool acceptNothing;
-        protected GetResult result = GetResult.NoResult;
+        GetResult result = GetResult.NoResult;
         string text;
         CommandLineOption option;
         public void SetCommandPrompt(string prompt) { }
@@ -89,17 +86,15 @@ namespace Rhino.Input.Custom
         public int AddOptionList(string englishOptionName, IEnumerable<string> listValues, int listCurrentIndex) => Add(englishOptionName, listValues.ToArray(), listCurrentIndex);
         int Add(string name, string[] list, int current)
         {
-            options.Add(new CommandLineOption { EnglishName = name, Index = options.Count + 1, List = list, CurrentListOptionIndex = current });
+            options.Add(new CommandLineOption { EnglishName = name, List = list, CurrentListOptionIndex = current });
             return options.Count;
         }
         public CommandLineOption Option() => option;
-        public int OptionIndex() => option?.Index ?? -1;
         public string StringResult() => text;
         public Result CommandResult() => RhinoGet.ToResult(result);
-        public GetResult Result() => result;
 
         /// <summary>Reads the next word: a named option (with its list value as Name=Value or as the word after), else a string.</summary>
-        protected GetResult Read(bool allowString)
+        internal GetResult Read(bool allowString)
         {
             option = null; text = null;
             result = RhinoGet.Next(acceptNothing, out var w);
@@ -132,7 +127,6 @@ namespace Rhino.Input.Custom
 
     public class GetString : GetBaseClass
     {
-        public GetResult Get() => Read(true);
         public GetResult GetLiteralString() => Read(true);
     }
 }

@@ -5,39 +5,31 @@ using Rhino.DocObjects.Tables;
 
 namespace Rhino
 {
-    public enum UnitSystem { None = 0, Microns = 1, Millimeters = 2, Centimeters = 3, Meters = 4, Kilometers = 5, Inches = 8, Feet = 9, Miles = 10 }
+    public enum UnitSystem { Meters = 4 }
 
     public static class RhinoMath
     {
-        public const double UnsetValue = -1.23432101234321E+308;
-        public const double ZeroTolerance = 2.3283064365386963E-10;
-        public const double SqrtEpsilon = 1.490116119385E-08;
-        public const double DefaultAngleTolerance = Math.PI / 180;
+        internal const double UnsetValue = -1.23432101234321E+308;
+        internal const double ZeroTolerance = 2.3283064365386963E-10;
+        internal const double SqrtEpsilon = 1.490116119385E-08;
+        internal const double DefaultAngleTolerance = Math.PI / 180;
         public const double DefaultTolerance = 0.001;
         public static bool EpsilonEquals(double x, double y, double epsilon) => Math.Abs(x - y) <= epsilon;
-        public static double ToRadians(double degrees) => degrees * Math.PI / 180;
-        public static double ToDegrees(double radians) => radians * 180 / Math.PI;
-        public static bool IsValidDouble(double x) => x != UnsetValue && !double.IsNaN(x) && !double.IsInfinity(x);
     }
 
     public class DocumentEventArgs : EventArgs
     {
-        internal DocumentEventArgs(RhinoDoc doc) { Document = doc; }
-        public RhinoDoc Document { get; }
-        public uint DocumentSerialNumber => Document?.RuntimeSerialNumber ?? 0;
+        internal DocumentEventArgs() { }
     }
 
     public class DocumentOpenEventArgs : DocumentEventArgs
     {
-        internal DocumentOpenEventArgs(RhinoDoc doc, string fileName) : base(doc) { FileName = fileName; }
-        public string FileName { get; }
-        public bool Merge => false;
-        public bool Reference => false;
+        internal DocumentOpenEventArgs() { }
     }
 
     public class DocumentSaveEventArgs : DocumentEventArgs
     {
-        internal DocumentSaveEventArgs(RhinoDoc doc, string fileName) : base(doc) { FileName = fileName; }
+        internal DocumentSaveEventArgs(string fileName) { FileName = fileName; }
         public string FileName { get; }
         public bool ExportSelected => false;
     }
@@ -45,8 +37,8 @@ namespace Rhino
     /// <summary>The host application: its command line runs scripts of registered commands whose prompts read the rest of the line.</summary>
     public static class RhinoApp
     {
-        static readonly Stack<Queue<string>> inputs = new();
-        static int depth;
+        [ThreadStatic] static Stack<Queue<string>> inputs;
+        [ThreadStatic] static int depth;
 
         public static event EventHandler Idle;
         public static event EventHandler Closing;
@@ -58,14 +50,15 @@ namespace Rhino
         public static void WriteLine(string format, object arg0, object arg1) => Console.WriteLine(format, arg0, arg1);
         public static void WriteLine(string format, params object[] args) => Console.WriteLine(format, args);
         public static IntPtr MainWindowHandle() => IntPtr.Zero;
+        /// <summary>There is no UI thread here: the method runs at once on the calling thread.</summary>
         public static void InvokeOnUiThread(Delegate method, params object[] args) => method.DynamicInvoke(args);
 
         /// <summary>Runs each command named on the line in turn (leading -, _ and ! ignored), in scripted mode; the words after a
-        /// command answer its prompts. Idle is raised once the outermost script has run.</summary>
+        /// command answer its prompts. Idle is raised once the outermost script (of this thread) has run.</summary>
         public static bool RunScript(string script, bool printEcho)
         {
             var tokens = new Queue<string>(Tokenize(script));
-            inputs.Push(tokens);
+            (inputs ??= new Stack<Queue<string>>()).Push(tokens);
             depth++;
             var ok = true;
             try
@@ -106,21 +99,18 @@ namespace Rhino
         }
 
         /// <summary>The next word of the running script, or null when the line is used up (or no script runs).</summary>
-        internal static string NextToken() => inputs.Count > 0 && inputs.Peek().Count > 0 ? inputs.Peek().Dequeue() : null;
+        internal static string NextToken() => inputs?.Count > 0 && inputs.Peek().Count > 0 ? inputs.Peek().Dequeue() : null;
     }
 
     public class RhinoDoc
     {
-        static uint serials;
         internal RhinoDoc()
         {
-            RuntimeSerialNumber = ++serials;
             Objects = new ObjectTable(this); Layers = new LayerTable(this);
             Layers.Add(new Layer { Name = "Default" });
         }
 
         public static RhinoDoc ActiveDoc { get; internal set; } = new();
-        public uint RuntimeSerialNumber { get; }
         public ObjectTable Objects { get; }
         public LayerTable Layers { get; }
         public MaterialTable Materials { get; } = new();
@@ -128,7 +118,6 @@ namespace Rhino
         public bool Modified { get; set; }
         public UnitSystem ModelUnitSystem { get; set; } = UnitSystem.Meters;
         public double ModelAbsoluteTolerance { get; set; } = 0.001;
-        public double ModelAngleToleranceRadians { get; set; } = RhinoMath.DefaultAngleTolerance;
         /// <summary>File name of the document, empty while untitled.</summary>
         public string Name => string.IsNullOrEmpty(Path) ? "" : System.IO.Path.GetFileName(Path);
         public string Path { get; internal set; }
@@ -141,7 +130,6 @@ namespace Rhino
         public static event EventHandler<RhinoDeselectAllObjectsEventArgs> DeselectAllObjects;
         public static event EventHandler<DocumentEventArgs> CloseDocument;
         public static event EventHandler<DocumentEventArgs> NewDocument;
-        public static event EventHandler<DocumentOpenEventArgs> BeginOpenDocument;
         public static event EventHandler<DocumentOpenEventArgs> EndOpenDocument;
         public static event EventHandler<DocumentSaveEventArgs> BeginSaveDocument;
         public static event EventHandler<DocumentSaveEventArgs> EndSaveDocument;
@@ -150,36 +138,35 @@ namespace Rhino
         internal void OnDelete(RhinoObject o) => DeleteRhinoObject?.Invoke(this, new RhinoObjectEventArgs(o));
         internal void OnSelect(RhinoObject[] objects, bool selected)
         {
-            if (objects.Length > 0) (selected ? SelectObjects : DeselectObjects)?.Invoke(this, new RhinoObjectSelectionEventArgs(this, objects, selected));
+            if (objects.Length > 0) (selected ? SelectObjects : DeselectObjects)?.Invoke(this, new RhinoObjectSelectionEventArgs(objects, selected));
         }
-        internal void OnDeselectAll(int count) => DeselectAllObjects?.Invoke(this, new RhinoDeselectAllObjectsEventArgs(this, count));
+        internal void OnDeselectAll() => DeselectAllObjects?.Invoke(this, new RhinoDeselectAllObjectsEventArgs());
 
         /// <summary>Closes the active document and makes a new one active: empty, or read from path.</summary>
         internal static void Replace(string path)
         {
-            CloseDocument?.Invoke(ActiveDoc, new DocumentEventArgs(ActiveDoc));
+            CloseDocument?.Invoke(ActiveDoc, new DocumentEventArgs());
             var doc = new RhinoDoc();
             if (path == null)
             {
                 ActiveDoc = doc;
-                NewDocument?.Invoke(doc, new DocumentEventArgs(doc));
+                NewDocument?.Invoke(doc, new DocumentEventArgs());
                 return;
             }
-            BeginOpenDocument?.Invoke(doc, new DocumentOpenEventArgs(doc, path));
             ActiveDoc = doc;
             FileIO.DocumentFile.Read(doc, path);
             doc.Path = path;
             doc.Modified = false;
-            EndOpenDocument?.Invoke(doc, new DocumentOpenEventArgs(doc, path));
+            EndOpenDocument?.Invoke(doc, new DocumentOpenEventArgs());
         }
 
         internal void Save(string path)
         {
-            BeginSaveDocument?.Invoke(this, new DocumentSaveEventArgs(this, path));
+            BeginSaveDocument?.Invoke(this, new DocumentSaveEventArgs(path));
             FileIO.DocumentFile.Write(this, path);
             Path = path;
             Modified = false;
-            EndSaveDocument?.Invoke(this, new DocumentSaveEventArgs(this, path));
+            EndSaveDocument?.Invoke(this, new DocumentSaveEventArgs(path));
         }
     }
 }

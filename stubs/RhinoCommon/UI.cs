@@ -4,7 +4,7 @@ using Rhino.PlugIns;
 
 namespace Rhino.UI
 {
-    public enum PanelType { PerDoc = 0, System = 1 }
+    public enum PanelType { System = 1 }
 
     public static class Panels
     {
@@ -20,12 +20,11 @@ namespace Rhino.UI
         public bool ShowOpenDialog() => false;
     }
 
-    public class SaveFileDialog : IDisposable
+    public class SaveFileDialog
     {
         public string Title { get; set; }
         public string Filter { get; set; }
         public string FileName { get; set; }
         public bool ShowSaveDialog() => false;
-        public void Dispose() { }
     }
 }

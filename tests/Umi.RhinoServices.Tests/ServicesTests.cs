@@ -136,7 +136,7 @@ public class ServicesTests : IDisposable
     {
         var buildings = doc.Layers.FindByFullPath(UmiLayers.LayerPaths.Buildings, -1);
         if (buildings < 0) buildings = doc.CreateLayer("Buildings", doc.CreateLayer("umi", null, Color.Black), Color.Black).Index;
-        var id = doc.Objects.AddBrep(Brep.CreateFromBox(new BoundingBox(x, 0, 0, x + 10, 10, height)), new ObjectAttributes { LayerIndex = buildings, Name = name });
+        var id = doc.Objects.Add(Brep.CreateFromBox(new BoundingBox(new Point3d(x, 0, 0), new Point3d(x + 10, 10, height))), new ObjectAttributes { LayerIndex = buildings, Name = name });
         return doc.Objects.FindId(id);
     }
 
@@ -195,7 +195,7 @@ public class ServicesTests : IDisposable
     {
         var context = Open(Templates());
         var tower = AddBox(10.5, "Tower");
-        doc.Objects.AddBrep(Brep.CreateFromBox(new BoundingBox(20, 0, 0, 30, 10, 3)));
+        doc.Objects.Add(Brep.CreateFromBox(new BoundingBox(new Point3d(20, 0, 0), new Point3d(30, 10, 3))));
         var onLayer = doc.LayerTreeObjects(UmiLayers.LayerPaths.Buildings).ToArray();
 
         context.AddBuildings(onLayer.Select(o => Building(context, o)).ToArray());
