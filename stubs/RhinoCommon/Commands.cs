@@ -79,7 +79,7 @@ namespace Rhino.Commands
     }
 
     /// <summary>The host's own commands: New, Open, Save and SaveAs, which the plug-ins script, and SelAll, SelNone and SelName
-    /// for a command line to select objects with.</summary>
+    /// for a command line to select objects with, and Box (corners x,y,z and an optional name) to add a box.</summary>
     internal class HostCommands : Command
     {
         static bool registered;
@@ -107,6 +107,15 @@ namespace Rhino.Commands
                 }),
                 new HostCommands("Save", Save),
                 new HostCommands("SaveAs", Save),
+                new HostCommands("Box", d =>
+                {
+                    var c = new[] { RhinoApp.NextToken(), RhinoApp.NextToken() }.Select(w => w?.Split(',').Select(x => double.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).ToArray();
+                    if (c[1] == null) return Result.Cancel;
+                    string name = null;
+                    Input.RhinoGet.GetString("Name", true, ref name);
+                    d.Objects.Add(Geometry.Brep.CreateFromBox(new Geometry.BoundingBox(new Geometry.Point3d(c[0][0], c[0][1], c[0][2]), new Geometry.Point3d(c[1][0], c[1][1], c[1][2]))), new ObjectAttributes { Name = name });
+                    return Result.Success;
+                }),
                 new HostCommands("SelAll", d => { d.Objects.Select(d.Objects.Where(o => o.Visible).Select(o => o.Id)); return Result.Success; }),
                 new HostCommands("SelNone", d => { d.Objects.UnselectAll(); return Result.Success; }),
                 new HostCommands("SelName", d =>

@@ -239,6 +239,19 @@ namespace Rhino.Geometry
         public static Brep CreateFromMesh(Mesh mesh, bool trimmedTriangles) =>
             new(Enumerable.Range(0, mesh.Faces.Count).Select(i => mesh.Faces[i]).Select(f => new BrepFace((f.IsQuad ? new[] { f.A, f.B, f.C, f.D } : new[] { f.A, f.B, f.C }).Select(k => (Point3d)mesh.Vertices[k]).ToList(), Enumerable.Empty<List<Point3d>>())));
 
+        /// <summary>Breps that share a vertex (within tolerance), directly or through others, become one brep.</summary>
+        public static Brep[] JoinBreps(IEnumerable<Brep> brepsToJoin, double tolerance)
+        {
+            var groups = new List<List<Brep>>();
+            foreach (var b in brepsToJoin)
+            {
+                var touching = groups.Where(g => g.Any(o => o.DuplicateVertices().Any(p => b.DuplicateVertices().Any(q => p.DistanceTo(q) <= tolerance)))).ToList();
+                groups.RemoveAll(touching.Contains);
+                groups.Add(touching.SelectMany(g => g).Append(b).ToList());
+            }
+            return groups.Select(g => new Brep(g.SelectMany(x => x.F.Select(f => f.Clone())))).ToArray();
+        }
+
         public static Brep TryConvertBrep(GeometryBase geometry) => geometry switch
         {
             Brep b => b,

@@ -34,7 +34,7 @@ namespace Rhino.Geometry
 
     public class Point : GeometryBase
     {
-        internal Point(Point3d location) { Location = location; }
+        public Point(Point3d location) { Location = location; }
         public Point3d Location { get; private set; }
         internal override IEnumerable<Point3d> Points() { yield return Location; }
         internal override void Xf(Transform x) => Location = x * Location;
@@ -108,7 +108,7 @@ namespace Rhino.Geometry
             var pts = new List<Point3d> { PointAt(t0) };
             for (var i = (int)Math.Floor(a) + 1; i < b; i++) pts.Add(P[i]);
             pts.Add(PointAt(t1));
-            return new PolylineCurve(pts);
+            return this is LineCurve ? new LineCurve(pts[0], pts[pts.Count - 1]) : new PolylineCurve(pts);
         }
         public Curve[] Split(IEnumerable<double> t)
         {

@@ -52,6 +52,18 @@ namespace Rhino.Input
             return Result.Success;
         }
 
+        /// <summary>The next word: the on or off prompt (or true/false, yes/no), any case.</summary>
+        public static Result GetBool(string prompt, bool acceptNothing, string offPrompt, string onPrompt, ref bool boolValue)
+        {
+            var r = Next(acceptNothing, out var w);
+            if (r != GetResult.String) return ToResult(r);
+            bool Is(params string[] names) => names.Any(n => n.Equals(w, StringComparison.OrdinalIgnoreCase));
+            if (Is(onPrompt, "true", "yes")) boolValue = true;
+            else if (Is(offPrompt, "false", "no")) boolValue = false;
+            else return Result.Cancel;
+            return Result.Success;
+        }
+
         /// <summary>The selected objects of the active document that pass the filter.</summary>
         public static Result GetMultipleObjects(string prompt, bool acceptNothing, ObjectType filter, out ObjRef[] rhObjects)
         {

@@ -67,16 +67,17 @@ namespace UmiGH.Components
             var dataTree = new GH_Structure<GH_Number>();
             var unitsTree = new GH_Structure<GH_String>();
             var resolutionTree = new GH_Structure<GH_String>();
-            // Branch paths are {i;j}: i is the object's position after sorting, j is the series'
-            // position within that object. For example, the second series of the first object
-            // lands in {0;1}.
+            // Branch paths are {i;j}: i is the object's position in the Obj input, j is the series'
+            // position in the Name input. For example, the second name's series of the first object
+            // lands in {0;1}; a series an object lacks leaves its branch out.
             for (var i = 0; i < umiObjects.Count; i++)
             {
                 var umiObject = umiObjects[i];
-                var dataIndex = 0;
-                foreach (var series in umiObject.Data.Values)
+                for (var dataIndex = 0; dataIndex < seriesNames.Count; dataIndex++)
                 {
-                    var branch = new GH_Path(i, dataIndex);
+                    if (!umiObject.Data.TryGetValue(seriesNames[dataIndex], out var series))
+                        continue;
+                    var branch = new GH_Path(rhinoIds.IndexOf(umiObject.Id), dataIndex);
                     var doubles = series.Data.Select(x => new GH_Number(x));
                     dataTree.AppendRange(doubles, branch);
 
@@ -84,7 +85,6 @@ namespace UmiGH.Components
                     // data branches.
                     unitsTree.Append(new GH_String(series.Units), branch);
                     resolutionTree.Append(new GH_String(series.Resolution), branch);
-                    dataIndex++;
                 }
             }
             DA.SetDataTree(0, dataTree);
