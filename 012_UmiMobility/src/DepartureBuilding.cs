@@ -1,7 +1,6 @@
 using Rhino.Geometry;
 using Umi.Mobility.Amenities;
 using Umi.RhinoServices.Buildings;
-using static Umi.Mobility.SlimGraph;
 
 namespace Umi.Mobility;
 

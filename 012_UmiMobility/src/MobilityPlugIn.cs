@@ -21,7 +21,7 @@ namespace Umi.Mobility
     {
         private readonly UserControl simulationControl;
         private readonly MobilityWFC winformsControl = new MobilityWFC();
-        private readonly SummaryProvider summaryProvider = new SummaryProvider();
+        internal readonly SummaryProvider summaryProvider = new SummaryProvider();
 
         internal IDictionary<Guid, BuildingResult> Results { get; set; } = new Dictionary<Guid, BuildingResult>();
         internal CentroidCache Centroids { get; private set; } = new CentroidCache();
@@ -57,16 +57,16 @@ namespace Umi.Mobility
                 .Join(featureComponents, kvp => kvp.Key, component => component.Id, (kvp, component) => new { Occupancy = component.Occupancy ?? 0, kvp.Value.Walkability, kvp.Value.Bikeability })
                 .ToArray();
 
-            // The divisor sums occupancy of buildings that have a walkability score, but the
-            // numerator sums the raw scores, not score times occupancy. For example, scores 80 and
-            // 60 with occupancies 10 and 30 give (80+60)/40 = 3.5.
+            // Occupancy-weighted mean: the divisor sums occupancy of buildings that have a
+            // walkability score, the numerator score times occupancy. For example, scores 80 and
+            // 60 with occupancies 10 and 30 give (800+1800)/40 = 65.
             int sample = values.Where(x => x.Walkability != null)
                 .Sum(x => x.Occupancy);
 
             // A zero total occupancy yields no property at all rather than a division by zero.
             if (sample != 0)
             {
-                yield return new FeatureProperty("MOWalkability", values.Sum(x => x.Walkability) / sample);
+                yield return new FeatureProperty("MOWalkability", values.Sum(x => x.Walkability * x.Occupancy) / (double)sample);
             }
 
             int sampleBike = values.Where(x => x.Bikeability != null)
@@ -74,7 +74,7 @@ namespace Umi.Mobility
 
             if (sampleBike != 0)
             {
-                yield return new FeatureProperty("MOBikeability", values.Sum(x => x.Bikeability) / sampleBike);
+                yield return new FeatureProperty("MOBikeability", values.Sum(x => x.Bikeability * x.Occupancy) / (double)sampleBike);
             }
         }
 
@@ -92,7 +92,7 @@ namespace Umi.Mobility
 
         internal void Recolor()
         {
-            var fc = this.Falsecolor;
+            Func<IUmiBuilding, Color?> fc = Falsecolor;
             UmiContext.Current.FalsecolorBuildings(UmiContext.Current.Buildings.Visible, fc);
         }
 
@@ -145,6 +145,8 @@ namespace Umi.Mobility
 
             Rhino.RhinoDoc.AddRhinoObject += OnObjectChanged;
             Rhino.RhinoDoc.DeleteRhinoObject += OnObjectChanged;
+
+            SummaryProviderRegistrar.Instance.RegisterProvider(summaryProvider);
 
             return base.OnLoad(ref errorMessage);
         }

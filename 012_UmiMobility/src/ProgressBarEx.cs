@@ -12,7 +12,7 @@ namespace Umi.Mobility
 	{
 		public ProgressBarEx()
 		{
-			this.SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
+			this.SetStyle(ControlStyles.UserPaint | ControlStyles.OptimizedDoubleBuffer, true);
 			this.DoubleBuffered = true;
 		}
 

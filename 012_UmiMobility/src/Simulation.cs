@@ -8,7 +8,6 @@ using Umi.Mobility.Amenities;
 using Umi.RhinoServices.Buildings;
 using Umi.RhinoServices.Context;
 using Umi.RhinoServices.Extensions;
-using Umi.RhinoServices.Utils;
 
 namespace Umi.Mobility
 {

@@ -50,6 +50,12 @@ namespace Umi.Mobility
             { }
         }
 
+        internal void SaveDestinations(UmiContext project, Dictionary<Amenity, IList<TripSink>> sinks)
+        {
+            lastDestinations = AmenityFeatureCollection.FromSinkSet(sinks);
+            project.AuxiliaryFiles.StoreText(DestinationSetFilename, JsonConvert.SerializeObject(lastDestinations));
+        }
+
         public object ProjectData(UmiContext context)
             => this.lastDestinations;
     }

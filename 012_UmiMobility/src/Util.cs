@@ -32,7 +32,7 @@ namespace Umi.Mobility
         /// </summary>
         /// <param name="c">Acurve</param>
         /// <returns>The segments of the given curve as linear lines</returns>
-        public static IEnumerable<Line> Segments(Curve c)
+        public static IEnumerable<Line> Segments(this Curve c)
         {
             if (c is LineCurve linc) {
                 return new[] { linc.Line };
@@ -45,7 +45,7 @@ namespace Umi.Mobility
             }
 
             // Otherwise, approximate the curve with a polyline
-            var poly2 = c.ToPolyline(0, 0, Math.PI, double.PositiveInfinity, 0, 0, 0, 0, true);
+            Curve poly2 = c.ToPolyline(0, 0, Math.PI, double.PositiveInfinity, 0, 0, 0, 0, true);
             if (poly2 is null) {
                 // When conversion fails, fall back to a single chord from start to end. The length
                 // check below then reports how much was lost.
@@ -78,7 +78,7 @@ namespace Umi.Mobility
         /// <param name="tol">Tolerance in the active model units</param>
         /// <returns>Curves that where stored directly or generated from the boundaries
         /// of the input geometry</returns>
-        public static IEnumerable<Curve> ToCurves(IEnumerable<RhinoObject> objs, double tol)
+        public static IEnumerable<Curve> ToCurves(this IEnumerable<RhinoObject> objs, double tol)
         {
             return objs.Select(o => {
                 Curve c = o.Geometry as Curve;

@@ -41,7 +41,7 @@ namespace Umi.Mobility.GeoJson
             var o = JObject.FromObject(value);
             var cat = o["AmenityType"];
             o.Remove("AmenityType");
-            o.Add("properties", JObject.FromObject(new { AmenityType = cat }, serializer));
+            o.Add("properties", JObject.FromObject(new { amenityType = cat }, serializer));
 
             o.WriteTo(writer);
         }

@@ -213,7 +213,7 @@ namespace Umi.Mobility.RhinoCommands
         /// The "Excel data" rows are tab-separated, so pasting them into a spreadsheet splits them
         /// into name, score and maximum columns.
         /// </summary>
-        private static string BuildReportString(ReportData data)
+        internal static string BuildReportString(ReportData data)
         {
             var str = new StringBuilder();
 
@@ -276,7 +276,7 @@ namespace Umi.Mobility.RhinoCommands
             return str.ToString();
         }
 
-        private class ReportData
+        internal class ReportData
         {
             public string Identifier { get; set; }
             /// <summary>

@@ -176,6 +176,7 @@ namespace Umi.Mobility.RhinoCommands
                 // Runs after Results is replaced, so saving, the quick results and the colors all
                 // use the new values.
                 MobilityPlugIn.Instance.SaveResults();
+                MobilityPlugIn.Instance.summaryProvider.SaveDestinations(context, sinks);
                 MobilityPlugIn.Instance.UpdateQuickResults();
                 MobilityPlugIn.Instance.Recolor();
 

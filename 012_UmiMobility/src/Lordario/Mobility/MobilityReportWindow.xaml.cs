@@ -2,7 +2,7 @@ using Rhino;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Lordario.Mobility
+namespace Umi.Mobility
 {
     public partial class MobilityReportWindow : Window
     {
