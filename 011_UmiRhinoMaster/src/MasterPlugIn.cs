@@ -102,7 +102,7 @@ public class MasterPlugIn : PlugIn
     SubscribeDatabaseHandlers();
 
     // Any view model not yet created is skipped by the null-conditional call.
-    SiteSettingsViewModel.Instance     ?.ConnectToServices(ServiceContainer.Instance);
+    ProjectSettingsViewModel.Instance  ?.ConnectToServices(ServiceContainer.Instance);
     BuildingSettingsViewModel.Instance ?.ConnectToServices(ServiceContainer.Instance);
     ViewerControlViewModel.Instance    ?.ConnectToServices(ServiceContainer.Instance);
     SimulationsViewModel.Instance      ?.ConnectToServices(ServiceContainer.Instance);

@@ -86,6 +86,19 @@ namespace Rhino.Geometry.Intersect
             return best == double.MaxValue ? -1 : best;
         }
 
+        /// <summary>As MeshRay, also giving the index of the face hit (none when nothing is hit).</summary>
+        public static double MeshRay(Mesh mesh, Ray3d ray, out int[] meshFaceIndices)
+        {
+            var best = double.MaxValue; var face = -1;
+            foreach (var t in mesh.Triangles())
+            {
+                var h = RayTriangle(ray, t.a, t.b, t.c);
+                if (h >= 0 && h < best) { best = h; face = t.face; }
+            }
+            meshFaceIndices = face < 0 ? new int[0] : new[] { face };
+            return face < 0 ? -1 : best;
+        }
+
         internal static double RayTriangle(Ray3d ray, Point3d a, Point3d b, Point3d c)
         {
             Vector3d e1 = b - a, e2 = c - a, p = Vector3d.CrossProduct(ray.Direction, e2);

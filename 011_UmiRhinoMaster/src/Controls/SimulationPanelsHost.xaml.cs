@@ -19,7 +19,7 @@ public partial class SimulationPanelsHost : UserControl
 		if (sender is TabControl tabControl)
 		{
 			tabControl.Focus();
-            tabControl.PreviewMouseDoubleClick -= TabControl_PreviewMouseDown;
+            tabControl.PreviewMouseDown -= TabControl_PreviewMouseDown;
 		}
 	}
 

@@ -19,6 +19,7 @@ public partial class UmiControl {
 		this.InitializeComponent();
 		// Every instance shares the single project settings view model.
 		this.projectSettingsControl.DataContext = ProjectSettingsViewModel.Instance;
+		this.stackBuildingSettings.DataContext = new BuildingSettingsViewModel();
 		Instance = this;
 	}
 

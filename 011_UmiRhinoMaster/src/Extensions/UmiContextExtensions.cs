@@ -11,7 +11,7 @@ namespace Umi.RhinoMaster.Extensions
         /// A building is dangling when it names a template that did not resolve; buildings with no
         /// name are not counted.
         /// </summary>
-        public static void NotifyUserOfDanglingTemplateAssignments(this UmiContext context, bool interactive)
+        public static void NotifyUserOfDanglingTemplateAssignments(this UmiContext context, bool showResultDialog)
         {
             int count = context.Buildings.All
                 .Count(b => b.TemplateName is not null && b.Template is null);
@@ -26,7 +26,7 @@ namespace Umi.RhinoMaster.Extensions
             RhinoApp.WriteLine(msg);
             // The command-line message is always written; the modal box appears only in
             // interactive use.
-            if (interactive)
+            if (showResultDialog)
             {
                 MessageBox.Show(
                     msg,

@@ -6,13 +6,8 @@ using Rhino;
 using Rhino.Display;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
-using Umi.RhinoMaster.Forms;
-using Umi.RhinoMaster.Rendering;
-using Umi.RhinoServices.Display;
 using Umi.RhinoServices.Extensions;
 using Umi.RhinoServices.Previewing;
-using Umi.RhinoServices.Robustness;
-using Umi.RhinoServices.Views;
 
 namespace Umi.RhinoMaster.GeometryPreviewing
 {
@@ -96,7 +91,7 @@ namespace Umi.RhinoMaster.GeometryPreviewing
                 double closestWwr = closestKvp.Value(info);
                 return CreateFacadePreviews(face, info.FloorToFloorDistance.Value, closestWwr);
             }
-            else if (normal.IsParallelTo(Vector3d.ZAxis, 45) == 1)
+            else if (normal.IsParallelTo(Vector3d.ZAxis, Math.PI / 4) == 1)
             {
                 return CreateSkylight(face, info.WwrRoof);
             }

@@ -1,5 +1,4 @@
 using System;
-using Umi.RhinoResources.UICommand;
 using Umi.RhinoServices.Context;
 using Umi.RhinoServices.Facades;
 

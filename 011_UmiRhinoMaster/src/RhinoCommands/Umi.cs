@@ -13,7 +13,7 @@ namespace Umi.RhinoMaster.RhinoCommands;
 /// Opens the UMI splash screen, which lists recent projects.
 /// </summary>
 [Guid("f3f37ccf-cd7c-440d-9db1-6b8ae7f6b149")]
-[CommandStyle(Style.ScriptRunner)]
+[CommandStyle(Rhino.Commands.Style.ScriptRunner)]
 public class Umi : Command
 {
     public override string EnglishName => "Umi";

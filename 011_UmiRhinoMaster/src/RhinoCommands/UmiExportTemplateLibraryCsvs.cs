@@ -1,7 +1,6 @@
 using System;
 using Rhino;
 using Rhino.Commands;
-using Umi.RhinoMaster.ShareableModules;
 using Umi.RhinoMaster.TemplateLibraryCsv.Export;
 using Umi.RhinoServices;
 using Umi.RhinoServices.Context;
@@ -21,11 +20,11 @@ namespace Umi.RhinoMaster.RhinoCommands
 
         public override Result Run(RhinoDoc doc, UmiContext context, RunMode mode)
         {
-            // In scripted mode this prints an error but does not return, so the folder dialog
-            // still opens.
+            // The folder dialog cannot be scripted, so a scripted run stops here.
             if (mode == RunMode.Scripted)
             {
                 RhinoApp.WriteLine("UMI error: Template library export is not currently supported in a scripted context.");
+                return Result.Failure;
             }
 
             try

@@ -10,7 +10,6 @@ using Umi.RhinoMaster.Extensions;
 using Umi.RhinoMaster.ViewModels;
 using Umi.RhinoServices;
 using Umi.RhinoServices.Context;
-using Umi.RhinoServices.Storage;
 using Umi.RhinoServices.Templates;
 
 namespace Umi.RhinoMaster.RhinoCommands

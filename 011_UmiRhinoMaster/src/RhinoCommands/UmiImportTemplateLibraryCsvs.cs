@@ -5,7 +5,6 @@ using CsvHelper.TypeConversion;
 using Rhino;
 using Rhino.Commands;
 using Umi.RhinoMaster.Extensions;
-using Umi.RhinoMaster.ShareableModules;
 using Umi.RhinoMaster.TemplateLibraryCsv.Import;
 using Umi.RhinoServices;
 using Umi.RhinoServices.Context;
@@ -27,8 +26,8 @@ namespace Umi.RhinoMaster.RhinoCommands
         {
             if (mode == RunMode.Scripted)
             {
-                // The scripted-mode error is printed, but the folder dialog still follows.
                 RhinoApp.WriteLine("UMI error: Template library import is not currently supported in a scripted context.");
+                return Result.Failure;
             }
 
             try

@@ -2,9 +2,7 @@ using System.Windows;
 using Rhino;
 using Rhino.Commands;
 using Umi.Core;
-using Umi.Core.Entities;
 using Umi.RhinoMaster.Extensions;
-using Umi.RhinoMaster.RhinoCommands.NewProjectWizard;
 using Umi.RhinoMaster.Services;
 using Umi.RhinoServices;
 using Umi.RhinoServices.Context;
@@ -12,7 +10,7 @@ using Umi.RhinoServices.Context;
 namespace Umi.RhinoMaster.RhinoCommands
 {
     [System.Runtime.InteropServices.Guid("d2c36b33-bb56-4225-92ed-1d05e0ca58df")]
-    [CommandStyle(Style.ScriptRunner)]
+    [CommandStyle(Rhino.Commands.Style.ScriptRunner)]
     public class UmiNewProject : Command
     {
         public override string EnglishName

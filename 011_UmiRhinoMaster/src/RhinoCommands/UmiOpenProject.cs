@@ -3,17 +3,15 @@ using System.Linq;
 using System.Windows;
 using Rhino;
 using Rhino.Commands;
-using Umi.Core.IO.Serialisation;
 using Umi.RhinoMaster.Services;
 using Umi.RhinoServices.Context;
 using Umi.RhinoServices.Extensions;
 using Umi.RhinoServices.ObjectSettings;
-using Umi.RhinoServices.Storage;
 
 namespace Umi.RhinoMaster.RhinoCommands
 {
     [System.Runtime.InteropServices.Guid("57c0feea-668b-4345-8086-ff402ef8bece")]
-    [CommandStyle(Style.ScriptRunner)]
+    [CommandStyle(Rhino.Commands.Style.ScriptRunner)]
     public class UmiOpenProject : Command
     {
         public override string EnglishName

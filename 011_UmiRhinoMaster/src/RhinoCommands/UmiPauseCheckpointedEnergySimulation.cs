@@ -17,7 +17,7 @@ namespace Umi.RhinoMaster.RhinoCommands
             }
         }
 
-        public override Result Run(RhinoDoc doc, Umi.RhinoServices.Context.UmiContext context, Rhino.Commands.RunMode mode)
+        public override Result Run(RhinoDoc doc, global::Umi.RhinoServices.Context.UmiContext context, Rhino.Commands.RunMode mode)
         {
             // Reports success however the pause call turns out, even if no simulation is running.
             CheckpointManager.Instance.Pause();

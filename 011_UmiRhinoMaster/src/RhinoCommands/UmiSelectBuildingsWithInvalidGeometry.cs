@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using Rhino;
 using Rhino.Commands;
 using Umi.RhinoServices.Buildings;
+using Umi.RhinoServices;
 using Umi.RhinoServices.Context;
 using Umi.RhinoServices.Extensions;
 

@@ -103,6 +103,14 @@ namespace Umi.RhinoMaster.RhinoCommands
                         value = val;
                     newValue = value;
                 }
+                else if (prop.PropertyType == typeof(bool))
+                {
+                    bool value = values.Length == 1 && (bool)values[0];
+                    res = RhinoGet.GetBool("Enter setting", false, "False", "True", ref value);
+                    if (res != Result.Success)
+                        return res;
+                    newValue = value;
+                }
 
                 context.ApplySettingsUpdates(settings.Select(s => s.Guid).ToList(), s => prop.SetValue(s, newValue));
                 doc.Modified = true;

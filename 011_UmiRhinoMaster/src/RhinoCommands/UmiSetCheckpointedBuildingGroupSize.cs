@@ -2,6 +2,7 @@ using System.Runtime.InteropServices;
 using Rhino;
 using Rhino.Commands;
 using Rhino.Input;
+using Umi.RhinoServices;
 using Umi.RhinoServices.Context;
 
 namespace Umi.RhinoMaster.RhinoCommands

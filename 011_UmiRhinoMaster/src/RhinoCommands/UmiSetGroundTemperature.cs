@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using Rhino;
 using Rhino.Commands;
 using Rhino.Input;
+using Umi.RhinoServices;
 using Umi.RhinoServices.Context;
 
 namespace Umi.RhinoMaster.RhinoCommands

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Rhino;
 using Rhino.Commands;
+using Umi.RhinoServices;
 using Umi.RhinoServices.Context;
 using Umi.RhinoServices.Energy.SimulationControlInterface;
 

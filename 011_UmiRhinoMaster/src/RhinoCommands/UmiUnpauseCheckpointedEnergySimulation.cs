@@ -1,6 +1,7 @@
 using System.Runtime.InteropServices;
 using Rhino;
 using Rhino.Commands;
+using Umi.RhinoServices;
 using Umi.RhinoServices.Context;
 using Umi.RhinoServices.Energy;
 

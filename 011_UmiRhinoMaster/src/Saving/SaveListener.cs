@@ -47,7 +47,7 @@ internal class SaveListener
 
         // Saves started by a command are run on idle; UI saves stay pending until something calls
         // SavePending(false).
-        var initiator = rhino.InCommand() ? SaveInitiator.Command : SaveInitiator.UI;
+        var initiator = rhino.InCommand() ? SaveInitiator.Command : SaveInitiator.AutosaveOrRhinoShutdown;
 
         // This synchronous (possibly slow) summarization operation is a consequence of basing the UMI bundle
         // on an OpenNURBS *file*, rather than an OpenNURBS *object*. In theory, a new OpenNURBS archive

@@ -22,7 +22,6 @@ using Umi.RhinoMaster.RecentProjects;
 using Umi.RhinoMaster.Saving;
 using Umi.RhinoMaster.TitleRewriting;
 using Umi.RhinoMaster.ViewModels;
-using Umi.RhinoMaster.Commands;
 using Umi.RhinoServices.Summarization;
 
 namespace Umi.RhinoMaster.Services

@@ -18,10 +18,8 @@ using System.Windows.Markup;
 using Umi.Core;
 using Umi.RhinoMaster.Controls;
 using Umi.RhinoMaster.GeometryPreviewing;
-using Umi.RhinoMaster.NativePlugInUi;
 using Umi.RhinoMaster.Naming;
 using Umi.RhinoMaster.Services;
-using Umi.RhinoMaster.Specifications;
 using Umi.RhinoServices;
 using Umi.RhinoServices.Buildings;
 using Umi.RhinoServices.Context;
@@ -29,11 +27,8 @@ using Umi.RhinoServices.Energy;
 using Umi.RhinoServices.Extensions;
 using Umi.RhinoServices.Facades;
 using Umi.RhinoServices.ObjectSettings;
-using Umi.RhinoServices.Storage;
-using Umi.RhinoServices.Storage.InMemory;
 using Umi.RhinoServices.Templates;
 using Umi.RhinoServices.UmiEvents;
-using Umi.Schema;
 
 namespace Umi.RhinoMaster.ViewModels
 {
@@ -47,6 +42,7 @@ namespace Umi.RhinoMaster.ViewModels
 
         public BuildingSettingsViewModel()
         {
+            MoveSelectionToUmiBuildingsLayerCommand = new RelayCommand(MoveSelectionToBuildingsLayer);
             if (ServiceContainer.Instance != null)
                 ConnectToServices(ServiceContainer.Instance);
 

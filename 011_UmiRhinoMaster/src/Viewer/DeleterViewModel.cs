@@ -19,11 +19,10 @@ namespace Umi.RhinoMaster.Viewer
 			this.context = context;
 			this.onFinished = closeAction;
 
-			// Entries are created with a null content argument; only top-level entries are built
-			// here.
+			// Entries are created with no children; only top-level entries are built here.
 			this.root = context.Database
 				.GetAllSeriesNames()
-				.Select(name => new DeletionEntry(name, content: null))
+				.Select(name => new DeletionEntry(name, children: null))
 				.ToArray();
 		}
 

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms.DataVisualization.Charting;
-using Umi.RhinoMaster.Helpers;
 using Umi.RhinoMaster.Properties;
-using Umi.Core.Collections;
 
 namespace Umi.RhinoMaster.Viewer
 {

@@ -734,7 +734,7 @@ namespace Umi.RhinoMaster.Viewer
                     metric.Availability = testResult == MetricSettingsBase.ObjectsCheckResult.AllObjectsHaveMetric
                                               ? MetricAvailability.Available
                                               : testResult == MetricSettingsBase.ObjectsCheckResult.NoObjectsHaveMetric
-                                                  ? MetricAvailability.Unavailable
+                                                  ? MetricAvailability.Hidden
                                                   : MetricAvailability.Disabled;
 
                     // CanBeY is reset on every pass, so the unit check below is the only thing
@@ -795,7 +795,7 @@ namespace Umi.RhinoMaster.Viewer
                     metric.Availability = testResult == MetricSettingsBase.ObjectsCheckResult.AllObjectsHaveMetric
                                               ? MetricAvailability.Available
                                               : testResult == MetricSettingsBase.ObjectsCheckResult.NoObjectsHaveMetric
-                                                  ? MetricAvailability.Unavailable
+                                                  ? MetricAvailability.Hidden
                                                   : MetricAvailability.Disabled;
                 }
 

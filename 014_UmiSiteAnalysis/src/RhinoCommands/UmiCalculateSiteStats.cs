@@ -10,6 +10,7 @@ using Umi.RhinoServices;
 using Umi.RhinoServices.Buildings;
 using Umi.RhinoServices.Context;
 using Umi.RhinoServices.Extensions;
+using Umi.RhinoMaster.RhinoCommands;
 
 namespace Umi.SiteAnalysis.RhinoCommands
 {

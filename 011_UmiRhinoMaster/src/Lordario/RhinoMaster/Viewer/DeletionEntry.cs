@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Lordario.RhinoMaster.Viewer;
+namespace Umi.RhinoMaster.Viewer;
 
 using System.ComponentModel;
 

@@ -1,4 +1,4 @@
-namespace Dalvitix.Umi.RhinoMaster.Viewer
+namespace Umi.RhinoMaster.Viewer
 {
 	using System;
 	using System.Collections.Generic;

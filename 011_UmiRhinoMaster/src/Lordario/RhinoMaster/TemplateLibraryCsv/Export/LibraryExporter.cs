@@ -1,7 +1,7 @@
 using Basilisk.Core;
-using Lordario.RhinoMaster.TemplateLibraryCsv.Translators;
+using Umi.RhinoMaster.TemplateLibraryCsv.Translators;
 
-namespace Lordario.RhinoMaster.TemplateLibraryCsv.Export;
+namespace Umi.RhinoMaster.TemplateLibraryCsv.Export;
 
 public class LibraryExporter
 {

@@ -1,6 +1,6 @@
 using Basilisk.Core;
 
-namespace Lordario.RhinoMaster.TemplateLibraryCsv.Import;
+namespace Umi.RhinoMaster.TemplateLibraryCsv.Import;
 
 public class DependencyTracker
 {
@@ -73,7 +73,7 @@ public class DependencyTracker
       if (type != null && !loaded.Contains(type) && dependencies.TryGetValue(type, out var deps))
       {
           // if all the dependencies are already loaded, load it
-          if (deps!.All(loaded.Contains))
+          if (deps != null && deps.All(loaded.Contains))
               return type;
       }
       // otherwise, maybe we can load it in a later pass

@@ -1,6 +1,6 @@
 using Basilisk.Core;
 
-namespace Lordario.RhinoMaster.TemplateLibraryCsv.Import;
+namespace Umi.RhinoMaster.TemplateLibraryCsv.Import;
 
 public class ImportResult
 {

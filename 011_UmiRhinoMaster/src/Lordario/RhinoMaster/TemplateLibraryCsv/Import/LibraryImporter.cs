@@ -1,7 +1,7 @@
 using Basilisk.Core;
-using Lordario.RhinoMaster.TemplateLibraryCsv.Translators;
+using Umi.RhinoMaster.TemplateLibraryCsv.Translators;
 
-namespace Lordario.RhinoMaster.TemplateLibraryCsv.Import;
+namespace Umi.RhinoMaster.TemplateLibraryCsv.Import;
 
 public class LibraryImporter
 {

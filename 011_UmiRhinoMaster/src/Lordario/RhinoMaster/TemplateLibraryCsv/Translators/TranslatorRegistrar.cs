@@ -1,7 +1,7 @@
 using Basilisk.Core;
-using Lordario.RhinoMaster.TemplateLibraryCsv.Import;
+using Umi.RhinoMaster.TemplateLibraryCsv.Import;
 
-namespace Lordario.RhinoMaster.TemplateLibraryCsv.Translators;
+namespace Umi.RhinoMaster.TemplateLibraryCsv.Translators;
 
 /// <summary>
 /// Maps each library component type to the translator that reads and writes its CSV file; every

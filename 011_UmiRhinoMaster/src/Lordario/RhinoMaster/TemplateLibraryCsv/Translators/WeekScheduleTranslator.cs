@@ -1,7 +1,7 @@
 using Basilisk.Core;
 using CsvHelper;
 
-namespace Lordario.RhinoMaster.TemplateLibraryCsv.Translators;
+namespace Umi.RhinoMaster.TemplateLibraryCsv.Translators;
 
 public class WeekScheduleTranslator : Translator<WeekSchedule>
 {

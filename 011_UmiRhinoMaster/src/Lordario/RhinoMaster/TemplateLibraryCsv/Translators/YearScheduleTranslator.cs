@@ -1,7 +1,8 @@
 using Basilisk.Core;
+using System.Globalization;
 using CsvHelper;
 
-namespace Lordario.RhinoMaster.TemplateLibraryCsv.Translators;
+namespace Umi.RhinoMaster.TemplateLibraryCsv.Translators;
 
 public class YearScheduleTranslator : Translator<YearSchedule>
 {
@@ -37,10 +38,10 @@ public class YearScheduleTranslator : Translator<YearSchedule>
                 // For example, with five automapped columns the count is field 5 and part 1 starts
                 // at field 9 (5 + 1 + 1*3).
                 var start = automappedCount + 1 + i*3;
-                // Only day and month are kept from the parsed dates; parsing uses the current
-                // culture, so "M/d" text depends on it reading month first.
-                var from = DateTime.Parse(csv.GetField(start));    
-                var to = DateTime.Parse(csv.GetField(start + 1));
+                // Only day and month are kept from the parsed dates; "M/d" is read and written in
+                // the invariant culture, so it means month first on every machine.
+                var from = DateTime.Parse(csv.GetField(start), CultureInfo.InvariantCulture);
+                var to = DateTime.Parse(csv.GetField(start + 1), CultureInfo.InvariantCulture);
                 record.Parts.Add(new YearSchedulePart
                 {
                     FromDay = from.Day,
@@ -72,9 +73,9 @@ public class YearScheduleTranslator : Translator<YearSchedule>
         {
             // 2006 is a non-leap year, so a part bounded by February 29 throws here.
             var date = new DateTime(2006,part.FromMonth, part.FromDay);
-            csv.WriteField(date.ToString(WriteDateFormat));
+            csv.WriteField(date.ToString(WriteDateFormat, CultureInfo.InvariantCulture));
             date = new DateTime(2006, part.ToMonth, part.ToDay);
-            csv.WriteField(date.ToString(WriteDateFormat));
+            csv.WriteField(date.ToString(WriteDateFormat, CultureInfo.InvariantCulture));
             // A part with no week schedule writes an empty name, which import cannot resolve.
             csv.WriteField(part.Schedule?.Name);
         }
