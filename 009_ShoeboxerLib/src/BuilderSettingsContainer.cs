@@ -1,7 +1,6 @@
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using System.Text.Json.Serialization;
 using System.Xml.Serialization;
 using ArchsimLib;
 using Rhino;

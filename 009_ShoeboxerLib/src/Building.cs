@@ -50,7 +50,7 @@ namespace ShoeboxerLib
         /// Faces are split off first, then floors are cut and core/perimeter areas built;
         /// buildCorePerimeter depends on Floors, which buildFloors fills.
         /// </summary>
-        public Building(Brep GEO, string name, string groupIdGuidStr, int bldgIndex, string bldgRhinoDocId, BuilderSettingsContainer setCont, System.Threading.CancellationToken ct)
+        public Building(Brep GEO, string name, string groupIdGuidStr, int bldgIndex, string bldgRhinoDocId, BuilderSettingsContainer setCont, System.Threading.CancellationToken ct = default)
         {
             this.groupID = groupIdGuidStr;
             this.Settings = setCont;
@@ -290,6 +290,18 @@ namespace ShoeboxerLib
                 }
             }
             catch { RhinoApp.WriteLine("translateEnv2AFRad"); }
+        }
+
+        /// <summary>
+        /// Fills each floor sensor with the one cumulative-sky value interpolated from the envelope
+        /// sensors. normalize first turns the envelope values from the year's total into an hourly
+        /// mean; values loaded back from a saved mesh file already are.
+        /// </summary>
+        public void translateEnv2AFRad(bool normalize = true)
+        {
+            if (normalize && EnvelopeFaceSensors != null)
+                foreach (var s in EnvelopeFaceSensors) s.radValue /= 8760;
+            translateEnv2AFRad(0, 1);
         }
 
         public void generateEnvelopeFaceSensors(System.Threading.CancellationToken ct)

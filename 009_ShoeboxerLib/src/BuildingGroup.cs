@@ -139,11 +139,10 @@ public class BuildingGroup
                         ThermalModel thermalModel = MakeShoeboxModels.shoeboxes_RoofAdjAreaRatios4(refSensors[i], array[j], buildSettings, geometricProperties, mesh, throwOnException);
                         thermalModel.settings = settings.tmSettings.Clone();
                         ThermalModel thermalModel2 = thermalModel;
-                        // The tag is the ratio in percent, truncated, so 0.4 becomes "40". It also
-                        // names the folder, so two ratios that truncate to the same percent write
-                        // into the same folder and the second overwrites the first.
-                        int num3 = (int)(array[j] * 100.0);
-                        thermalModel2.tag = num3.ToString();
+                        // The tag is the ratio in percent, so 0.4 becomes "40" and 0.285 "28.5". It
+                        // also names the folder.
+                        double num3 = Math.Round(array[j] * 100.0, 2);
+                        thermalModel2.tag = num3.ToString(System.Globalization.CultureInfo.InvariantCulture);
                         // The layout is
                         // <project>/<name>/eplus/<group>/SAMPLE<i>/<tag>/SAMPLE<i>.idf.
                         thermalModel.settings.LaunchSettings.WORKDIR = text + "/" + groupID + "/SAMPLE" + i + "/" + thermalModel.tag;

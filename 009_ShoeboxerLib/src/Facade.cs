@@ -16,7 +16,7 @@ public class Facade : FaceBase
         Id = _id;
         Face = face;
         // The normal is taken at the middle of the first face's parameter space. A Z component
-        // above 0.8 means roof, below -0.8 means floor, and anything else is a wall.
+        // above 0.8 means roof, below -0.8 means the base on the ground, and anything else is a wall.
         Normal = ((Surface)Face.Faces[0]).NormalAt(0.5, 0.5);
         Normal.Unitize();
         double num = Normal * Vector3d.ZAxis;
@@ -26,7 +26,7 @@ public class Facade : FaceBase
         }
         else if (num < -0.8)
         {
-            Ftype = FaceType.Floor;
+            Ftype = FaceType.Base;
         }
         else
         {

@@ -68,7 +68,7 @@ public class FloorPlan
         {
             // Clipper works on integers, so coordinates are scaled by 1000 and the offset is made
             // negative to shrink inward. jit is passed as Clipper's miter limit.
-            list4 = Clipper.OffsetPolygons(Zoneomat0.convertCurve2ClipperPoly(list, SCALE), (0.0 - SCALE) * PerimeterOffset, JoinType.jtMiter, jit, true);
+            list4 = Clipper.OffsetPolygons(Converters.CurveList2ClipperList(list, SCALE), (0.0 - SCALE) * PerimeterOffset, JoinType.jtMiter, jit, true);
         }
         catch
         {
@@ -78,7 +78,7 @@ public class FloorPlan
         try
         {
             // Core curves are placed at the floor's lowest Z.
-            list5 = Zoneomat0.convertClipperPoly2Curves(list4, SCALE, Floor.GetBoundingBox(accurate: true).Min.Z);
+            list5 = Converters.ClipperList2CurveList(list4, SCALE, Floor.GetBoundingBox(accurate: true).Min.Z);
         }
         catch
         {
@@ -270,7 +270,7 @@ public class FloorPlan
                             {
                                 continue;
                             }
-                            if (parent.faces[j].Ftype == FaceType.Wall && parent.faces[j].Bcond != BoundaryCondition.Adiabatic)
+                            if (parent.faces[j].Ftype == FaceType.Wall && parent.faces[j].Bcond != BoundaryCondition.adiabatic)
                             {
                                 Sensors.AddRange(edge2sensors(nurbsCurve, Floor, FDIST, parent.faces[j]));
                             }

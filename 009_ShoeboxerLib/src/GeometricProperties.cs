@@ -1,5 +1,5 @@
 using ArchsimLib;
-using ClusteringKmeans;
+using static ShoeboxerLib.ClusteringKmeans;
 
 namespace ShoeboxerLib;
 

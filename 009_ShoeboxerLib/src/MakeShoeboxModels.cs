@@ -356,7 +356,7 @@ namespace ShoeboxerLib
             // touch along the shared partition wall.
             var core_pt_back = new Point3d(pt2 - forw * geoProperties.adjustedDepthCore);
 
-            List<Face> Cfcs = makeZoneWithRoofAndGround(core_pt_front, forw, right, up, settings.RoomWidth, geoProperties.adjustedDepthCore, h, geoProperties.depthOfRoofCore, geoProperties.depthOfGroundCore,settings.PerimeterSettings.Materials, true, throwOnException);
+            List<Face> Cfcs = makeZoneWithRoofAndGround(core_pt_front, forw, right, up, settings.RoomWidth, geoProperties.adjustedDepthCore, h, geoProperties.depthOfRoofCore, geoProperties.depthOfGroundCore,settings.CoreSettings.Materials, true, throwOnException);
 
             Zone zR = null;
             Zone zC = null;

@@ -55,8 +55,8 @@ public class SB_MakeNetwork
                     AllBldgs[A].faces[FaceA].twin = AllBldgs[B].faces[FaceB];
                     AllBldgs[B].faces[FaceB].twin = AllBldgs[A].faces[FaceA];
 
-                    AllBldgs[A].faces[FaceA].Bcond = BoundaryCondition.Surface;
-                    AllBldgs[B].faces[FaceB].Bcond = BoundaryCondition.Surface;
+                    AllBldgs[A].faces[FaceA].Bcond = BoundaryCondition.adiabatic;
+                    AllBldgs[B].faces[FaceB].Bcond = BoundaryCondition.adiabatic;
                 }
 
             // Finding connection bld to perimeter block
@@ -76,7 +76,7 @@ public class SB_MakeNetwork
                     // If a building is surface to surface adjacent to the perimeter block, it is protected from wind
                     // Perhaps in the future this need to be incorporated with another method to calculate 
                     // boundary layer effect on urban areas.
-                    AllBldgs[A].faces[FaceA].Bcond = BoundaryCondition.Surface;
+                    AllBldgs[A].faces[FaceA].Bcond = BoundaryCondition.adiabatic;
                 }
 
             // Areas are computed only after all boundary conditions are set, since adjacency

@@ -327,7 +327,7 @@ public class SB_RadCluster
         OF = null;
     }
 
-    public void Run(IProgress<int> report, CancellationToken ct, bool throwOnError = false)
+    public void Run(IProgress<int> report, CancellationToken ct, bool fullPostprocess = false)
     {
         try
         {
@@ -345,7 +345,7 @@ public class SB_RadCluster
 
             ct.ThrowIfCancellationRequested();
 
-            GenCumSkyLoadAllInOne(report, throwOnError);
+            GenCumSkyLoadAllInOne(report, fullPostprocess);
         }
         finally
         {
@@ -370,7 +370,7 @@ public class SB_RadCluster
         }
     }
 
-    public void Cluster(Action<int> reportCompletedSteps, CancellationToken ct, bool throwOnError = false)
+    public void Cluster(Action<int> reportCompletedSteps, CancellationToken ct = default, bool fullPostprocess = false)
     {
         try
         {
@@ -392,7 +392,7 @@ public class SB_RadCluster
         {
             // Cancels a running modal run so its form closes as well.
             cts?.Cancel();
-            if (throwOnError) throw;
+            if (fullPostprocess) throw;
             RhinoApp.WriteLine("clustering failed " + e.Message);
         }
     }

@@ -147,7 +147,7 @@ namespace ShoeboxerLib
 
                 Parallel.ForEach(thermalModels, parallelOptions, tm =>
                 {
-                    ShoeboxerLib.EnergyPlus.EnergyPlusRun.Execute(energyPlusDirectory, Path.ChangeExtension(Path.Combine(tm.settings.LaunchSettings.WORKDIR, tm.settings.LaunchSettings.PROJNAME), ".idf"), weatherFilePath, hideWindow, captureEnergyPlusOutput, captureEnergyPlusOutput, ct);
+                    Umi.Bia.EnergyPlus.EnergyPlusRun.Execute(energyPlusDirectory, Path.ChangeExtension(Path.Combine(tm.settings.LaunchSettings.WORKDIR, tm.settings.LaunchSettings.PROJNAME), ".idf"), weatherFilePath, hideWindow, captureEnergyPlusOutput, captureEnergyPlusOutput, ct);
 
                     // Runs on pool threads, up to degreeOfParallelism at once, so the callback
                     // must tolerate concurrent calls.

@@ -1,4 +1,4 @@
-using ClusteringKmeans;
+using static ShoeboxerLib.ClusteringKmeans;
 using Rhino.Geometry;
 
 namespace ShoeboxerLib;
