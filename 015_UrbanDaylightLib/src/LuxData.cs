@@ -483,7 +483,7 @@ namespace UrbanDaylightLib
             var double_arr = new double[str_arr.Length - index];
             for (int i = index; i < str_arr.Length; i++)
             {
-                double_arr[i - index] = System.Convert.ToDouble(str_arr[i]);
+                double_arr[i - index] = System.Convert.ToDouble(str_arr[i], System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return double_arr;

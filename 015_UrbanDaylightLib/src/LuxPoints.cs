@@ -62,13 +62,13 @@ namespace UrbanDaylightLib
                 if (tokens != null && tokens.Length >= 6)
                 {
                     var p = new LuxPoint();
-                    p.x = Double.Parse(tokens[0]);
-                    p.y = Double.Parse(tokens[1]);
-                    p.z = Double.Parse(tokens[2]);
+                    p.x = Double.Parse(tokens[0], System.Globalization.CultureInfo.InvariantCulture);
+                    p.y = Double.Parse(tokens[1], System.Globalization.CultureInfo.InvariantCulture);
+                    p.z = Double.Parse(tokens[2], System.Globalization.CultureInfo.InvariantCulture);
 
-                    p.nx = Double.Parse(tokens[3]);
-                    p.ny = Double.Parse(tokens[4]);
-                    p.nz = Double.Parse(tokens[5]);
+                    p.nx = Double.Parse(tokens[3], System.Globalization.CultureInfo.InvariantCulture);
+                    p.ny = Double.Parse(tokens[4], System.Globalization.CultureInfo.InvariantCulture);
+                    p.nz = Double.Parse(tokens[5], System.Globalization.CultureInfo.InvariantCulture);
 
                     this.minx = Math.Min(this.minx, p.x);
                     this.maxx = Math.Max(this.maxx, p.x);

@@ -423,7 +423,7 @@ namespace UrbanDaylightLib
 
         /// <summary>
         /// Each line must hold at least three tab-separated numbers. A blank or short line throws.
-        /// Parsing uses the current culture, not radianceCulture.
+        /// Numbers are read in radianceCulture, as they are written.
         /// </summary>
         public static double[,] readDatFile(string path)
         {
@@ -433,9 +433,9 @@ namespace UrbanDaylightLib
             for (int i = 0; i < txtLines.Length; i++)
             {
                 string[] split = txtLines[i].Split('\t');
-                values[i, 0] = double.Parse(split[0]);
-                values[i, 1] = double.Parse(split[1]);
-                values[i, 2] = double.Parse(split[2]);
+                values[i, 0] = double.Parse(split[0], radianceCulture);
+                values[i, 1] = double.Parse(split[1], radianceCulture);
+                values[i, 2] = double.Parse(split[2], radianceCulture);
             }
 
             return values;
@@ -458,7 +458,7 @@ namespace UrbanDaylightLib
                     // The first four space-separated tokens of each row are skipped, and the rest
                     // are the values. A run of two spaces yields an empty token, which
                     // double.Parse rejects.
-                    double[] mesh_i_n = Array.ConvertAll(hlrFile[i].Split(' ').Skip(4).ToArray(), double.Parse);
+                    double[] mesh_i_n = Array.ConvertAll(hlrFile[i].Split(' ').Skip(4).ToArray(), v => double.Parse(v, radianceCulture));
                     meshILL[i - start] = mesh_i_n;
                 }
             }
@@ -476,7 +476,7 @@ namespace UrbanDaylightLib
                 .Select(l =>
                     Array.ConvertAll(
                         l.Split(' ').Skip(4).ToArray(),
-                        double.Parse))
+                        v => double.Parse(v, radianceCulture)))
                 .ToArray();
         }
 
@@ -584,7 +584,7 @@ namespace UrbanDaylightLib
         /// blocks until the tool exits. Any existing .wea files there are deleted first, so only
         /// the new one remains.
         /// </summary>
-        public static void SetWeather(string weatherFilePath, string targetPath, string daysimBinDir, bool throwOnError)
+        public static void SetWeather(string weatherFilePath, string targetPath, string daysimBinDir, bool throwOnError = false)
         {
             try
             {
@@ -626,6 +626,8 @@ namespace UrbanDaylightLib
                 }
 
                 daysimProcess.Start();
+                daysimProcess.BeginOutputReadLine();
+                daysimProcess.BeginErrorReadLine();
                 daysimProcess.WaitForExit();
             }
             catch when (!throwOnError)

@@ -57,12 +57,12 @@ namespace UrbanDaylightLib
                 // Half the cross-product length is a triangle's area; (0,0,0), (2,0,0), (0,2,0)
                 // give a cross product of length 4, so an area of 2.
                 double cornerArea = 0.5 * Vector3d.CrossProduct(planeNormal, planeOther).Length;
-                // A quad adds a second triangle spanned by the A-B edge and the A-D edge, both
-                // starting at corner A.
+                // A quad adds the second triangle A-C-D, spanned by the A-C diagonal and the A-D
+                // edge.
                 if (m.Faces[i].IsQuad)
                     {
                     Vector3d a = new Point3d(m.Vertices[m.Faces[i].D]) - new Point3d(m.Vertices[m.Faces[i].A]);
-                    cornerArea += (0.5 * Vector3d.CrossProduct(planeNormal, a).Length);
+                    cornerArea += (0.5 * Vector3d.CrossProduct(planeOther, a).Length);
                     }
                     sl[i].area = cornerArea;
                 }
@@ -149,7 +149,7 @@ namespace UrbanDaylightLib
                 if (m.Faces[i].IsQuad)
                     {
                     Vector3d fnhD = new Point3d(m.Vertices[m.Faces[i].D]) - new Point3d(m.Vertices[m.Faces[i].A]);
-                    cornerFaceArea += (0.5 * Vector3d.CrossProduct(fnhv, fnhD).Length);
+                    cornerFaceArea += (0.5 * Vector3d.CrossProduct(fnhh, fnhD).Length);
                     }
                 // Every corner of face i gets the same weight. A vertex shared by faces of area 2
                 // and 1 with results 10 and 4 ends with X = 24 and Y = 3.
@@ -225,7 +225,7 @@ namespace UrbanDaylightLib
                 if (m.Faces[i].IsQuad)
                     {
                     Vector3d fnhD = new Point3d(m.Vertices[m.Faces[i].D]) - new Point3d(m.Vertices[m.Faces[i].A]);
-                    cornerFaceArea += (0.5 * Vector3d.CrossProduct(fnhv, fnhD).Length);
+                    cornerFaceArea += (0.5 * Vector3d.CrossProduct(fnhh, fnhD).Length);
                     }
                 m.TextureCoordinates[m.Faces[i].A] = new Point2f(m.TextureCoordinates[m.Faces[i].A].X + (float)(cornerFaceArea * results[i]), m.TextureCoordinates[m.Faces[i].A].Y + (float)cornerFaceArea);
                 m.TextureCoordinates[m.Faces[i].B] = new Point2f(m.TextureCoordinates[m.Faces[i].B].X + (float)(cornerFaceArea * results[i]), m.TextureCoordinates[m.Faces[i].B].Y + (float)cornerFaceArea);

@@ -85,7 +85,7 @@ namespace UrbanDaylightLib
                     // blank lines.
                     if (stringCurrentLine[0] != '#')
                         {
-                        TMP_SCHEDULE.Add(Convert.ToDouble(stringCurrentLine));
+                        TMP_SCHEDULE.Add(Convert.ToDouble(stringCurrentLine, System.Globalization.CultureInfo.InvariantCulture));
                         }
                     }
                 stringCurrentLine = W_t.ReadLine();

@@ -304,6 +304,7 @@ DDS_file @DDS_file@
                     // Each tool is waited on before the next one starts, so the steps never
                     // overlap. A failed start is logged and the sequence continues with the next
                     // step.
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch
@@ -316,6 +317,7 @@ DDS_file @DDS_file@
                     psiDAY.FileName = "gen_dc";
                     psiDAY.Arguments = workingDir + "/" + projectName + ".hea -dif -af test_dif.amb";
                     var proc = Process.Start(psiDAY);
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch
@@ -328,6 +330,7 @@ DDS_file @DDS_file@
                     psiDAY.FileName = "gen_dc";
                     psiDAY.Arguments = workingDir + "/" + projectName + ".hea -dir -af test_dif.amb";
                     var proc = Process.Start(psiDAY);
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch
@@ -342,6 +345,7 @@ DDS_file @DDS_file@
                     // program gets the "-paste" flag.
                     psiDAY.Arguments = workingDir + "/" + projectName + ".hea -paste";
                     var proc = Process.Start(psiDAY);
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch
@@ -354,6 +358,7 @@ DDS_file @DDS_file@
                     psiDAY.FileName = "ds_illum";
                     psiDAY.Arguments = workingDir + "/" + projectName + ".hea";
                     var proc = Process.Start(psiDAY);
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch
@@ -367,6 +372,7 @@ DDS_file @DDS_file@
                     psiDAY.FileName = "gen_directsunlight";
                     psiDAY.Arguments = workingDir + "/" + projectName + ".hea";
                     var proc = Process.Start(psiDAY);
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch
@@ -379,6 +385,7 @@ DDS_file @DDS_file@
                     psiDAY.FileName = "gen_dc";
                     psiDAY.Arguments = workingDir + "/" + projectName + ".hea -paste";
                     var proc = Process.Start(psiDAY);
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch
@@ -623,7 +630,9 @@ DDS_file @DDS_file@
                 {"as", ambientSuperSampling},
                 {"ad", ambientDivisions},
                 {"ab", ambientBounces},
-                {"nutzungsplan", ""}
+                {"nutzungsplan", ""},
+                {"daysim_bin_dir", @"C:\UD\bin\DAYSIM\bin_windows\"},
+                {"daysim_materials_dir", @"C:\UD\bin\DAYSIM\materials\"}
 
             };
 
@@ -678,6 +687,7 @@ DDS_file @DDS_file@
                     psiDAY.FileName = "radfiles2daysim";
                     psiDAY.Arguments = workingDir + "/" + projectName + ".hea -m -g";
                     var proc = Process.Start(psiDAY);
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch
@@ -690,6 +700,7 @@ DDS_file @DDS_file@
                     psiDAY.FileName = "gen_dc";
                     psiDAY.Arguments = workingDir + "/" + projectName + ".hea -dif -af test_dif.amb";
                     var proc = Process.Start(psiDAY);
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch
@@ -702,6 +713,7 @@ DDS_file @DDS_file@
                     psiDAY.FileName = "gen_dc";
                     psiDAY.Arguments = workingDir + "/" + projectName + ".hea -dir -af test_dif.amb";
                     var proc = Process.Start(psiDAY);
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch
@@ -713,6 +725,7 @@ DDS_file @DDS_file@
                 {
                     psiDAY.Arguments = workingDir + "/" + projectName + ".hea -paste";
                     var proc = Process.Start(psiDAY);
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch
@@ -725,6 +738,7 @@ DDS_file @DDS_file@
                     psiDAY.FileName = "ds_illum";
                     psiDAY.Arguments = workingDir + "/" + projectName + ".hea";
                     var proc = Process.Start(psiDAY);
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch
@@ -738,6 +752,7 @@ DDS_file @DDS_file@
                     psiDAY.FileName = "gen_directsunlight";
                     psiDAY.Arguments = workingDir + "/" + projectName + ".hea";
                     var proc = Process.Start(psiDAY);
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch
@@ -750,6 +765,7 @@ DDS_file @DDS_file@
                     psiDAY.FileName = "gen_dc";
                     psiDAY.Arguments = workingDir + "/" + projectName + ".hea -paste";
                     var proc = Process.Start(psiDAY);
+                    proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
                 }
                 catch

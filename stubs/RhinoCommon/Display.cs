@@ -40,11 +40,18 @@ namespace Rhino.Display
         public RhinoDoc RhinoDoc => Rhino.RhinoDoc.ActiveDoc;
     }
 
+    public class CullObjectEventArgs : EventArgs
+    {
+        public DocObjects.RhinoObject RhinoObject { get; internal set; }
+        public bool CullObject { get; set; }
+    }
+
     /// <summary>Holds its Enabled state; the host never draws, so the overrides are not called.</summary>
     public abstract class DisplayConduit
     {
         public bool Enabled { get; set; }
         protected virtual void PostDrawObjects(DrawEventArgs e) { }
         protected virtual void DrawForeground(DrawEventArgs e) { }
+        protected virtual void ObjectCulling(CullObjectEventArgs e) { }
     }
 }
