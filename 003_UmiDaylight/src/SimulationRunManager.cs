@@ -1,4 +1,3 @@
-using System.Collections.Immutable;
 using Umi.RhinoServices.Context;
 using UrbanDaylightLib;
 

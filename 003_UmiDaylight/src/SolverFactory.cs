@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using System.Collections.Immutable;
 using Umi.RhinoServices.Buildings;
 using Umi.RhinoServices.Context;
 using Umi.RhinoServices.Extensions;

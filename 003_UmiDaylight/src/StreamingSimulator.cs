@@ -4,7 +4,6 @@ using Rhino.Geometry;
 using UrbanDaylightLib;
 using UrbanDaylightLib.Extensions;
 using Umi.Daylight.RadiusFiltering;
-using Umi.Daylight.RhinoInterface;
 using Umi.RhinoServices.Extensions;
 using Umi.RhinoServices.Context;
 using Umi.RhinoServices.Buildings;
