@@ -52,14 +52,14 @@ static class Program
         catch (Exception e) { Console.WriteLine($"Plug-in {t.FullName} failed to load: {(e.InnerException ?? e).Message}"); }
     }
 
-    /// <summary>As Grasshopper fills its toolbar: one instance of each component gives its name, nickname and icon.</summary>
+    /// <summary>As Grasshopper fills its toolbar: one instance of each component gives its name, nickname and icon (found also by class name).</summary>
     static void Register(Type t)
     {
         try
         {
             var c = (GH_Component)Activator.CreateInstance(t);
             _ = c.Icon_24x24;
-            components[c.Name] = components[c.NickName] = t;
+            components[c.Name] = components[c.NickName] = components[t.Name] = t;
             Console.WriteLine($"Component {c.Name} ({c.NickName})");
         }
         catch (Exception e) { Console.WriteLine($"Component {t.FullName} failed to load: {(e.InnerException ?? e).Message}"); }
@@ -81,7 +81,11 @@ static class Program
             p.PersistentData.Clear();
             Fill(p.PersistentData, w.Substring(key.Length + 1));
         }
+        var open = System.Windows.Forms.Application.OpenForms.Count;
         c.ComputeData();
+        // As the user waits in Grasshopper: windows the solve opened (a progress window) run until they close, a minute at most.
+        for (var end = DateTime.Now.AddMinutes(1); System.Windows.Forms.Application.OpenForms.Count > open && DateTime.Now < end; Thread.Sleep(10))
+            System.Windows.Forms.Application.DoEvents();
         lines[n] = c;
         Console.WriteLine($"[{n}] {c.Name}");
         foreach (var p in c.Params.Output)

@@ -2,7 +2,6 @@ using System;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using Grasshopper.Kernel.Geometry.SpatialTrees;
 using Grasshopper.Kernel.Data;
 
 namespace UrbanDaylight

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using UD_Util;
 using Rhino;
 using System.IO;
 using UrbanDaylightLib;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
-using ScottPlot;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
@@ -13,7 +12,6 @@ using System.Threading;
 using Rhino.Collections;
 using UrbanDaylightLib;
 using Rhino;
-using PowerManagement;
 using UrbanDaylight.Properties;
 
 namespace UrbanDaylight

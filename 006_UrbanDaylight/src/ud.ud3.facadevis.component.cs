@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
-using ScottPlot;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
@@ -12,7 +11,6 @@ using System.Runtime.InteropServices;
 using Rhino.Collections;
 using UrbanDaylightLib;
 using Rhino;
-using PowerManagement;
 using UrbanDaylight.Properties;
 
 namespace UrbanDaylight
@@ -66,6 +64,13 @@ namespace UrbanDaylight
             ma.ExpireDisplay();
 
             ExpireSolution(true);
+        }
+        public override void CreateAttributes()
+        {
+            // The capsule shows the mode's image; its button (b3) cycles the mode.
+            ma = new UD_UICapsule2(this) { ComponentImage = Resources.visfacade };
+            new UD_Button("Display", ma, 2, 2, 96, 18).MouseDownEvent += b3_MouseDownEvent;
+            m_attributes = ma;
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
-using ScottPlot;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
@@ -12,7 +11,6 @@ using System.Runtime.InteropServices;
 using Rhino.Collections;
 using UrbanDaylightLib;
 using Rhino;
-using PowerManagement;
 using UrbanDaylight.Properties;
 
 namespace UrbanDaylight

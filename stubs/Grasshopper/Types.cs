@@ -166,6 +166,13 @@ namespace Grasshopper.Kernel.Types
 
     public class GH_Mesh : GH_GeometricGoo<Mesh>
     {
-        protected override Mesh FromGeometry(GeometryBase geometry) => geometry as Mesh;
+        /// <summary>A mesh, or a brep meshed into one, as Grasshopper does when a brep goes into a mesh parameter.</summary>
+        protected override Mesh FromGeometry(GeometryBase geometry)
+        {
+            if (geometry is not Brep brep) return geometry as Mesh;
+            var mesh = new Mesh();
+            foreach (var part in Mesh.CreateFromBrep(brep, MeshingParameters.Default)) mesh.Append(part);
+            return mesh;
+        }
     }
 }

@@ -163,6 +163,12 @@ namespace Rhino.Geometry
                 var m = new Mesh();
                 m.AddPolygon(f.Outer, f.Holes, f.Frame.ZAxis, meshingParameters == null || meshingParameters.SimplePlanes ? 0 : meshingParameters.MaximumEdgeLength);
                 m.Normals.ComputeNormals();
+                // As in Rhino, each vertex's texture coordinate is its face's surface parameter scaled to 0..1.
+                foreach (var p in m.Vertices.L)
+                {
+                    f.Frame.ClosestParameter((Point3d)p, out var x, out var y);
+                    m.TextureCoordinates.L.Add(new Point2f((float)f.U.NormalizedParameterAt(x), (float)f.V.NormalizedParameterAt(y)));
+                }
                 return m;
             }).ToArray();
 
