@@ -71,7 +71,7 @@ namespace Umi.Bia.Rhino
             // hookup below.
             try
             {
-                PanelViewModel.Instance.Connect(ResultsCache.Instance);
+                PanelViewModel.Instance.ConnectResultsCache(ResultsCache.Instance);
             }
             catch (Exception ex)
             {

@@ -14,6 +14,9 @@ using Umi.RhinoServices.Energy;
 using Umi.RhinoServices.Parallelism;
 using Umi.RhinoServices.Progress;
 using Umi.Bia.Extensions;
+using Umi.Bia.EnergyPlus;
+using Umi.Energy.BasiliskInterop;
+using Umi.RhinoServices;
 
 namespace Umi.Bia
 {
@@ -88,12 +91,13 @@ namespace Umi.Bia
                             // A visible building that is not a HarvestBuilding throws, which fails
                             // the whole run and its task.
                             var simulations = context.Buildings.Visible
+                                .Select(HarvestBuilding.TryCreate)
                                 .AsParallel()
-                                .WithDegreeOfParallelism(ParallelismSettings.Current.AvailableCores())
+                                .WithDegreeOfParallelism(ParallelismSettings.Current.AvailableCores)
                                 .WithCancellation(ct)
                                 .SelectMany(building => building is not HarvestBuilding
                                     ? throw new Exception("Building was not constructed by Harvest: Farm Definition")
-                                    : new CreatedFarmSimulationResults[] { })
+                                    : new[] { SimulateFarm(building, context, lib, shading, Path.Combine(workspace, tags[building.Building] ?? $"{building.Building.Id}"), ct) })
                                 .ToArray();
                             Rhino.RhinoApp.WriteLine("Harvest: All simulations complete. Saving results...");
 
@@ -128,6 +132,18 @@ namespace Umi.Bia
             {
                 simulationLock.Release();
             }
+        }
+
+        /// <summary>
+        /// One EnergyPlus run per farm in its own folder; the folder's name is the run's name.
+        /// </summary>
+        private CreatedFarmSimulationResults SimulateFarm(HarvestBuilding farm, UmiContext context, Library lib, IEnumerable<Brep> shading, string workDir, CancellationToken ct)
+        {
+            var building = farm.Building;
+            var model = building.ThermalModel(lib, context.Scene(shading, building), Directory.CreateDirectory(workDir).FullName, Path.GetFileName(workDir));
+            EnergyPlusRun.Execute(UmiPaths.EnergyPlus, model.WriteIdf(), context.WeatherFilePath, true, null, null, ct);
+            return model.LoadResults(building.Id, building.Name, farm.Vegetable, building.Template.Core,
+                building.FloorToFloorDistanceActual ?? 0, building.Occupancy ?? 0, isGreenHouse);
         }
 
         public override bool IsLastBatchInProgress => false;

@@ -1,7 +1,5 @@
 using Grasshopper.GUI;
 using Grasshopper.GUI.Canvas;
-using Grasshopper.GUI.Canvas.Interaction;
-using Grasshopper.GUI.Gradient;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Attributes;
 using Grasshopper.Kernel.Special;
@@ -10,8 +8,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
-using Grasshopper.GUI.Base;
-using Grasshopper.Utility;
 using System.Windows;
 
 namespace Shoeboxer

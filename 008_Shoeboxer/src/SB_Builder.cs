@@ -197,7 +197,7 @@ namespace Shoeboxer
             {
                 string xmlInput = reader.GetString("settings");
                 // If reading fails, the settings already in memory are kept.
-                if (xmlInput != "" || xmlInput != null) { setCont = BuilderSettingsContainer.fromJSON(xmlInput); }
+                if (xmlInput != "" && xmlInput != null) { setCont = BuilderSettingsContainer.fromJSON(xmlInput); }
             }
             catch (Exception)
             {

@@ -174,7 +174,7 @@ namespace Shoeboxer
             try
             {
                 string xmlInput = reader.GetString("settings");
-                if (xmlInput != "" || xmlInput != null) { setCont = ThermalModelSettingsContainer.fromJSON(xmlInput); }
+                if (xmlInput != "" && xmlInput != null) { setCont = ThermalModelSettingsContainer.fromJSON(xmlInput); }
             }
             catch (Exception)
             {
@@ -195,8 +195,8 @@ namespace Shoeboxer
 
 
         /// <summary>
-        /// The WWR count comes from the first building of each group. Every wwr branch receives the
-        /// same zones, because the models are not indexed by wwr.
+        /// The WWR count comes from the first building of each group. Each wwr branch receives the
+        /// zones of the models whose tag (the ratio in percent) is that ratio's.
         /// </summary>
         public DataTree<Rhino.Geometry.Brep> makeShoeboxTree(CityModel City)
         {
@@ -213,6 +213,7 @@ namespace Shoeboxer
                         {
                             for (int tm = 0; tm < City.BuildingGroups[bldgGroup].ThermalModels.Count; tm++)
                             {
+                                if (City.BuildingGroups[bldgGroup].ThermalModels[tm].tag != Math.Round(wwrs[wwr] * 100.0, 2).ToString(System.Globalization.CultureInfo.InvariantCulture)) continue;
                                 for (int zone = 0; zone < City.BuildingGroups[bldgGroup].ThermalModels[tm].Zones.Count; zone++)
                                 {
                                     int[] setp = { bldgGroup, wwr, tm, zone };
@@ -235,7 +236,8 @@ namespace Shoeboxer
 
 
         /// <summary>
-        /// Paths are {group; wwr; model}, and all shading meshes of a model share one branch.
+        /// Paths are {group; wwr; model}, and all shading meshes of a model share one branch; models
+        /// go to the wwr branch of their tag, as in makeShoeboxTree.
         /// </summary>
         public DataTree<Rhino.Geometry.Mesh> makeShoeboxShadingTree(CityModel City)
         {
@@ -252,6 +254,7 @@ namespace Shoeboxer
                         {
                             for (int tm = 0; tm < City.BuildingGroups[bldgGroup].ThermalModels.Count; tm++)
                             {
+                                if (City.BuildingGroups[bldgGroup].ThermalModels[tm].tag != Math.Round(wwrs[wwr] * 100.0, 2).ToString(System.Globalization.CultureInfo.InvariantCulture)) continue;
                                 int[] setp = { bldgGroup, wwr, tm };
                                 foreach (var shdObj in City.BuildingGroups[bldgGroup].ThermalModels[tm].ShadingGeometry)
                                 {

@@ -30,7 +30,7 @@ public static class GenCumSky
 
     public static void writeAllBat(string projDir, string projName, string radParams, string radiancePath, string daysimBinPath)
     {
-        File.WriteAllText(projDir + "\\" + projName + "\\" + projName + ".bat", Env(radiancePath, daysimBinPath) +
+        File.WriteAllText(Path.Combine(projDir, projName, projName + ".bat"), Env(radiancePath, daysimBinPath) +
             $"rtrace {radParams} {projName}.oct < {projName}.pts > {projName}.dat\r\n");
     }
 

@@ -313,7 +313,9 @@ public class SB_RadCluster
 
             // ShowDialog blocks this thread while the work runs; closing the form cancels the
             // token.
-            var task = Task.Run(() => { Run(report, cts.Token); }, cts.Token);
+            // Started once the form is shown: Run reports to its progress bar, which needs the window.
+            Task task = null;
+            OF.Shown += (s, e) => task = Task.Run(() => { Run(report, cts.Token); }, cts.Token);
             OF.ShowDialog();
             task.Wait();
         }

@@ -184,7 +184,8 @@ namespace ShoeboxerLib
                 Rhino.Runtime.HostUtils.DisplayOleAlerts(false);// suppress the bugging RadiantHeatKernel prompt");
 
                 var backgroundThead = new Thread(() => Run(WindowBehaviorEnergyPlus.Show, cts.Token));
-                backgroundThead.Start();
+                // Started once the form is shown: Run reports to its progress bar, which needs the window.
+                OF.Shown += (s, e) => backgroundThead.Start();
 
                 // Blocks the calling UI thread until the form closes. The background thread runs
                 // Run meanwhile.

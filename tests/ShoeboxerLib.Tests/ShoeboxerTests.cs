@@ -159,7 +159,7 @@ public class ShoeboxerTests : IDisposable
         var scene = File.ReadAllText(Project + "/p\\GenCumSkyScene.rad");
         Assert.Equal(city.sceneMesh.Faces.Count, scene.Split(new[] { " polygon " }, StringSplitOptions.None).Length - 1);
         Assert.Contains("gencumulativesky +s1 -a 42.37 -o 71.02 -m 75 ", File.ReadAllText(Project + "\\p\\GenCumSky.bat"));
-        Assert.Contains("\nrtrace -I -h p.oct < p.pts > p.dat", File.ReadAllText(Project + "\\p\\p.bat"));
+        Assert.Contains("\nrtrace -I -h p.oct < p.pts > p.dat", File.ReadAllText(Path.Combine(Project, "p", "p.bat")));
     }
 
     [Fact]

@@ -926,12 +926,6 @@ namespace Umi.Bia.Rhino.Panel
         occupantCount = this.CustomOccupantsNumber;
       }
       this.PeopleAccounted = occupantCount ?? 0;
-      // DemandKg is already divided by 1000, so multiplying back by 1000 gives a per-person figure
-      // in the units CropGroupResults reports. For example, DemandKg 12.5 with 100 people
-      // accounted gives 125.
-      this.DemandKgPerCapita = (this.DemandKg / this.PeopleAccounted)*1000;
-      this.TotalSiteFoodExpenditurePerCapita = (this.TotalSiteFoodExpenditure / this.PeopleAccounted) * 1000;
-
       // With custom occupants switched on, occupantCount is always set here, so the results are
       // recomputed even when no buildings are visible.
       if (occupantCount != null)
@@ -956,6 +950,11 @@ namespace Umi.Bia.Rhino.Panel
           .OrderByDescending(results => results.CropColor.ToArgb())
           .ToArray();
       }
+      // From the results just computed. DemandKg is already divided by 1000, so multiplying back by 1000 gives a per-person figure
+      // in the units CropGroupResults reports. For example, DemandKg 12.5 with 100 people
+      // accounted gives 125.
+      this.DemandKgPerCapita = (this.DemandKg / this.PeopleAccounted)*1000;
+      this.TotalSiteFoodExpenditurePerCapita = (this.TotalSiteFoodExpenditure / this.PeopleAccounted) * 1000;
     }
 
     /// <summary>

@@ -13,6 +13,7 @@ using Umi.RhinoServices;
 using Umi.RhinoServices.Buildings;
 using Umi.RhinoServices.Context;
 using Umi.Bia.Extensions;
+using Umi.Energy.BasiliskInterop;
 
 namespace Umi.Bia.Rhino.RhinoCommands
 {
@@ -49,9 +50,8 @@ namespace Umi.Bia.Rhino.RhinoCommands
                 Mesh mesh = context.Scene(doc.ShadingBreps(), new[] { building });
                 string filePath = Path.Combine(outputDirectory, building.Identifier());
                 var model = building.ThermalModel(library, mesh, null, null);
-                // The file name comes from the identifier, for example "B12" gives "B12.idf", and
-                // any text after a dot in the identifier is replaced.
-                string idfPath = Path.ChangeExtension(filePath, "idf");
+                // The file name is the identifier, for example "B12" gives "B12.idf" and "A.1" gives "A.1.idf".
+                string idfPath = filePath + ".idf";
                 model.WriteIdf(idfPath);
                 RhinoApp.WriteLine("Wrote " + idfPath);
             }

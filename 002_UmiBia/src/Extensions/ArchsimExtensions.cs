@@ -84,30 +84,30 @@ namespace Umi.Bia.Extensions
             var workingArea = vegetable.WorkingAreaM2(totalFloorArea);
 
             return new CreatedFarmSimulationResults(
-                id: id,
+                objectId: id,
                 name: name,
-                cultureName: vegetable.Name,
-                floorArea: tm.Zones.Sum(z => z.floorarea),
+                cropName: vegetable.Name,
+                totalArea: tm.Zones.Sum(z => z.floorarea),
                 workers: workers,
-                coolingEnergyWithoutCOP: lookup["Zone Ideal Loads Supply Air Total Cooling Energy"].Select(
+                cooling: lookup["Zone Ideal Loads Supply Air Total Cooling Energy"].Select(
                     v => v.Values).ToArray().ToKwhArray(copCooling),
-                freshWaterEnergy: lookup["Water Use Equipment Heating Energy"].Select(
+                domesticHotWater: lookup["Water Use Equipment Heating Energy"].Select(
                     v => v.Values).ToArray().ToKwhArray(1),
-                greyWaterEnergy: lookup["Water Use Equipment Heating Energy"].Select(
+                equipment: lookup["Water Use Equipment Heating Energy"].Select(
                     v => v.Values).ToArray().ToKwhArray(1),
-                heatingEnergyWithoutCOP: lookup["Zone Ideal Loads Supply Air Total Heating Energy"].Select(
+                heating: lookup["Zone Ideal Loads Supply Air Total Heating Energy"].Select(
                     v => v.Values).ToArray().ToKwhArray(copHeating),
-                vegetablePerArea: ppfdArea,
+                grossYield: ppfdArea,
                 growingArea: growingArea,
-                vegetableMass: vegMassImaginary,
-                lightsEnergy: lookup["Zone Lights Electric Energy"].Select(
+                grownMass: vegMassImaginary,
+                lighting: lookup["Zone Lights Electric Energy"].Select(
                     v => v.Values).ToArray().ToKwhArray(1),
                 temperature: lookup["Zone Operative Temperature"].Select(v => v.Values).ToArray().AverageLists().ToArray(),
                 maxTemperature: zone.MaxTemperature(),
                 minTemperature: zone.MinTemperature(),
-                workingArea: workingArea,
-                marketableVegetableMass: vegMass,
-                lightSchedule: zone.Loads.LightsAvailabilitySchedule.SingleDaySchedule().Values,
+                workingAreaM2: workingArea,
+                marketableMass: vegMass,
+                lightingSchedule: zone.Loads.LightsAvailabilitySchedule.SingleDaySchedule().Values,
                 isGreenHouse: isGreenHouse
             );
         }

@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using Umi.RhinoServices;
 using Umi.RhinoServices.Buildings;
 using Umi.RhinoServices.Extensions;
+using Umi.Energy.BasiliskInterop;
 
 namespace Umi.Bia.Extensions
 {
@@ -75,6 +76,11 @@ namespace Umi.Bia.Extensions
                     .ToList();
         }
 
+        /// <summary>
+        /// Every floor of a farm takes the template's core zone.
+        /// </summary>
+        public static ZoneDefinition LoadZoneSettings(this IUmiBuilding building) => Conversion.Convert(building.Template.Core);
+
         public static bool IsFarm(this IUmiBuilding building)
             => building.EnergySimulatorName == "HARVEST Closed Farm Simulator (no windows)" 
             || building.EnergySimulatorName == "HARVEST Greenhouse Simulator";
@@ -88,6 +94,9 @@ namespace Umi.Bia.Extensions
             string workDir = null, string idfNameWithoutExtension = null)
         {
             var zones = building.LinkedZones();
+            // Only buildings whose simulator uses windows keep non-zero ratios, so closed farms get none.
+            foreach (var face in zones.SelectMany(z => z.faces).Where(f => building.Wwr(f.Normal, true) > 0))
+                face.InsertWindow(building.Wwr(face.Normal, true), Conversion.Convert(building.Template.Windows));
 
             var settings = building.ThermalModelSettings(workDir, idfNameWithoutExtension);
 

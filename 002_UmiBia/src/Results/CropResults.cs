@@ -80,28 +80,27 @@ public class CropResults
         CarbonEnergyHeating = EnergyHeatingKWh * carbonPerKilowattHour / 1000;
         CarbonEnergyLighting = EnergyLightingKWh * carbonPerKilowattHour / 1000;
         CarbonEnergy = CarbonEnergyCooling + CarbonEnergyEquipment + CarbonEnergyHeating + CarbonEnergyLighting;
-        // EFWater is never assigned in this constructor, so it keeps the default zero and
-        // CarbonWater is always zero here.
-        CarbonWater = WaterUseL * EFWater / 1000;
+        CarbonWater = WaterUseL * vegetable.EFWater / 1000;
         CarbonTotal = CarbonEnergy + CarbonWater;
         CarbonBalance = CarbonBaseline - CarbonTotal;
 
         BaselineColor = Color.LightGray;
 
-        // Evapotranspiration calculations
+        // Evapotranspiration calculations, from the mean operative temperature and the daily light
+        // integral the gross yield was grown from (GrossYield = LightUseEfficiency * PAR * 365)
+        Temperature = plantingResults.SelectMany(p => p.Temperature).DefaultIfEmpty().Average();
+        PhotosyntheticallyActiveRadiation = plantingResults.Select(p => p.GrossYield).DefaultIfEmpty().Average() / (vegetable.LightUseEfficiency * 365);
         LatentHeatOfVaporizationMJKg = 2.501 - 0.00237 * Temperature;
         PsychrometricConstant = SpecificHeatOfAirMJKgDegC * AtmosphericPressurekPa /
                                 (RatioOfMolecularWeightOfWaterVaporToDryAir * LatentHeatOfVaporizationMJKg);
 
         // https://reader.elsevier.com/reader/sd/pii/S0308521X20306622
-        DeltaSaturationVaporPressureGradient = 4098 * (0.6108 * Math.Exp(17.27 * Temperature / (Temperature + 273.3)) /
-                                                       Math.Sqrt(Temperature + 273.3));
+        DeltaSaturationVaporPressureGradient = 4098 * (0.6108 * Math.Exp(17.27 * Temperature / (Temperature + 237.3)) /
+                                                       Math.Pow(Temperature + 237.3, 2));
         // Ideal-gas density uses 100000 Pa, while the psychrometric constant above uses
         // AtmosphericPressurekPa.
         RhoAtmosphericDensityKgCubicMeter = 100000 / (SpecificGasConstantJKgK * (Temperature + 273.16));
         // This has the Priestley–Taylor form with alpha set to 1.26.
-        // PhotosyntheticallyActiveRadiation is a static property without a setter, so it stays
-        // zero and the result is zero.
         EvapotranspirationMmYear = 1.26 * (DeltaSaturationVaporPressureGradient /
                                            (DeltaSaturationVaporPressureGradient + PsychrometricConstant)) *
                                    (PhotosyntheticallyActiveRadiation /
@@ -204,5 +203,5 @@ public class CropResults
     public double EvapotranspirationMmYear { get; }
     public double RhoAtmosphericDensityKgCubicMeter { get; }
     public double EvapotranspirationCubicMeterYear { get; }
-    public static double PhotosyntheticallyActiveRadiation { get; }
+    public double PhotosyntheticallyActiveRadiation { get; }
 }
