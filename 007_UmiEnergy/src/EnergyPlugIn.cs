@@ -7,7 +7,6 @@ using Umi.RhinoServices;
 using Umi.RhinoServices.Buildings;
 using Umi.RhinoServices.Context;
 using Umi.RhinoServices.Energy;
-using Umi.RhinoServices.UI;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -18,7 +17,6 @@ using Umi.RhinoServices.UmiEvents;
 using Umi.Core;
 using Umi.Energy.Extensions;
 using System.IO;
-using Umi.RhinoServices.Material;
 using Umi.Energy.ShoeboxWeights;
 
 namespace Umi.Energy

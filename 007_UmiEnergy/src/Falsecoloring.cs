@@ -109,9 +109,7 @@ namespace Umi.Energy
                 // if the user types non-numbers into the max/min box.
                 if (EnergyPlugIn.Instance.FalsecolorMinimumIsLocked)
                 {
-                    // If parsing fails, TryParse sets min to 0 rather than keeping the computed
-                    // value.
-                    double.TryParse(EnergyPlugIn.Instance.FalsecolorMinimum, out min);
+                    min = double.TryParse(EnergyPlugIn.Instance.FalsecolorMinimum, out var lockedMin) ? lockedMin : min;
                 }
                 else
                 {
@@ -120,7 +118,7 @@ namespace Umi.Energy
 
                 if (EnergyPlugIn.Instance.FalsecolorMaximumIsLocked)
                 {
-                    double.TryParse(EnergyPlugIn.Instance.FalsecolorMaximum, out max);
+                    max = double.TryParse(EnergyPlugIn.Instance.FalsecolorMaximum, out var lockedMax) ? lockedMax : max;
                 }
                 else
                 {
@@ -151,7 +149,7 @@ namespace Umi.Energy
 
         private static IEnumerable<RawResult> GetEnergyResultsFromMemory(string metricName, ISet<Guid> objects, bool normalize)
         {
-            foreach ((var id, var umiObj) in EnergyPlugIn.Instance.Results)
+            foreach ((var id, var umiObj) in EnergyPlugIn.Instance.Results.Select(r => (r.Key, r.Value)))
             {
                 if (objects.Contains(id) && umiObj.Data.TryGetValue(metricName, out var value))
                 {
@@ -159,7 +157,7 @@ namespace Umi.Energy
 
                     // Assumes every result object with the metric also has a total area series;
                     // otherwise the indexer throws.
-                    if (normalize) intensity /= umiObj.Data["GARLETOR Energy/Total Area"].Data.First();
+                    if (normalize) intensity /= umiObj.Data[TotalArea].Data.First();
 
                     yield return new RawResult { Id = id, Value = intensity };
                 }
@@ -177,7 +175,7 @@ namespace Umi.Energy
             // 0.2 hours per timestep is 12 minutes.
             var hoursPerTimestep = 0.2;
 
-            DayOfWeek firstDayOfYear = context.WeatherFilePath.FirstDayOfYear();
+            DayOfWeek firstDayOfYear = Helpers.FirstDayOfYear(context.WeatherFilePath);
 
             var hours = ThermalComfort.UncomfortableHours(buildings, hoursPerTimestep, areaThreshold, temperatureThreshold, firstDayOfYear);
 

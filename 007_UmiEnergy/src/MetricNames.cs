@@ -1,21 +1,18 @@
 using System.Collections.Generic;
+using Umi.RhinoServices.Energy;
 
 namespace Umi.Energy
 {
     public static class MetricNames
     {
-        public const string Cooling = "GARLETOR/Cooling";
-        public const string Heating = "GARLETOR/Heating";
-        public const string HotWater = "GARLETOR/Domestic Hot Water";
-        public const string Equipment = "GARLETOR/Equipment";
-        public const string Lighting = "GARLETOR/Lighting";
-        /// <summary>
-        /// Falsecoloring indexes this series directly by its literal text, so renaming it here must
-        /// be done there too.
-        /// </summary>
-        public const string TotalArea = "GARLETOR Energy/Total Area";
-        public const string TotalEnergy = "GARLETOR/Total Operational Energy";
-        public const string WindowRadiation = "GARLETOR/Window Radiation";
+        public const string Cooling = MetricName.Cooling;
+        public const string Heating = MetricName.Heating;
+        public const string HotWater = MetricName.DomesticHotWater;
+        public const string Equipment = MetricName.Equipment;
+        public const string Lighting = MetricName.Lighting;
+        public const string TotalArea = MetricName.TotalArea;
+        public const string TotalEnergy = MetricName.TotalEnergy;
+        public const string WindowRadiation = MetricName.WindowRadiation;
 
         public const string EPlusDomesticHotWaterName = "Water Use Equipment Heating Energy";
         public const string EPlusHeatingLoadName = "Zone Ideal Loads Supply Air Total Heating Energy";

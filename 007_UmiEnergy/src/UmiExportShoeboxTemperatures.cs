@@ -9,10 +9,7 @@ using Rhino.Input;
 using Rhino.Input.Custom;
 using Microsoft.Win32;
 using System.Windows;
-using Umi.Rhino.Services.UI.ViewModels;
-using Umi.Rhino.Services.UI.Views;
 using Umi.RhinoServices.Context;
-using Umi.Rhino;
 
 namespace Umi.Energy
 {
@@ -61,7 +58,7 @@ namespace Umi.Energy
                     // Each region writes one row: building id, area weight, then temperature. A
                     // null Temperature is written as "?", which keeps the column count the same.
                     sw.Write($"{t.ParentBuildingId},{t.AreaWeight},");
-                    sw.WriteLine(String.Join(",", t.Temperature?.ToString() ?? "?"));
+                    sw.WriteLine(t.Temperature == null ? "?" : String.Join(",", t.Temperature));
                 }
             }
         }

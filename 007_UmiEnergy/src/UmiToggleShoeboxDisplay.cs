@@ -3,7 +3,6 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.Geometry;
 using Rhino.DocObjects;
-using Umi.Rhino.Services.Display;
 
 
 namespace Umi.Energy

@@ -20,7 +20,7 @@ static class Cmd
         var sep = words.Count > 0 ? words[0].LastIndexOfAny(new[] { '/', '\\' }) : -1;
         if (sep > 0 && words[0][sep] == '\\' && FindProgram(words[0]) is string bat && WinPath.Find(words[0].Substring(0, sep)) is string dir && Directory.Exists(dir))
         {
-            winDir = Path.GetFullPath(words[0].Substring(0, sep));
+            winDir = Path.GetFullPath((WinPath.IsDrivePath(words[0]) ? WinPath.Root + "/" : "") + words[0].Substring(0, sep));
             words[0] = bat;
             Environment.CurrentDirectory = dir;
         }

@@ -32,7 +32,7 @@ namespace Umi.Energy.BasiliskInterop
             return lib;
         }
 
-        /// <summary>A zone's parts by name; a part the zone lacks keeps ArchsimLib's default, a gain switched off is 0.</summary>
+        /// <summary>A zone's parts by name; a gain switched off or missing is 0, other missing parts keep ArchsimLib's defaults.</summary>
         public static A.ZoneDefinition Convert(B.ZoneDefinition zone)
         {
             var z = new A.ZoneDefinition { Name = zone.Name };
@@ -45,22 +45,17 @@ namespace Umi.Energy.BasiliskInterop
                 z.Materials.SlabConstruction = c.Slab?.Name;
             }
             if (zone.InternalMassConstruction != null) z.Materials.InternalMassConstruction = zone.InternalMassConstruction.Name;
-            if (zone.Loads is { } l)
-            {
-                z.Loads.PeopleDensity = l.IsPeopleOn ? l.PeopleDensity : 0;
-                z.Loads.OccupancySchedule = l.OccupancySchedule?.Name;
-                z.Loads.LightingPowerDensity = l.IsLightingOn ? l.LightingPowerDensity : 0;
-                z.Loads.LightsSchedule = l.LightsAvailabilitySchedule?.Name;
-                z.Loads.EquipmentPowerDensity = l.IsEquipmentOn ? l.EquipmentPowerDensity : 0;
-                z.Loads.EquipmentSchedule = l.EquipmentAvailabilitySchedule?.Name;
-            }
-            if (zone.DomesticHotWater is { } w)
-            {
-                z.Loads.DhwFlowRatePerFloorArea = w.IsOn ? w.FlowRatePerFloorArea : 0;
-                z.Loads.DhwSchedule = w.WaterSchedule?.Name;
-                z.Loads.DhwSupplyTemperature = w.WaterSupplyTemperature;
-                z.Loads.DhwInletTemperature = w.WaterTemperatureInlet;
-            }
+            var l = zone.Loads;
+            z.Loads.PeopleDensity = l is { IsPeopleOn: true } ? l.PeopleDensity : 0;
+            z.Loads.OccupancySchedule = l?.OccupancySchedule?.Name;
+            z.Loads.LightingPowerDensity = l is { IsLightingOn: true } ? l.LightingPowerDensity : 0;
+            z.Loads.LightsSchedule = l?.LightsAvailabilitySchedule?.Name;
+            z.Loads.EquipmentPowerDensity = l is { IsEquipmentOn: true } ? l.EquipmentPowerDensity : 0;
+            z.Loads.EquipmentSchedule = l?.EquipmentAvailabilitySchedule?.Name;
+            var w = zone.DomesticHotWater;
+            z.Loads.DhwFlowRatePerFloorArea = w is { IsOn: true } ? w.FlowRatePerFloorArea : 0;
+            z.Loads.DhwSchedule = w?.WaterSchedule?.Name;
+            if (w != null) (z.Loads.DhwSupplyTemperature, z.Loads.DhwInletTemperature) = (w.WaterSupplyTemperature, w.WaterTemperatureInlet);
             if (zone.Conditioning is { } k)
             {
                 z.Conditioning.HeatingSetpoint = k.HeatingSetpoint;
