@@ -34,8 +34,6 @@ namespace ArchsimLib
         /// <summary>People/m2.</summary>
         public double PeopleDensity = 0.1;
         public string OccupancySchedule = "Office";
-        /// <summary>W/person.</summary>
-        public double MetabolicRate = 120;
         /// <summary>W/m2.</summary>
         public double LightingPowerDensity = 10;
         public string LightsSchedule = "Office";
@@ -49,15 +47,11 @@ namespace ArchsimLib
         public double DhwInletTemperature = 10;
     }
 
-    /// <summary>Ideal loads: setpoints (C) and fresh air.</summary>
+    /// <summary>Ideal loads setpoints (C).</summary>
     public class ConditioningSettings
     {
-        public bool IsHeatingOn = true;
         public double HeatingSetpoint = 20;
-        public bool IsCoolingOn = true;
         public double CoolingSetpoint = 26;
-        /// <summary>m3/s per person.</summary>
-        public double MinFreshAirPerPerson = 0.00944;
     }
 
     public class VentilationSettings
@@ -103,8 +97,6 @@ namespace ArchsimLib
     public class OutputVariable
     {
         public string key;
-
-        public OutputVariable() { }
 
         public OutputVariable(string key) { this.key = key; }
 

@@ -103,7 +103,7 @@ namespace ArchsimLib
                 if (l.PeopleDensity > 0)
                 {
                     WriteSchedule(l.OccupancySchedule);
-                    idf.Add("Schedule:Constant", zn + " Activity", "Any Number", l.MetabolicRate);
+                    idf.Add("Schedule:Constant", zn + " Activity", "Any Number", 120);
                     idf.Add("People", zn + " People", zn, l.OccupancySchedule, "People/Area", "", l.PeopleDensity, "", 0.3, "autocalculate", zn + " Activity");
                 }
                 if (l.LightingPowerDensity > 0)
@@ -133,8 +133,7 @@ namespace ArchsimLib
                 var c = s.Conditioning;
                 idf.Add("HVACTemplate:Thermostat", zn + " Thermostat", "", c.HeatingSetpoint, "", c.CoolingSetpoint);
                 idf.Add("HVACTemplate:Zone:IdealLoadsAirSystem", zn, zn + " Thermostat", "", 50, 13, 0.0156, 0.0077, "NoLimit", "", "", "NoLimit", "", "",
-                    c.IsHeatingOn ? "AlwaysOn" : "AlwaysOff", c.IsCoolingOn ? "AlwaysOn" : "AlwaysOff", "ConstantSensibleHeatRatio", 0.7, 60, "None", 30,
-                    "Flow/Person", c.MinFreshAirPerPerson, 0, 0);
+                    "AlwaysOn", "AlwaysOn", "ConstantSensibleHeatRatio", 0.7, 60, "None", 30, "Flow/Person", 0.00944, 0, 0);
             }
             foreach (var name in settings.OutputVariables)
                 idf.Add("Output:Variable", "*", name, settings.OutputResolution);

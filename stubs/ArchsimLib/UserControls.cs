@@ -6,7 +6,7 @@ namespace ArchsimLib
     public class userControlLoads : UserControl
     {
         readonly TableLayoutPanel g;
-        TextBox people, metabolic, lights, equipment, dhw, dhwSupply, dhwInlet;
+        TextBox people, lights, equipment, dhw, dhwSupply, dhwInlet;
         ComboBox occupancy, lightsSchedule, equipmentSchedule, dhwSchedule;
 
         public userControlLoads() { g = Ui.Grid(this, "Loads"); }
@@ -18,7 +18,6 @@ namespace ArchsimLib
             g.Controls.Clear();
             people = Ui.Text(g, "People [p/m2]", l.PeopleDensity);
             occupancy = Ui.Combo(g, "Occupancy schedule", schedules, l.OccupancySchedule);
-            metabolic = Ui.Text(g, "Activity [W/p]", l.MetabolicRate);
             lights = Ui.Text(g, "Lighting [W/m2]", l.LightingPowerDensity);
             lightsSchedule = Ui.Combo(g, "Lighting schedule", schedules, l.LightsSchedule);
             equipment = Ui.Text(g, "Equipment [W/m2]", l.EquipmentPowerDensity);
@@ -34,7 +33,6 @@ namespace ArchsimLib
             var l = zone.Loads;
             l.PeopleDensity = Ui.Num(people);
             l.OccupancySchedule = occupancy.Text;
-            l.MetabolicRate = Ui.Num(metabolic);
             l.LightingPowerDensity = Ui.Num(lights);
             l.LightsSchedule = lightsSchedule.Text;
             l.EquipmentPowerDensity = Ui.Num(equipment);
@@ -49,8 +47,7 @@ namespace ArchsimLib
     public class userControlConditioning : UserControl
     {
         readonly TableLayoutPanel g;
-        CheckBox heating, cooling;
-        TextBox heatingSetpoint, coolingSetpoint, freshAir;
+        TextBox heatingSetpoint, coolingSetpoint;
 
         public userControlConditioning() { g = Ui.Grid(this, "Conditioning"); }
 
@@ -58,21 +55,15 @@ namespace ArchsimLib
         {
             var c = zone.Conditioning;
             g.Controls.Clear();
-            heating = Ui.Check(g, "Heating", c.IsHeatingOn);
             heatingSetpoint = Ui.Text(g, "Heating setpoint [C]", c.HeatingSetpoint);
-            cooling = Ui.Check(g, "Cooling", c.IsCoolingOn);
             coolingSetpoint = Ui.Text(g, "Cooling setpoint [C]", c.CoolingSetpoint);
-            freshAir = Ui.Text(g, "Fresh air [m3/s/p]", c.MinFreshAirPerPerson);
         }
 
         public void getSettings(ref ZoneDefinition zone)
         {
             var c = zone.Conditioning;
-            c.IsHeatingOn = heating.Checked;
             c.HeatingSetpoint = Ui.Num(heatingSetpoint);
-            c.IsCoolingOn = cooling.Checked;
             c.CoolingSetpoint = Ui.Num(coolingSetpoint);
-            c.MinFreshAirPerPerson = Ui.Num(freshAir);
         }
     }
 

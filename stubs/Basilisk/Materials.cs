@@ -36,11 +36,7 @@ public class GlazingMaterial : WindowMaterialBase
 {
     public double SolarTransmittance { get; set; }
     public double SolarReflectanceFront { get; set; }
-    public double SolarReflectanceBack { get; set; }
     public double VisibleTransmittance { get; set; }
-    public double VisibleReflectanceFront { get; set; }
-    public double VisibleReflectanceBack { get; set; }
-    public double IRTransmittance { get; set; }
     public double IREmissivityFront { get; set; }
     public double IREmissivityBack { get; set; }
 }

@@ -73,7 +73,6 @@ public class ZoneVentilation : LibraryComponent
 {
     /// <summary>Air changes per hour.</summary>
     public double Infiltration { get; set; }
-    public bool IsNatVentOn { get; set; }
     public YearSchedule NatVentSchedule { get; set; }
     public bool IsScheduledVentilationOn { get; set; }
     /// <summary>Air changes per hour.</summary>

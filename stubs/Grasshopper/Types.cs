@@ -6,9 +6,7 @@ namespace Grasshopper.Kernel.Types
 {
     public interface IGH_Goo
     {
-        bool IsValid { get; }
         string TypeName { get; }
-        IGH_Goo Duplicate();
         object ScriptVariable();
         bool CastFrom(object source);
         bool CastTo<Q>(out Q target);

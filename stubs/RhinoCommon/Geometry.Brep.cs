@@ -345,12 +345,6 @@ namespace Rhino.Geometry.Collections
         internal BrepFaceList(Brep b) { brep = b; }
         public int Count => brep.F.Count;
         public BrepFace this[int index] => brep.F[index];
-        public Brep ExtractFace(int faceIndex)
-        {
-            var f = brep.F[faceIndex];
-            brep.F.RemoveAt(faceIndex);
-            return new Brep(new[] { f });
-        }
         public IEnumerator<BrepFace> GetEnumerator() => brep.F.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -172,8 +172,6 @@ namespace Rhino.Geometry
                 return m;
             }).ToArray();
 
-        public static Mesh[] CreateFromBrep(Brep brep) => CreateFromBrep(brep, MeshingParameters.Default);
-
         internal void AddPolygon(List<Point3d> outer, List<List<Point3d>> holes, Vector3d normal, double maxEdge)
         {
             var (pts, tris) = Poly.Triangulate(outer, holes, normal);

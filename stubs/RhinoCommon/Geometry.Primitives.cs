@@ -99,7 +99,6 @@ namespace Rhino.Geometry
             return l <= 0 ? RhinoMath.UnsetValue : Math.Acos(Math.Max(-1, Math.Min(1, a * b / l)));
         }
         public static Vector3d operator +(Vector3d a, Vector3d b) => new(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-        public static Vector3d operator -(Vector3d a, Vector3d b) => new(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Vector3d operator -(Vector3d a) => new(-a.X, -a.Y, -a.Z);
         public static Vector3d operator *(Vector3d a, double t) => new(a.X * t, a.Y * t, a.Z * t);
         public static Vector3d operator *(double t, Vector3d a) => a * t;

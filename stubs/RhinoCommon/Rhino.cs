@@ -48,7 +48,6 @@ namespace Rhino
         public static void WriteLine(string message) => Console.WriteLine(message);
         public static void WriteLine(string format, object arg0) => Console.WriteLine(format, arg0);
         public static void WriteLine(string format, object arg0, object arg1) => Console.WriteLine(format, arg0, arg1);
-        public static void WriteLine(string format, params object[] args) => Console.WriteLine(format, args);
         public static IntPtr MainWindowHandle() => IntPtr.Zero;
         /// <summary>There is no UI thread here: the method runs at once on the calling thread.</summary>
         public static void InvokeOnUiThread(Delegate method, params object[] args) => method.DynamicInvoke(args);
