@@ -60,9 +60,8 @@ namespace ArchsimLib
             }
             void WriteConstruction(string name)
             {
-                if (written.Contains("construction " + name)) return;
+                if (!written.Add("construction " + name)) return;
                 var c = Library.Find(lib.Constructions, name);
-                written.Add("construction " + name);
                 var layers = c.Layers.Select(l => (m: Library.Find(lib.Materials, l.Material), t: l.Thickness)).ToList();
                 foreach (var (m, t) in layers.Where(l => written.Add("material " + MaterialName(l.m, l.t))))
                     idf.Add("Material", MaterialName(m, t), m.Roughness, t, m.Conductivity, m.Density, m.SpecificHeat, m.ThermalAbsorptance, m.SolarAbsorptance, m.VisibleAbsorptance);

@@ -25,8 +25,7 @@ namespace Grasshopper.Kernel.Types
         /// <summary>Takes a value of T, also from inside other goo.</summary>
         public virtual bool CastFrom(object source)
         {
-            if (source is IGH_Goo g) source = g.ScriptVariable();
-            if (source is not T t) return false;
+            if (Raw(source) is not T t) return false;
             Value = t;
             return true;
         }

@@ -134,7 +134,7 @@ namespace Rhino.Geometry
         public bool IsPointInside(Point3d point, double tolerance, bool strictlyIn)
         {
             if (!IsSolid) return false;
-            if (F.Any(f => Math.Abs(f.Frame.DistanceTo(point)) <= tolerance && Poly.InsideFace(f.Frame.ClosestPoint(point), f.LoopPts(), f.Frame, tolerance))) return !strictlyIn;
+            if (OnFace(point, tolerance)) return !strictlyIn;
             var dir = new Vector3d(0.5773, 0.3127, 0.7547);
             var hits = 0;
             foreach (var f in F)
@@ -237,7 +237,7 @@ namespace Rhino.Geometry
 
         /// <summary>One planar face per mesh face.</summary>
         public static Brep CreateFromMesh(Mesh mesh, bool trimmedTriangles) =>
-            new(Enumerable.Range(0, mesh.Faces.Count).Select(i => mesh.Faces[i]).Select(f => new BrepFace((f.IsQuad ? new[] { f.A, f.B, f.C, f.D } : new[] { f.A, f.B, f.C }).Select(k => (Point3d)mesh.Vertices[k]).ToList(), Enumerable.Empty<List<Point3d>>())));
+            new(mesh.Faces.Select(f => new BrepFace(f.Corners.Select(k => (Point3d)mesh.Vertices[k]).ToList(), Enumerable.Empty<List<Point3d>>())));
 
         /// <summary>Breps that share a vertex (within tolerance), directly or through others, become one brep.</summary>
         public static Brep[] JoinBreps(IEnumerable<Brep> brepsToJoin, double tolerance)
@@ -245,7 +245,8 @@ namespace Rhino.Geometry
             var groups = new List<List<Brep>>();
             foreach (var b in brepsToJoin)
             {
-                var touching = groups.Where(g => g.Any(o => o.DuplicateVertices().Any(p => b.DuplicateVertices().Any(q => p.DistanceTo(q) <= tolerance)))).ToList();
+                var bv = b.DuplicateVertices();
+                var touching = groups.Where(g => g.Any(o => o.DuplicateVertices().Any(p => bv.Any(q => p.DistanceTo(q) <= tolerance)))).ToList();
                 groups.RemoveAll(touching.Contains);
                 groups.Add(touching.SelectMany(g => g).Append(b).ToList());
             }
@@ -269,17 +270,18 @@ namespace Rhino.Geometry
             foreach (var b in firstBreps)
             {
                 var cutters = secondBreps.Where(c => BoundingBox.Intersection(b.GetBoundingBox(true), c.GetBoundingBox(true)).IsValid).ToList();
-                if (cutters.Any(c => b.DuplicateVertices().All(p => c.Holds(p, tolerance)))) continue;
+                var bv = b.DuplicateVertices();
+                if (cutters.Any(c => bv.All(p => c.Holds(p, tolerance)))) continue;
                 if (cutters.Any(c => Intersect.Intersection.BrepBrep(b, c, tolerance, out var cs, out var ps) && cs.Length + ps.Length > 0
-                    || c.DuplicateVertices().Any(p => b.Holds(p, tolerance)) || b.DuplicateVertices().Any(p => c.Holds(p, tolerance)))) return null;
+                    || c.DuplicateVertices().Any(p => b.Holds(p, tolerance)) || bv.Any(p => c.Holds(p, tolerance)))) return null;
                 r.Add(b.DuplicateBrep());
             }
             return r.ToArray();
         }
 
         /// <summary>Inside a solid, or on one of the faces of an open brep.</summary>
-        bool Holds(Point3d p, double tol) => IsSolid ? IsPointInside(p, tol, false)
-            : F.Any(f => Math.Abs(f.Frame.DistanceTo(p)) <= tol && Poly.InsideFace(f.Frame.ClosestPoint(p), f.LoopPts(), f.Frame, tol));
+        bool Holds(Point3d p, double tol) => IsSolid ? IsPointInside(p, tol, false) : OnFace(p, tol);
+        bool OnFace(Point3d p, double tol) => F.Any(f => Math.Abs(f.Frame.DistanceTo(p)) <= tol && Poly.InsideFace(f.Frame.ClosestPoint(p), f.LoopPts(), f.Frame, tol));
 
         internal override IEnumerable<Point3d> Points() => F.SelectMany(f => f.Points());
         internal override void Xf(Transform x) { foreach (var f in F) f.Xf(x); }

@@ -75,16 +75,7 @@ namespace Rhino.Geometry.Intersect
         }
 
         /// <summary>Parameter along the ray (in units of its direction) of the first face hit, or a negative number.</summary>
-        public static double MeshRay(Mesh mesh, Ray3d ray)
-        {
-            var best = double.MaxValue;
-            foreach (var t in mesh.Triangles())
-            {
-                var h = RayTriangle(ray, t.a, t.b, t.c);
-                if (h >= 0 && h < best) best = h;
-            }
-            return best == double.MaxValue ? -1 : best;
-        }
+        public static double MeshRay(Mesh mesh, Ray3d ray) => MeshRay(mesh, ray, out _);
 
         /// <summary>As MeshRay, also giving the index of the face hit (none when nothing is hit).</summary>
         public static double MeshRay(Mesh mesh, Ray3d ray, out int[] meshFaceIndices)

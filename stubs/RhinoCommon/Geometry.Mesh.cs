@@ -38,10 +38,10 @@ namespace Rhino.Geometry
     {
         public Mesh()
         {
-            Faces = new MeshFaceList(this); FaceNormals = new MeshFaceNormalList(this); Normals = new MeshVertexNormalList(this); VertexColors = new MeshVertexColorList(this);
+            FaceNormals = new MeshFaceNormalList(this); Normals = new MeshVertexNormalList(this); VertexColors = new MeshVertexColorList(this);
         }
         public MeshVertexList Vertices { get; } = new();
-        public MeshFaceList Faces { get; }
+        public MeshFaceList Faces { get; } = new();
         public MeshFaceNormalList FaceNormals { get; }
         public MeshVertexNormalList Normals { get; }
         public MeshVertexColorList VertexColors { get; }
@@ -202,19 +202,19 @@ namespace Rhino.Geometry
         public double Area { get; private set; }
         public Point3d Centroid { get; private set; }
 
-        static AreaMassProperties From(IEnumerable<(Point3d a, Point3d b, Point3d c)> tris, Vector3d? up)
+        static AreaMassProperties From(IEnumerable<(Point3d a, Point3d b, Point3d c)> tris, Vector3d up)
         {
             double area = 0; var c = new Vector3d();
             foreach (var (a, b, cc) in tris)
             {
                 var n = Vector3d.CrossProduct(b - a, cc - a);
-                var s = (up.HasValue ? Math.Sign(n * up.Value) : 1) * n.Length / 2;
+                var s = Math.Sign(n * up) * n.Length / 2;
                 area += s; c += (Vector3d)(a + b + cc) / 3 * s;
             }
             return area == 0 ? null : new AreaMassProperties { Area = Math.Abs(area), Centroid = (Point3d)(c / area) };
         }
 
-        static IEnumerable<(Point3d, Point3d, Point3d)> FaceSigned(BrepFace f) => f.LoopPts().SelectMany(l => Poly.Fan(l));
+        internal static IEnumerable<(Point3d, Point3d, Point3d)> FaceSigned(BrepFace f) => f.LoopPts().SelectMany(l => Poly.Fan(l));
 
         public static AreaMassProperties Compute(Brep brep)
         {
@@ -236,12 +236,12 @@ namespace Rhino.Geometry
         public double Volume { get; private set; }
         public Point3d Centroid { get; private set; }
 
-        internal static double SignedVolume(Brep brep) => Tets(brep.F.SelectMany(f => f.LoopPts().SelectMany(l => Poly.Fan(l)))).v;
+        internal static double SignedVolume(Brep brep) => Tets(brep).v;
 
-        static (double v, Vector3d c) Tets(IEnumerable<(Point3d a, Point3d b, Point3d c)> tris)
+        static (double v, Vector3d c) Tets(Brep brep)
         {
             double v = 0; var c = new Vector3d();
-            foreach (var (a, b, cc) in tris)
+            foreach (var (a, b, cc) in brep.F.SelectMany(AreaMassProperties.FaceSigned))
             {
                 var t = (Vector3d)a * Vector3d.CrossProduct((Vector3d)b, (Vector3d)cc) / 6;
                 v += t; c += (Vector3d)(a + b + cc) / 4 * t;
@@ -249,13 +249,12 @@ namespace Rhino.Geometry
             return (v, c);
         }
 
-        static VolumeMassProperties From(IEnumerable<(Point3d a, Point3d b, Point3d c)> tris)
+        public static VolumeMassProperties Compute(Brep brep)
         {
-            var (v, c) = Tets(tris);
+            if (!brep.IsSolid) return null;
+            var (v, c) = Tets(brep);
             return v == 0 ? null : new VolumeMassProperties { Volume = Math.Abs(v), Centroid = (Point3d)(c / v) };
         }
-
-        public static VolumeMassProperties Compute(Brep brep) => brep.IsSolid ? From(brep.F.SelectMany(f => f.LoopPts().SelectMany(l => Poly.Fan(l)))) : null;
     }
 }
 
@@ -273,9 +272,7 @@ namespace Rhino.Geometry.Collections
 
     public class MeshFaceList : IEnumerable<MeshFace>
     {
-        readonly Mesh mesh;
         internal readonly List<MeshFace> L = new();
-        internal MeshFaceList(Mesh m) { mesh = m; }
         public int Count => L.Count;
         public MeshFace this[int index] { get => L[index]; set => L[index] = value; }
         public MeshFace GetFace(int index) => L[index];

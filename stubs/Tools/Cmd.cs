@@ -99,11 +99,10 @@ static class Cmd
     static string FindProgram(string name)
     {
         var exts = Path.HasExtension(name) ? new[] { "" } : new[] { ".com", ".exe", ".bat", ".cmd" };
-        var dirs = name.IndexOfAny(new[] { '/', '\\', ':' }) >= 0 ? new[] { "" }
-            : new[] { "" }.Concat((Env("PATH") ?? "").Split(';').SelectMany(d => WinPath.IsDrivePath(d) ? new[] { d } : d.Split(':')).Where(d => d != ""));
-        foreach (var d in dirs)
+        var paths = name.IndexOfAny(new[] { '/', '\\', ':' }) >= 0 ? new[] { name } : new[] { name }.Concat(WinPath.OnPath(Env("PATH"), name));
+        foreach (var p in paths)
             foreach (var e in exts)
-                if (WinPath.Find(d == "" ? name + e : d.TrimEnd('\\', '/') + "\\" + name + e) is string f && File.Exists(f)) return f;
+                if (WinPath.Find(p + e) is string f && File.Exists(f)) return f;
         return null;
     }
 

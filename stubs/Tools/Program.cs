@@ -47,6 +47,10 @@ static class WinPath
 
     public static bool IsDrivePath(string p) => p.Length > 1 && p[1] == ':' && char.IsLetter(p[0]);
 
+    /// <summary>The name in each folder of a search list (';' between folders, or ':' between Linux ones).</summary>
+    public static IEnumerable<string> OnPath(string list, string name) =>
+        (list ?? "").Split(';').SelectMany(d => IsDrivePath(d) ? new[] { d } : d.Split(':')).Where(d => d != "").Select(d => d.TrimEnd('\\', '/') + "\\" + name);
+
     /// <summary>The existing file or folder the path names, or (create) the file to write; null if none.</summary>
     public static string Find(string path, bool create = false)
     {

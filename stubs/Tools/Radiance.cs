@@ -87,8 +87,8 @@ static class Radiance
             i += 1 + int.Parse(scene[i]);
         }
         if (cal == null) throw new InvalidDataException("the octree has no brightfunc sky");
-        var calPath = WinPath.Find(cal) ?? (Environment.GetEnvironmentVariable("RAYPATH") ?? "").Split(';').SelectMany(d => WinPath.IsDrivePath(d) ? new[] { d } : d.Split(':'))
-            .Where(d => d != "").Select(d => WinPath.Find(d.TrimEnd('\\', '/') + "\\" + cal)).FirstOrDefault(f => f != null) ?? throw new FileNotFoundException("cannot find " + cal);
+        var calPath = WinPath.Find(cal) ?? WinPath.OnPath(Environment.GetEnvironmentVariable("RAYPATH"), cal).Select(p => WinPath.Find(p)).FirstOrDefault(f => f != null)
+            ?? throw new FileNotFoundException("cannot find " + cal);
         var sky = File.ReadAllLines(calPath).Where(l => !l.StartsWith("{")).Select(l => l.Split(' ').Select(D).ToArray()).Where(v => v.Length == 5)
             .Select(v => (dir: new V(v[0], v[1], v[2]), sr: v[3], rad: v[4])).ToList();
         var irradiance = args.Any(a => a is "-I" or "-I+" or "+I");
