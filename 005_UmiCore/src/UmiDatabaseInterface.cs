@@ -25,7 +25,7 @@ namespace Umi.Core
             connectionString = new SQLiteConnectionStringBuilder { DataSource = sqlitePath }.ConnectionString;
             var exists = File.Exists(sqlitePath);
             // Reading an existing file once makes one that is not an UMI database fail here.
-            Run(conn => exists ? DatabaseOperations.ObjectCount(conn) : Init(conn));
+            Run(conn => { if (exists) DatabaseOperations.ObjectCount(conn); else DatabaseOperations.Init(conn); });
         }
 
         public event EventHandler<DatabaseUpdateEventArgs>? DatabaseUpdated;
@@ -145,11 +145,6 @@ namespace Umi.Core
 
         [Obsolete("Settings keys are deprecated and will be ignored - use the overload without one")]
         public void StoreSettings(string key, IEnumerable<SettingsObject> settings) => StoreSettings(settings);
-
-        private static long Init(SQLiteConnection conn) {
-            DatabaseOperations.Init(conn);
-            return 0;
-        }
 
         private List<string> Live(IEnumerable<string> objectIds) => objectIds.Where(id => !pendingDeletions.Contains(id)).ToList();
 

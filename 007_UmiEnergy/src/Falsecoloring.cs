@@ -141,7 +141,7 @@ namespace Umi.Energy
             }
         }
 
-        private class RawResult
+        internal class RawResult
         {
             public Guid Id { get; set; }
             public double Value { get; set; }
@@ -164,7 +164,7 @@ namespace Umi.Energy
             }
         }
 
-        private static IEnumerable<RawResult> GetOverheatingResults(UmiContext context, IEnumerable<IUmiBuilding> buildings)
+        internal static IEnumerable<RawResult> GetOverheatingResults(UmiContext context, IEnumerable<IUmiBuilding> buildings)
         {
             if (context?.WeatherFilePath == null)
                 return Enumerable.Empty<RawResult>();

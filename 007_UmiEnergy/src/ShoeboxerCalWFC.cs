@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Rhino;
 using Umi.Energy.Properties;
-using Umi.RhinoServices;
 using Umi.RhinoServices.Context;
 using Umi.RhinoServices.Energy;
 
@@ -100,8 +99,7 @@ namespace Umi.Energy
                 labelOverheating.Text = "Overheating: -";
                 return;
             }
-            var hours = ThermalComfort.UncomfortableHours(buildings, 0.2, context.ProjectSettings.ThermalComfortBuildingArea / 100,
-                context.ProjectSettings.ThermalComfortTemperatureThreshold, Helpers.FirstDayOfYear(context.WeatherFilePath)).ToList();
+            var hours = Falsecoloring.GetOverheatingResults(context, buildings).ToList();
             labelOverheating.Text = hours.Count == 0 ? "Overheating: -" : $"Overheating: {hours.Average(h => h.Value):F0} h";
         }
 

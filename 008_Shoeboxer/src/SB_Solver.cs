@@ -213,7 +213,7 @@ namespace Shoeboxer
                         {
                             for (int tm = 0; tm < City.BuildingGroups[bldgGroup].ThermalModels.Count; tm++)
                             {
-                                if (City.BuildingGroups[bldgGroup].ThermalModels[tm].tag != Math.Round(wwrs[wwr] * 100.0, 2).ToString(System.Globalization.CultureInfo.InvariantCulture)) continue;
+                                if (City.BuildingGroups[bldgGroup].ThermalModels[tm].tag != BuildingGroup.WwrTag(wwrs[wwr])) continue;
                                 for (int zone = 0; zone < City.BuildingGroups[bldgGroup].ThermalModels[tm].Zones.Count; zone++)
                                 {
                                     int[] setp = { bldgGroup, wwr, tm, zone };
@@ -254,7 +254,7 @@ namespace Shoeboxer
                         {
                             for (int tm = 0; tm < City.BuildingGroups[bldgGroup].ThermalModels.Count; tm++)
                             {
-                                if (City.BuildingGroups[bldgGroup].ThermalModels[tm].tag != Math.Round(wwrs[wwr] * 100.0, 2).ToString(System.Globalization.CultureInfo.InvariantCulture)) continue;
+                                if (City.BuildingGroups[bldgGroup].ThermalModels[tm].tag != BuildingGroup.WwrTag(wwrs[wwr])) continue;
                                 int[] setp = { bldgGroup, wwr, tm };
                                 foreach (var shdObj in City.BuildingGroups[bldgGroup].ThermalModels[tm].ShadingGeometry)
                                 {

@@ -51,6 +51,16 @@ public class BuildingGroup
     }
 
     public Sensor[] refSensors = new Sensor[0];
+
+    /// <summary>A model's tag: its window ratio in percent, so 0.4 becomes "40" and 0.285 "28.5".</summary>
+    public static string WwrTag(double wwr) => Math.Round(wwr * 100.0, 2).ToString(System.Globalization.CultureInfo.InvariantCulture);
+
+    /// <summary>
+    /// The model of a cluster id: SAMPLE&lt;id&gt;, built from the reference sensor of that index (the first window
+    /// ratio's model).
+    /// </summary>
+    public ThermalModel ClusterModel(int clusterId) => ThermalModels.First(t => t.settings.LaunchSettings.PROJNAME == "SAMPLE" + clusterId);
+
     public BuildingGroup(string id, List<Building> _Buildings)
     {
         groupID = id;
@@ -139,10 +149,8 @@ public class BuildingGroup
                         ThermalModel thermalModel = MakeShoeboxModels.shoeboxes_RoofAdjAreaRatios4(refSensors[i], array[j], buildSettings, geometricProperties, mesh, throwOnException);
                         thermalModel.settings = settings.tmSettings.Clone();
                         ThermalModel thermalModel2 = thermalModel;
-                        // The tag is the ratio in percent, so 0.4 becomes "40" and 0.285 "28.5". It
-                        // also names the folder.
-                        double num3 = Math.Round(array[j] * 100.0, 2);
-                        thermalModel2.tag = num3.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                        // The tag also names the folder.
+                        thermalModel2.tag = WwrTag(array[j]);
                         // The layout is
                         // <project>/<name>/eplus/<group>/SAMPLE<i>/<tag>/SAMPLE<i>.idf.
                         thermalModel.settings.LaunchSettings.WORKDIR = text + "/" + groupID + "/SAMPLE" + i + "/" + thermalModel.tag;

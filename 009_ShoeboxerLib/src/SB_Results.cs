@@ -18,12 +18,11 @@ namespace ShoeboxerLib
         {
             Dictionary<string, List<double>> res = new Dictionary<string, List<double>>();
 
-            // Each key in shoeboxAreaWeights is a cluster id, which is the index of the reference
-            // sensor its models were built from (SAMPLE<id>); the first window ratio's model is read.
+            // Each key in shoeboxAreaWeights is a cluster id.
             foreach (var shoeboxCoordIndex in bldg.shoeboxAreaWeights.Keys.ToList())
             {
 
-                var tm = bg.ThermalModels.First(t => t.settings.LaunchSettings.PROJNAME == "SAMPLE" + shoeboxCoordIndex);
+                var tm = bg.ClusterModel(shoeboxCoordIndex);
                 var EsoResults = ArchsimLib.EsoReader.LoadEsoFile(tm.settings.LaunchSettings.WORKDIR + "/" + tm.settings.LaunchSettings.PROJNAME + ".eso", tm).Values.ToList();
 
                 HashSet<string> outputToCook = new HashSet<string>();

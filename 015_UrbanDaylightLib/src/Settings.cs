@@ -86,9 +86,6 @@ namespace UrbanDaylightLib
         public string PROJDIR { get; set; } = @"C:\UD\temp";
         public string PROJNAME { get; set; } = "default";
         public string EPWPATH { get; set; } = "";
-
-        public string XMLify() => XmlText.Write(this);
-        public static OutdoorSolverSettings FromXml(string xml) => XmlText.Read<OutdoorSolverSettings>(xml);
     }
 
     internal static class XmlText

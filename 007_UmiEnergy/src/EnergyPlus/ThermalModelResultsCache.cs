@@ -13,13 +13,13 @@ namespace Umi.Energy.EnergyPlus
         private readonly ConcurrentDictionary<ThermalModel, EsoReader.EsoResult[]> results = new ConcurrentDictionary<ThermalModel, EsoReader.EsoResult[]>();
 
         /// <summary>
-        /// The zones a building's results come from: per cluster id, the perimeter zone of shoebox SAMPLE&lt;id&gt; (the
-        /// first window ratio's model) standing for the cluster's area, and its core zone for that area's share of core.
+        /// The zones a building's results come from: per cluster id, the perimeter zone of the cluster's model standing
+        /// for the cluster's area, and its core zone for that area's share of core.
         /// </summary>
         public static IEnumerable<(ThermalModel Model, string Zone, double Area)> Zones(Building building, BuildingGroup bg) =>
             building.shoeboxAreaWeights.SelectMany(w =>
             {
-                var tm = bg.ThermalModels.First(t => t.settings.LaunchSettings.PROJNAME == "SAMPLE" + w.Key);
+                var tm = bg.ClusterModel(w.Key);
                 return new[] { (tm, "Perim", w.Value), (tm, "Core", w.Value / building.geoProperties.PerimeterArea * building.geoProperties.CoreArea) };
             });
 

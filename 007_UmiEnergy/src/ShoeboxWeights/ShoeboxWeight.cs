@@ -17,11 +17,11 @@ namespace Umi.Energy.ShoeboxWeights
         /// <summary>Where the model is kept: IdfPath, or its copy in the project bundle (ShoeboxWeightMaster.SetShoeboxPath).</summary>
         public string ShoeboxPath { get; set; }
 
-        /// <summary>One weight per building of the group and cluster id, the cluster's shoebox being model SAMPLE&lt;id&gt;.</summary>
+        /// <summary>One weight per building of the group and cluster id.</summary>
         public static IEnumerable<ShoeboxWeight> ExtractAll(BuildingGroup bg, string projectName) =>
             bg.Buildings.SelectMany(b => b.shoeboxAreaWeights.Select(w =>
             {
-                var run = bg.ThermalModels.First(t => t.settings.LaunchSettings.PROJNAME == "SAMPLE" + w.Key).settings.LaunchSettings;
+                var run = bg.ClusterModel(w.Key).settings.LaunchSettings;
                 var idf = run.WORKDIR + "/" + run.PROJNAME + ".idf";
                 return new ShoeboxWeight
                 {

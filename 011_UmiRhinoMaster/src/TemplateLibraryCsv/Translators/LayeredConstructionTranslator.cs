@@ -16,24 +16,17 @@ public class LayeredConstructionTranslator<TCons, TMat> : Translator<TCons>
         csv.WriteField("Layers");
     }
 
-    protected override void WriteListFields(TCons component, CsvWriter csv)
-    {
-        csv.WriteField(component.Layers.Count);
-        foreach (var layer in component.Layers)
+    protected override void WriteListFields(TCons component, CsvWriter csv) =>
+        WriteList(component.Layers, csv, layer =>
         {
             csv.WriteField(layer.Material?.Name);
             csv.WriteField(layer.Thickness);
-        }
-    }
+        });
 
-    protected override void ReadListFields(TCons component, CsvReader csv, int index, IEnumerable<LibraryComponent> knownComponents)
-    {
-        component.Layers = Enumerable.Range(0, csv.GetField<int>(index))
-            .Select(i => new MaterialLayer<TMat>
-            {
-                Material = Find<TMat>(knownComponents, csv.GetField(index + 1 + i * 2)),
-                Thickness = csv.GetField<double>(index + 2 + i * 2)
-            })
-            .ToList();
-    }
+    protected override void ReadListFields(TCons component, CsvReader csv, int index, IEnumerable<LibraryComponent> knownComponents) =>
+        component.Layers = ReadList(csv, index, 2, f => new MaterialLayer<TMat>
+        {
+            Material = Find<TMat>(knownComponents, csv.GetField(f)),
+            Thickness = csv.GetField<double>(f + 1)
+        });
 }

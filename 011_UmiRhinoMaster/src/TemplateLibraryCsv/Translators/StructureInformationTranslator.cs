@@ -14,26 +14,19 @@ public class StructureInformationTranslator : Translator<StructureInformation>
         csv.WriteField("Mass Ratios");
     }
 
-    protected override void WriteListFields(StructureInformation component, CsvWriter csv)
-    {
-        csv.WriteField(component.MassRatios.Count);
-        foreach (var ratio in component.MassRatios)
+    protected override void WriteListFields(StructureInformation component, CsvWriter csv) =>
+        WriteList(component.MassRatios, csv, ratio =>
         {
             csv.WriteField(ratio.Material?.Name);
             csv.WriteField(ratio.NormalRatio);
             csv.WriteField(ratio.HighLoadRatio);
-        }
-    }
+        });
 
-    protected override void ReadListFields(StructureInformation component, CsvReader csv, int index, IEnumerable<LibraryComponent> knownComponents)
-    {
-        component.MassRatios = Enumerable.Range(0, csv.GetField<int>(index))
-            .Select(i => new MassRatios
-            {
-                Material = Find<OpaqueMaterial>(knownComponents, csv.GetField(index + 1 + i * 3)),
-                NormalRatio = csv.GetField<double>(index + 2 + i * 3),
-                HighLoadRatio = csv.GetField<double>(index + 3 + i * 3)
-            })
-            .ToList();
-    }
+    protected override void ReadListFields(StructureInformation component, CsvReader csv, int index, IEnumerable<LibraryComponent> knownComponents) =>
+        component.MassRatios = ReadList(csv, index, 3, f => new MassRatios
+        {
+            Material = Find<OpaqueMaterial>(knownComponents, csv.GetField(f)),
+            NormalRatio = csv.GetField<double>(f + 1),
+            HighLoadRatio = csv.GetField<double>(f + 2)
+        });
 }

@@ -72,18 +72,26 @@ public class Translator<T> : ITypeImporter where T : LibraryComponent
     protected virtual void ReadListFields(T component, CsvReader csv, int index, IEnumerable<LibraryComponent> knownComponents) { }
 
     /// <summary>
-    /// Writes the count, then the values.
+    /// Writes the count, then the fields of each item.
     /// </summary>
-    protected static void WriteValues(double[] values, CsvWriter csv)
+    protected static void WriteList<TI>(ICollection<TI> items, CsvWriter csv, Action<TI> writeItem)
     {
-        values ??= Array.Empty<double>();
-        csv.WriteField(values.Length);
-        foreach (var value in values)
-            csv.WriteField(value);
+        csv.WriteField(items.Count);
+        foreach (var item in items)
+            writeItem(item);
     }
 
-    protected static double[] ReadValues(CsvReader csv, int index) =>
-        Enumerable.Range(index + 1, csv.GetField<int>(index)).Select(csv.GetField<double>).ToArray();
+    /// <summary>
+    /// Reads the count at index, then that many items of width fields each; readItem is given the
+    /// index of an item's first field.
+    /// </summary>
+    protected static List<TI> ReadList<TI>(CsvReader csv, int index, int width, Func<int, TI> readItem) =>
+        Enumerable.Range(0, csv.GetField<int>(index)).Select(i => readItem(index + 1 + i * width)).ToList();
+
+    protected static void WriteValues(double[] values, CsvWriter csv) =>
+        WriteList(values ?? Array.Empty<double>(), csv, value => csv.WriteField(value));
+
+    protected static double[] ReadValues(CsvReader csv, int index) => ReadList(csv, index, 1, csv.GetField<double>).ToArray();
 
     /// <summary>
     /// The component of type TC named in the field; an empty field is null.
