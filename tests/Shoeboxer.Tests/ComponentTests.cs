@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using ArchsimLib;
 using GH_IO.Serialization;
 using Grasshopper.Kernel;
@@ -37,11 +36,7 @@ public class ComponentTests : IDisposable
     /// <summary>The Radiance and EnergyPlus stand-ins, laid out by stubs/install-tools where the code starts them; a weather file.</summary>
     string Tools()
     {
-        var repo = AppDomain.CurrentDomain.BaseDirectory;
-        while (!File.Exists(Path.Combine(repo, "stubs", "install-tools"))) repo = Path.GetDirectoryName(repo.TrimEnd('/'));
-        using (var p = Process.Start(new ProcessStartInfo("bash", $"\"{repo}/stubs/install-tools\" \"{dir}\"") { UseShellExecute = false })) p.WaitForExit();
-        Environment.CurrentDirectory = dir;
-        Environment.SetEnvironmentVariable("PATH", dir + "/bin:" + path);
+        StandInTools.Install(dir);
         var lines = new List<string> { "LOCATION,Testville,MA,USA,test,000000,42.4,-71.0,-5.0,10.0" };
         lines.AddRange(Enumerable.Repeat("HEADER", 7));
         for (var h = new DateTime(2001, 1, 1); h.Year == 2001; h = h.AddHours(1))

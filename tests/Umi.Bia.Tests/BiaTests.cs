@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -12,14 +11,8 @@ using Umi.Bia.Results;
 using Umi.Bia.Rhino.RhinoCommands;
 using Umi.Core;
 using Umi.Energy.BasiliskInterop;
-using Umi.RhinoServices;
-using Umi.RhinoServices.AuxiliaryFiles;
 using Umi.RhinoServices.Buildings;
 using Umi.RhinoServices.Context;
-using Umi.RhinoServices.Facades;
-using Umi.RhinoServices.Falsecoloring;
-using Umi.RhinoServices.UmiEvents;
-using Umi.RhinoServices.Workspaces;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -51,8 +44,6 @@ public class BiaTests : IDisposable
         Environment.SetEnvironmentVariable("PATH", path);
         Directory.Delete(dir, true);
     }
-
-    class Modified : IActiveDocModifiedSetter { public void SetActiveDocModified() { } }
 
     // Grow lights of 30 W/m2 aiming at 3000 lux, 16 hours a day.
     static BuildingTemplate Template(string name)
@@ -89,20 +80,7 @@ public class BiaTests : IDisposable
         var hours = Enumerable.Range(0, 365).Select(d => new DateTime(1986, 1, 1).AddDays(d))
             .SelectMany(d => Enumerable.Range(1, 24).Select(h => $"1986,{d.Month},{d.Day},{h},60,?,10," + string.Join(",", Enumerable.Repeat("0", 28))));
         File.WriteAllLines(epw, new[] { "LOCATION,Boston,MA,USA,TMY3,725090,42.37,-71.02,-5.0,6.0" }.Concat(Enumerable.Repeat("COMMENTS 1,", 6)).Append("DATA PERIODS,1,1,Data,Wednesday, 1/ 1,12/31").Concat(hours));
-        var events = new UmiEventSource();
-        return new UmiContext(new BuildingStore(buildings), null, "Farms", new UmiDatabaseInterface(Path.Combine(dir, "umi.sqlite3")), new ProjectSettings(),
-            library, null, epw, "site", new AuxiliaryFileStore(new FileSystem(), Directory.CreateDirectory(Path.Combine(dir, "sdl-common")).FullName, new Modified()),
-            new Modified(), new WorkspaceService(dir, events, new WorkspaceFactory(new FileSystem())), events, new Falsecolorer(null, doc), null);
-    }
-
-    // The host's layout: the stand-ins under their Windows names in the working directory, cmd.exe on the PATH.
-    void InstallEnergyPlus()
-    {
-        var root = AppDomain.CurrentDomain.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "Umi.slnx"))) root = Path.GetDirectoryName(root);
-        Process.Start(new ProcessStartInfo("bash", $"\"{root}/stubs/install-tools\" \"{dir}\"") { UseShellExecute = false }).WaitForExit();
-        Environment.SetEnvironmentVariable("PATH", Path.Combine(dir, "bin") + Path.PathSeparator + path);
-        Environment.CurrentDirectory = dir;
+        return TestProject.Open(dir, buildings, library: library, epw: epw);
     }
 
     static double[] Hours(double kwh) => Enumerable.Repeat(kwh, 8760).ToArray();
@@ -113,7 +91,7 @@ public class BiaTests : IDisposable
     [Fact]
     public void UmiSimulateFarms_runs_EnergyPlus_for_the_visible_farms_and_stores_their_results()
     {
-        InstallEnergyPlus();
+        StandInTools.Install(dir);
         var farm = Building("A", 0, "CEA_A_LightGreenCrops", Farm);
         UmiContext.Current = Open(farm, Building("B", 20, "Office", "Area"));
         new UmiSimulateFarms();
@@ -136,7 +114,7 @@ public class BiaTests : IDisposable
     [Fact]
     public void Greenhouses_grow_on_one_layer_and_a_building_whose_template_names_no_crop_fails_the_run()
     {
-        InstallEnergyPlus();
+        StandInTools.Install(dir);
         var result = Assert.Single(new FarmSimulator(Greenhouse).Simulate(Open(Building("G", 0, "CEA_A_LightGreenCrops", Greenhouse, 0.5)), new Brep[0], default).Result);
         var e = Assert.Throws<AggregateException>(() => FarmSimulator.Instance.Simulate(Open(Building("B", 20, "Office", Farm)), new Brep[0], default).Wait());
 

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -8,22 +7,16 @@ using Newtonsoft.Json;
 using Rhino;
 using Rhino.DocObjects;
 using Rhino.Geometry;
-using Umi.Core;
 using Umi.Energy.BasiliskInterop;
 using Umi.Energy.Extensions;
 using Umi.Energy.RhinoCommands;
 using Umi.Energy.ShoeboxWeights;
 using Umi.RhinoServices;
-using Umi.RhinoServices.AuxiliaryFiles;
 using Umi.RhinoServices.Buildings;
 using Umi.RhinoServices.Context;
 using Umi.RhinoServices.Extensions;
-using Umi.RhinoServices.Facades;
-using Umi.RhinoServices.Falsecoloring;
 using Umi.RhinoServices.Parallelism;
 using Umi.RhinoServices.Progress;
-using Umi.RhinoServices.UmiEvents;
-using Umi.RhinoServices.Workspaces;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -50,8 +43,6 @@ public class EnergyTests : IDisposable
         UmiContext.Current = null;
         Directory.Delete(dir, true);
     }
-
-    class Modified : IActiveDocModifiedSetter { public void SetActiveDocModified() { } }
 
     class Reporter : IProgressReporter
     {
@@ -83,13 +74,7 @@ public class EnergyTests : IDisposable
         return Basilisk.Legacy.Conversion.Convert(new Basilisk.Legacy.Library { Templates = { new() { Name = "Office", Core = zone, Perimeter = zone, Windows = new() { Name = "Windows", Construction = window } } } });
     }
 
-    UmiContext Open(ProjectSettings settings = null, string epw = null)
-    {
-        var events = new UmiEventSource();
-        return UmiContext.Current = new UmiContext(new BuildingStore(), null, "Campus", new UmiDatabaseInterface(Path.Combine(dir, "umi.sqlite3")), settings ?? new ProjectSettings(),
-            Templates(), null, epw, Helpers.ParseEpwName(epw), new AuxiliaryFileStore(new FileSystem(), Directory.CreateDirectory(Path.Combine(dir, "aux")).FullName, new Modified()),
-            new Modified(), new WorkspaceService(dir, events, new WorkspaceFactory(new FileSystem())), events, new Falsecolorer(null, doc), null);
-    }
+    UmiContext Open(ProjectSettings settings = null, string epw = null) => UmiContext.Current = TestProject.Open(dir, settings: settings, library: Templates(), epw: epw);
 
     UmiBuilding Building(UmiContext context, double x0, double x1, double height)
     {
@@ -120,23 +105,13 @@ public class EnergyTests : IDisposable
         return path;
     }
 
-    // The stand-in programs under the names the code starts them by, found from the working directory and PATH.
-    static string InstallTools(string into)
-    {
-        var root = AppDomain.CurrentDomain.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "stubs", "install-tools"))) root = Path.GetDirectoryName(root);
-        Process.Start(new ProcessStartInfo("bash", $"\"{Path.Combine(root, "stubs", "install-tools")}\" \"{into}\"") { UseShellExecute = false }).WaitForExit();
-        Environment.SetEnvironmentVariable("PATH", Path.Combine(into, "bin") + ":" + Environment.GetEnvironmentVariable("PATH"));
-        return into;
-    }
-
     [Fact]
     public void Simulate_runs_the_shoeboxes_and_weighs_their_results_into_each_buildings_energy_and_comfort()
     {
         var context = Open(new ProjectSettings { GenerateHourlyEnergyResults = true, ThermalComfortEnabled = true }, Weather());
         var a = Building(context, 0, 20, 8);
         var b = Building(context, 40, 55, 12);
-        Environment.CurrentDirectory = InstallTools(Path.Combine(dir, "host"));
+        StandInTools.Install(Path.Combine(dir, "host"));
 
         var results = new ShoeboxerSimulator().Simulate(context, new Brep[0], new Brep[0], ParallelismSettings.Current, new Reporter(), CancellationToken.None);
 

@@ -3,16 +3,10 @@ using Rhino;
 using Rhino.Commands;
 using Rhino.DocObjects;
 using Rhino.Geometry;
-using Umi.Core;
-using Umi.RhinoServices;
-using Umi.RhinoServices.AuxiliaryFiles;
 using Umi.RhinoServices.Buildings;
 using Umi.RhinoServices.Context;
-using Umi.RhinoServices.Facades;
-using Umi.RhinoServices.Falsecoloring;
 using Umi.RhinoServices.ObjectSettings;
 using Umi.RhinoServices.UmiEvents;
-using Umi.RhinoServices.Workspaces;
 using Umi.RhinoMaster.RhinoCommands;
 using Xunit;
 
@@ -52,11 +46,6 @@ public abstract class Host : IDisposable
         Directory.Delete(Dir, true);
     }
 
-    class Modified : IActiveDocModifiedSetter
-    {
-        public void SetActiveDocModified() => RhinoDoc.ActiveDoc.Modified = true;
-    }
-
     class Resolver : IBuildingResolver
     {
         public IEnumerable<IUmiBuilding> ResolveBuildings(IEnumerable<Guid> ids, IMutableObjectSettingsCache<CommonBuildingSettings> cache, Library library, bool createSettingsIfMissing = true)
@@ -74,14 +63,8 @@ public abstract class Host : IDisposable
         }
     }
 
-    protected UmiContext Open(Library library = null, string libraryPath = null)
-    {
-        var modified = new Modified();
-        var workspaces = new WorkspaceService(Dir, UmiEventSource.Instance, new WorkspaceFactory(new FileSystem()));
-        var aux = new AuxiliaryFileStore(new FileSystem(), Directory.CreateDirectory(Path.Combine(Dir, "sdl-common")).FullName, modified);
-        return UmiContext.Current = new UmiContext(new BuildingStore(), new Resolver(), "Campus", new UmiDatabaseInterface(Path.Combine(Dir, "umi.sqlite3")),
-            new ProjectSettings(), library, libraryPath, null, null, aux, modified, workspaces, UmiEventSource.Instance, new Falsecolorer(null, Doc), null);
-    }
+    protected UmiContext Open(Library library = null, string libraryPath = null) =>
+        UmiContext.Current = TestProject.Open(Dir, resolver: new Resolver(), library: library, libraryPath: libraryPath, events: UmiEventSource.Instance);
 
     /// <summary>A box on the buildings layer, made a building of the open project with the template.</summary>
     protected Guid Building(string template, double height = 6, double x = 0, GeometryBase geometry = null)
@@ -105,14 +88,5 @@ public abstract class Host : IDisposable
         return path;
     }
 
-    /// <summary>Runs the script as the host does and gives the result of its last command.</summary>
-    protected static Result Run(string script)
-    {
-        var result = Result.Nothing;
-        EventHandler<CommandEventArgs> end = (_, e) => result = e.CommandResult;
-        Command.EndCommand += end;
-        try { RhinoApp.RunScript(script, false); }
-        finally { Command.EndCommand -= end; }
-        return result;
-    }
+    protected static Result Run(string script) => TestProject.Run(script);
 }

@@ -27,30 +27,16 @@ public class SolvedProject : IDisposable
 
     public SolvedProject()
     {
-        string bin = new SolverSettings().DaysimBinDir;
-        foreach (var dir in new[] { bin, bin.Replace('\\', '/') })
-        {
-            Directory.CreateDirectory(dir);
-            foreach (var tool in new[] { "epw2wea", "radfiles2daysim", "gen_dc", "ds_illum" })
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Daysim.exe"), Path.Combine(dir, tool + ".exe"), true);
-        }
+        DaysimSetup.InstallTools();
         var s = new SolverSettings
         {
             PROJDIR = Dir, EPWPATH = Path.Combine(Dir, "june.epw"), MaterialLibPath = Path.Combine(Dir, "material_lib.rad"),
             ImpulseDir = Path.Combine(Dir, "Impulse"), STOP = 24
         };
-        File.WriteAllText(s.MaterialLibPath, "void plastic GenericFloor_20PercentReflectance\n0\n0\n5 0.2 0.2 0.2 0 0\n");
+        DaysimSetup.WriteMaterialLibrary(s.MaterialLibPath);
         File.WriteAllLines(s.EPWPATH, new[] { "LOCATION,Boston,MA,USA,TMY3,725090,42.4,-71.0,-5.0,6.0" }.Concat(Enumerable.Repeat("X", 7))
             .Concat(Enumerable.Range(1, 24).Select(h => $"2001,6,21,{h},0,?,0,0,0,0,0,0,0,0,{(h > 6 && h < 19 ? "700,120" : "0,0")},0")));
-        Directory.CreateDirectory(s.ImpulseDir);
-        var grid = new LuxData(100) { val = new double[13, 13] };
-        for (int i = 0; i < 13; i++)
-            for (int j = 0; j < 13; j++)
-                grid.val[i, j] = Math.Exp(-0.5 * j - Math.Pow((i - 6) * 0.5, 2));
-        grid.SetDimensions(6, 6);
-        var lux = new Lux { resx = 13, resy = 13, dxx = 0.5, dyy = 0.5 };
-        lux.dat.Add(100, grid);
-        lux.SaveProcData(Path.Combine(s.ImpulseDir, "impulse.bin"));
+        DaysimSetup.WriteImpulse(Path.Combine(s.ImpulseDir, "impulse.bin"));
 
         Building = ComponentTests.Solve(new UD3_Builder(), ("GEO", ComponentTests.Box(0, 0, 0, 6, 6, 7))).Params.Output[0].VolatileData.Branches[0][0];
         new GH_Document().AddObject(Solver);
