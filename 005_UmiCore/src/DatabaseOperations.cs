@@ -522,6 +522,10 @@ namespace Umi.Core
             var nonplottableSql = @"INSERT OR REPLACE INTO nonplottable_setting (key, object_id, name, value) 
                                     VALUES (@key, @object_id, @name, @value)";
 
+            // A setting cleared to null loses its rows, so it reads back as unset.
+            var deleteSql = @"DELETE FROM plottable_setting WHERE key = @key AND object_id = @object_id AND name = @name;
+                              DELETE FROM nonplottable_setting WHERE key = @key AND object_id = @object_id AND name = @name";
+
             var keyParam = new SQLiteParameter("@key");
             var objectIdParam = new SQLiteParameter("@object_id");
             var nameParam = new SQLiteParameter("@name");
@@ -529,8 +533,10 @@ namespace Umi.Core
             var allParams = new SQLiteParameter[] { keyParam, objectIdParam, nameParam };
 
             using (var plottableSettingCmd = new SQLiteCommand(plottableSql, conn))
-            using (var nonplottableSettingCmd = new SQLiteCommand(nonplottableSql, conn)) {
+            using (var nonplottableSettingCmd = new SQLiteCommand(nonplottableSql, conn))
+            using (var deleteSettingCmd = new SQLiteCommand(deleteSql, conn)) {
                 plottableSettingCmd.Parameters.AddRange(allParams);
+                deleteSettingCmd.Parameters.AddRange(allParams);
 
                 nonplottableSettingCmd.Parameters.AddRange(allParams);
 
@@ -545,7 +551,9 @@ namespace Umi.Core
                         // positions 0 to 2.
                         keyParam.Value = dummyKey;
 
-                        if (setting.IsNumeric) {
+                        if (setting.Value == null) {
+                            deleteSettingCmd.ExecuteNonQuery();
+                        } else if (setting.IsNumeric) {
                             // A numeric value that cannot be converted to a double throws here,
                             // and the transaction is left uncommitted.
                             plottableSettingCmd.Parameters.AddWithValue(

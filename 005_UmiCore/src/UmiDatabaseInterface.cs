@@ -113,12 +113,12 @@ namespace Umi.Core
             => Update(conn => DatabaseOperations.StoreRawSettings(conn, dummyKey, settings));
 
         /// <summary>
-        /// Null values are not stored: the settings tables hold no nulls.
+        /// A null value removes the stored setting: the settings tables hold no nulls.
         /// </summary>
         public void StoreSettings(IEnumerable<SettingsObject> settings) {
             StoreRawSettings(settings.SelectMany(s => s.GetType().GetProperties()
                 .Select(p => (p, attribute: p.GetCustomAttribute<UmiSettingAttribute>(), value: p.GetValue(s)))
-                .Where(x => x.attribute != null && x.value != null)
+                .Where(x => x.attribute != null)
                 .Select(x => new RawSetting { ObjectId = s.Id, Name = x.p.Name, Value = x.value, IsNumeric = x.attribute.IsNumeric }))
                 .ToList());
         }

@@ -1,7 +1,9 @@
 using Basilisk.Core;
 using Rhino.Commands;
 using Rhino.Geometry;
+using Umi.RhinoMaster.ViewModels;
 using Umi.RhinoServices.Context;
+using Umi.RhinoServices.ObjectSettings;
 using Umi.RhinoServices.Parallelism;
 using Umi.RhinoServices.Templates;
 using Umi.RhinoServices.Weather;
@@ -76,10 +78,13 @@ public class CommandTests : Host
         var context = Open(Templates());
         var kept = Building("Office");
         var dangling = Building("Warehouse", x: 20);
+        context.FlushAllSettingsCaches();
 
         Run("UmiPurgeDanglingTemplateAssignments");
 
         Assert.Equal(("Office", null), (context.BuildingSettings.TryGet(kept).TemplateName, context.BuildingSettings.TryGet(dangling).TemplateName));
+        // The snapshot is read back from the database the caches were flushed to.
+        Assert.Null(context.GetSettingsSnapshot<CommonBuildingSettings>().TryGet(dangling).TemplateName);
     }
 
     [Fact]
@@ -101,6 +106,18 @@ public class CommandTests : Host
         Run("-UmiSetGroundTemperature 12.5 -UmiSetCheckpointedBuildingGroupSize 7");
 
         Assert.Equal((12.5, 7), (context.ProjectSettings.GroundTemperatureInDegreesCelsius, context.ProjectSettings.MaxEnergySimulationBatchSize));
+        Assert.True(Doc.Modified);
+    }
+
+    [Fact]
+    public void Site_info_tab_sets_the_project_settings_and_marks_the_document_modified()
+    {
+        var context = Open();
+
+        ProjectSettingsViewModel.Instance.GenerateHourlyEnergyResults = true;
+        ProjectSettingsViewModel.Instance.ThermalComfortTemperatureThreshold = 28;
+
+        Assert.Equal((true, 28d), (context.ProjectSettings.GenerateHourlyEnergyResults, context.ProjectSettings.ThermalComfortTemperatureThreshold));
         Assert.True(Doc.Modified);
     }
 

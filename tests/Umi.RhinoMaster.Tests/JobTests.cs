@@ -73,6 +73,18 @@ public class JobTests : Host
     }
 
     [Fact]
+    public void Template_library_with_empty_component_lists_imports_back_equal()
+    {
+        var library = new Library { BuildingTemplates = { new BuildingTemplate { Name = "Office", DefaultWindowToWallRatio = 0.4 } } };
+        new LibraryExporter().Export(library, Dir);
+        var result = new LibraryImporter(Dir).Import();
+
+        Assert.Null(result.Error);
+        IEnumerable<string> Names(Library l, System.Reflection.PropertyInfo p) => ((System.Collections.IEnumerable)p.GetValue(l)).Cast<LibraryComponent>().Select(c => c.Name);
+        Assert.All(typeof(Library).GetProperties(), p => Assert.Equal(Names(library, p), Names(result.Library, p)));
+    }
+
+    [Fact]
     public void Year_schedule_dates_keep_day_and_month_on_a_day_first_culture()
     {
         var culture = Thread.CurrentThread.CurrentCulture;

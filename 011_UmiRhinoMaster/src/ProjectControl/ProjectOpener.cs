@@ -141,7 +141,8 @@ namespace Umi.RhinoMaster.ProjectControl
                     project.AuxiliaryFiles.SingleOrDefault(aux => Path.GetFileName(aux) == "project-settings.json")!,
                     project.TemplateLibraryPath,
                     project.WeatherFilePath,
-                    Path.Combine(tempSpace.RootPath, "sdl-common")
+                    // Made here as ProjectStarter makes it: a bundle need not hold the folder.
+                    Directory.CreateDirectory(Path.Combine(tempSpace.RootPath, "sdl-common")).FullName
                 );
 
                 // The warnings are written out before the callback runs; loading continues after

@@ -31,6 +31,9 @@ public class Translator<T> : ITypeImporter where T : LibraryComponent
         var list = (IList)typeof(Library).GetProperties().First(p => p.PropertyType == typeof(List<T>)).GetValue(library);
         using var reader = new StreamReader(path);
         using var csv = new CsvReader(reader, CultureInfo.InvariantCulture);
+        // The header is read first, so a file of a header alone holds no component.
+        csv.Read();
+        csv.ReadHeader();
         foreach (var component in Import(csv, library.AllComponents().ToList()))
             list.Add(component);
     }
