@@ -28,12 +28,13 @@ static class Cmd
         return errorLevel;
     }
 
-    /// <summary>Runs a batch file's lines, %0-%9 and %~dp0 standing for its path, its arguments and its folder.</summary>
+    /// <summary>Runs a batch file's lines, %0-%9 and %~dp0 standing for its path, its arguments and its folder; %~0-%~9 for the arguments without their quotes.</summary>
     static void RunBatch(string path, List<string> args)
     {
         args.Insert(0, path);
         foreach (var line in File.ReadAllLines(path))
-            Execute(Regex.Replace(line, @"%(~dp0|\d)", m => m.Value == "%~dp0" ? Path.GetDirectoryName(path) + "/" : m.Value[1] - '0' < args.Count ? args[m.Value[1] - '0'] : ""));
+            Execute(Regex.Replace(line, @"%(~dp0|~?\d)", m => m.Value == "%~dp0" ? Path.GetDirectoryName(path) + "/"
+                : m.Value[m.Length - 1] - '0' is var i && i < args.Count ? (m.Length == 3 ? args[i].Trim('"') : args[i]) : ""));
     }
 
     static void Execute(string line)

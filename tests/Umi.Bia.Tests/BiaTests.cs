@@ -92,7 +92,8 @@ public class BiaTests : IDisposable
     public void UmiSimulateFarms_runs_EnergyPlus_for_the_visible_farms_and_stores_their_results()
     {
         StandInTools.Install(dir);
-        var farm = Building("A", 0, "CEA_A_LightGreenCrops", Farm);
+        // Named as UmiMultiname names buildings: the farm's run folder and IDF take its name, space and all.
+        var farm = Building("Farm A 1", 0, "CEA_A_LightGreenCrops", Farm);
         UmiContext.Current = Open(farm, Building("B", 20, "Office", "Area"));
         new UmiSimulateFarms();
 

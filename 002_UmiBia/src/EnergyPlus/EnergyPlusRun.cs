@@ -16,9 +16,9 @@ public class EnergyPlusRun {
     public string EpwPath { get; }
     /// <summary>
     /// The IDF path without its extension is passed twice, followed by the fixed arguments the
-    /// batch script expects; paths containing spaces are not quoted.
+    /// batch script expects; the paths are quoted, as the script strips its arguments' quotes.
     /// </summary>
-    public string CommandLine => $@"{Path.ChangeExtension(IdfPath, null)} {Path.ChangeExtension(IdfPath, null)} idf {EpwPath} EP N nolimit N N 0 N";
+    public string CommandLine => $@"""{Path.ChangeExtension(IdfPath, null)}"" ""{Path.ChangeExtension(IdfPath, null)}"" idf ""{EpwPath}"" EP N nolimit N N 0 N";
     public string EplRunPath => Path.Combine(EnergyPlusDir, "epl-run.bat");
     public string IdfPath { get; }
     public string OutputDir => Path.GetDirectoryName(IdfPath);
