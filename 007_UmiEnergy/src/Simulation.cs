@@ -400,7 +400,9 @@ namespace Umi.Energy
                         PROJNAME = projectName,
                         WORKDIR = projectDirectory
                     },
-                    OutputResolution = generateHourlyData ? "Hourly" : "Monthly"
+                    OutputResolution = generateHourlyData ? "Hourly" : "Monthly",
+                    // Thermal comfort reads the operative temperature at each timestep.
+                    OperativeTemperatureResolution = generateHourlyData && context.ProjectSettings.ThermalComfortEnabled ? "Timestep" : null
                 }
             };
 

@@ -85,6 +85,8 @@ namespace ArchsimLib
         public LauncherSettings LaunchSettings = new();
         /// <summary>"Hourly" or "Monthly".</summary>
         public string OutputResolution = "Hourly";
+        /// <summary>The reporting frequency of Zone Operative Temperature where it is not OutputResolution ("Timestep": five an hour).</summary>
+        public string OperativeTemperatureResolution;
         public List<string> OutputVariables = OutputVars.Variables_Simple.Select(v => v.key).ToList();
 
         public ThermalModelSettingsContainer Clone() => fromJSON(toJSON());

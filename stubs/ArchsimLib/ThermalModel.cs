@@ -32,7 +32,7 @@ namespace ArchsimLib
             idf.Add("Version", "8.4");
             idf.Add("SimulationControl", "No", "No", "No", "No", "Yes");
             idf.Add("Building", string.IsNullOrEmpty(tag) ? "Building" : tag, 0, "City", 0.04, 0.4, "FullExterior", 25, 6);
-            idf.Add("Timestep", 6);
+            idf.Add("Timestep", 5);
             idf.Add("RunPeriod", "Year", 1, 1, 12, 31, "UseWeatherFile", "Yes", "Yes", "No", "Yes", "Yes");
             idf.Add("GlobalGeometryRules", "UpperLeftCorner", "Counterclockwise", "World");
             var ground = settings.GroundTemperature.Split(new[] { ',', ';', ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries).Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToList();
@@ -135,7 +135,7 @@ namespace ArchsimLib
                     "AlwaysOn", "AlwaysOn", "ConstantSensibleHeatRatio", 0.7, 60, "None", 30, "Flow/Person", 0.00944, 0, 0);
             }
             foreach (var name in settings.OutputVariables)
-                idf.Add("Output:Variable", "*", name, settings.OutputResolution);
+                idf.Add("Output:Variable", "*", name, name == "Zone Operative Temperature" ? settings.OperativeTemperatureResolution ?? settings.OutputResolution : settings.OutputResolution);
             return idf.ToString();
         }
 

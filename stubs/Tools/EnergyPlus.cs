@@ -1,4 +1,5 @@
-// Stand-in for EnergyPlus (energyplus.exe, started by epl-run.bat beside it): an hourly heat balance of the IDF's zones under the EPW's weather, written as .eso and .csv.
+// Stand-in for EnergyPlus (energyplus.exe, started by epl-run.bat beside it): an hourly heat balance of the IDF's zones under the EPW's weather, written as .eso and .csv
+// (a variable reported at the IDF's Timestep frequency holds its hour's value through the hour's timesteps).
 using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -17,8 +18,9 @@ static class EnergyPlus
         var weather = Weather.Read(WinPath.In(args[1]));
         var output = WinPath.Out(args[2] + ".eso");
         var series = new Simulation(idf, weather).Run();
+        var timesteps = (int)Idf.N(idf.All("Timestep").FirstOrDefault() ?? new string[0], 1, 1);
         var vars = idf.All("Output:Variable").SelectMany(o => series.Where(s => s.name.Equals(o[2], StringComparison.OrdinalIgnoreCase) && (o[1] == "*" || o[1].Equals(s.key, StringComparison.OrdinalIgnoreCase)))
-            .Select(s => (s.key, s.name, s.unit, s.sum, s.values, hourly: !Idf.S(o, 3).Equals("Monthly", StringComparison.OrdinalIgnoreCase)))).ToList();
+            .Select(s => (s.key, s.name, s.unit, s.sum, s.values, perHour: Idf.S(o, 3).ToLowerInvariant() switch { "monthly" => 0, "timestep" => timesteps, _ => 1 }))).ToList();
         WriteEso(output, weather, vars);
         WriteCsv(Path.ChangeExtension(output, ".csv"), weather, vars);
         Console.WriteLine("EnergyPlus Completed Successfully.");
@@ -27,8 +29,8 @@ static class EnergyPlus
 
     static string F(double v) => v.ToString("0.######", Inv);
 
-    /// <summary>The .eso layout: header, data dictionary, "End of Data Dictionary", time stamps (2 hourly, 4 monthly) each followed by "id,value" lines, "End of Data".</summary>
-    static void WriteEso(string path, Weather w, List<(string key, string name, string unit, bool sum, double[] values, bool hourly)> vars)
+    /// <summary>The .eso layout: header, data dictionary, "End of Data Dictionary", time stamps (2 each timestep or hour, 4 monthly) each followed by "id,value" lines, "End of Data".</summary>
+    static void WriteEso(string path, Weather w, List<(string key, string name, string unit, bool sum, double[] values, int perHour)> vars)
     {
         var sb = new StringBuilder();
         sb.Append("Program Version,EnergyPlus, Version 8.4.0 (stand-in), YMD=").Append(DateTime.Now.ToString("yyyy.MM.dd HH:mm", Inv)).Append('\n');
@@ -38,28 +40,30 @@ static class EnergyPlus
         sb.Append("4,2,Cumulative Days of Simulation[],Month[]  ! When Monthly Report Variables Requested\n");
         sb.Append("5,1,Cumulative Days of Simulation[] ! When Run Period Report Variables Requested\n");
         for (var v = 0; v < vars.Count; v++)
-            sb.Append(7 + v).Append(vars[v].hourly ? ",1," : ",9,").Append(vars[v].key.ToUpperInvariant()).Append(',').Append(vars[v].name).Append(" [").Append(vars[v].unit)
-                .Append(vars[v].hourly ? "] !Hourly\n" : "] !Monthly [Value,Min,Day,Hour,Minute,Max,Day,Hour,Minute]\n");
+            sb.Append(7 + v).Append(vars[v].perHour > 0 ? ",1," : ",9,").Append(vars[v].key.ToUpperInvariant()).Append(',').Append(vars[v].name).Append(" [").Append(vars[v].unit)
+                .Append(vars[v].perHour > 1 ? "] !TimeStep\n" : vars[v].perHour == 1 ? "] !Hourly\n" : "] !Monthly [Value,Min,Day,Hour,Minute,Max,Day,Hour,Minute]\n");
         sb.Append("End of Data Dictionary\n");
         sb.Append("1,RUN PERIOD 1,").Append(F(w.Lat)).Append(',').Append(F(w.Lon)).Append(',').Append(F(w.TimeZone)).Append(",0\n");
         var monthStart = 0;
         for (var i = 0; i < 8760; i++)
         {
             var day = Weather.DayOfYear(w.Month[i], w.Day[i]);
-            if (vars.Any(v => v.hourly))
-            {
-                sb.Append($"2,{day},{w.Month[i]},{w.Day[i]},0,{w.Hour[i]},0.00,60.00,{Weather.Weekdays[(w.FirstWeekday + day - 1) % 7]}\n");
-                for (var v = 0; v < vars.Count; v++)
-                    if (vars[v].hourly) sb.Append(7 + v).Append(',').Append(F(vars[v].values[i])).Append('\n');
-            }
+            // The timesteps' stamps, then the hour's.
+            foreach (var n in vars.Select(v => v.perHour).Where(n => n > 0).Distinct().OrderByDescending(n => n))
+                for (var k = 0; k < n; k++)
+                {
+                    sb.Append($"2,{day},{w.Month[i]},{w.Day[i]},0,{w.Hour[i]},{(60.0 * k / n).ToString("0.00", Inv)},{(60.0 * (k + 1) / n).ToString("0.00", Inv)},{Weather.Weekdays[(w.FirstWeekday + day - 1) % 7]}\n");
+                    for (var v = 0; v < vars.Count; v++)
+                        if (vars[v].perHour == n) sb.Append(7 + v).Append(',').Append(F(vars[v].values[i])).Append('\n');
+                }
             if (i == 8759 || w.Month[i + 1] != w.Month[i])
             {
-                if (vars.Any(v => !v.hourly))
+                if (vars.Any(v => v.perHour == 0))
                 {
                     sb.Append($"4,{day},{w.Month[i]}\n");
                     for (var v = 0; v < vars.Count; v++)
                     {
-                        if (vars[v].hourly) continue;
+                        if (vars[v].perHour > 0) continue;
                         var hours = Enumerable.Range(monthStart, i + 1 - monthStart).ToList();
                         var min = hours.OrderBy(h => vars[v].values[h]).First();
                         var max = hours.OrderByDescending(h => vars[v].values[h]).First();
@@ -74,28 +78,36 @@ static class EnergyPlus
         File.WriteAllText(path, sb.ToString());
     }
 
-    static double Month((string key, string name, string unit, bool sum, double[] values, bool hourly) v, int from, int to)
+    static double Month((string key, string name, string unit, bool sum, double[] values, int perHour) v, int from, int to)
     {
         var s = 0.0;
         for (var h = from; h <= to; h++) s += v.values[h];
         return v.sum ? s : s / (to - from + 1);
     }
 
-    /// <summary>What ReadVarsESO makes of the .eso: "Date/Time,KEY:Name [unit](Hourly|Monthly),...", a row an hour (monthly values on a month's last hour) or a row a month.</summary>
-    static void WriteCsv(string path, Weather w, List<(string key, string name, string unit, bool sum, double[] values, bool hourly)> vars)
+    /// <summary>
+    /// What ReadVarsESO makes of the .eso: "Date/Time,KEY:Name [unit](TimeStep|Hourly|Monthly),...", a row a timestep or an
+    /// hour (hourly values on an hour's last timestep, monthly values on a month's last row) or a row a month.
+    /// </summary>
+    static void WriteCsv(string path, Weather w, List<(string key, string name, string unit, bool sum, double[] values, int perHour)> vars)
     {
         var sb = new StringBuilder("Date/Time");
-        foreach (var v in vars) sb.Append(',').Append(v.key.ToUpperInvariant()).Append(':').Append(v.name).Append(" [").Append(v.unit).Append(v.hourly ? "](Hourly)" : "](Monthly)");
+        foreach (var v in vars) sb.Append(',').Append(v.key.ToUpperInvariant()).Append(':').Append(v.name).Append(" [").Append(v.unit).Append(v.perHour > 1 ? "](TimeStep)" : v.perHour == 1 ? "](Hourly)" : "](Monthly)");
         sb.Append('\n');
-        var anyHourly = vars.Any(v => v.hourly);
+        var steps = Math.Max(1, vars.Select(v => v.perHour).DefaultIfEmpty(0).Max());
+        var anyHourly = vars.Any(v => v.perHour > 0);
         var monthStart = 0;
         for (var i = 0; i < 8760; i++)
         {
             var monthEnd = i == 8759 || w.Month[i + 1] != w.Month[i];
-            if (anyHourly || monthEnd)
+            for (var k = 0; k < steps; k++)
             {
-                sb.Append(anyHourly ? $" {w.Month[i]:00}/{w.Day[i]:00}  {w.Hour[i]:00}:00:00" : CultureInfo.InvariantCulture.DateTimeFormat.GetMonthName(w.Month[i]));
-                foreach (var v in vars) sb.Append(',').Append(v.hourly ? F(v.values[i]) : monthEnd ? F(Month(v, monthStart, i)) : "");
+                var last = k == steps - 1;
+                if (!anyHourly && !monthEnd) continue;
+                var minutes = (w.Hour[i] - 1) * 60 + 60 * (k + 1) / steps;
+                sb.Append(anyHourly ? $" {w.Month[i]:00}/{w.Day[i]:00}  {minutes / 60:00}:{minutes % 60:00}:00" : CultureInfo.InvariantCulture.DateTimeFormat.GetMonthName(w.Month[i]));
+                foreach (var v in vars)
+                    sb.Append(',').Append(v.perHour > 0 ? ((k + 1) * v.perHour % steps == 0 ? F(v.values[i]) : "") : monthEnd && last ? F(Month(v, monthStart, i)) : "");
                 sb.Append('\n');
             }
             if (monthEnd) monthStart = i + 1;

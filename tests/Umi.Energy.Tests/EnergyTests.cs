@@ -108,7 +108,8 @@ public class EnergyTests : IDisposable
     [Fact]
     public void Simulate_runs_the_shoeboxes_and_weighs_their_results_into_each_buildings_energy_and_comfort()
     {
-        var context = Open(new ProjectSettings { GenerateHourlyEnergyResults = true, ThermalComfortEnabled = true }, Weather());
+        // Every timestep is above the threshold, so overheating counts every occupied hour.
+        var context = Open(new ProjectSettings { GenerateHourlyEnergyResults = true, ThermalComfortEnabled = true, ThermalComfortTemperatureThreshold = -100 }, Weather());
         var a = Building(context, 0, 20, 8);
         var b = Building(context, 40, 55, 12);
         StandInTools.Install(Path.Combine(dir, "host"));
@@ -125,7 +126,9 @@ public class EnergyTests : IDisposable
         Assert.Equal(JsonConvert.SerializeObject(ShoeboxWeightMaster.CurrentWeights), JsonConvert.SerializeObject(saved));
         Assert.All(saved, w => Assert.True(File.Exists(w.IdfPath)));
         Assert.Equal(results.Sum(r => r.TotalArea), ThermalComfort.CurrentRegions.Sum(r => r.AreaWeight), 6);
-        Assert.All(ThermalComfort.CurrentRegions, r => Assert.Equal(8760, r.Temperature.Length));
+        Assert.All(ThermalComfort.CurrentRegions, r => Assert.Equal(8760 * 5, r.Temperature.Length));
+        // Occupied from 8 to 18 every day of the year.
+        Assert.Equal(new[] { 3650d, 3650d }, Falsecoloring.GetOverheatingResults(context, new[] { a, b }).Select(r => Math.Round(r.Value, 6)));
         Assert.Equal(ThermalComfort.CurrentRegions.Count, ThermalComfort.ComfortRegions(context).Count());
     }
 
