@@ -44,12 +44,13 @@ static class EnergyPlus
                 .Append(vars[v].perHour > 1 ? "] !TimeStep\n" : vars[v].perHour == 1 ? "] !Hourly\n" : "] !Monthly [Value,Min,Day,Hour,Minute,Max,Day,Hour,Minute]\n");
         sb.Append("End of Data Dictionary\n");
         sb.Append("1,RUN PERIOD 1,").Append(F(w.Lat)).Append(',').Append(F(w.Lon)).Append(',').Append(F(w.TimeZone)).Append(",0\n");
+        // Each hour the timesteps' stamps, then the hour's.
+        var perHour = vars.Select(v => v.perHour).Where(n => n > 0).Distinct().OrderByDescending(n => n).ToList();
         var monthStart = 0;
         for (var i = 0; i < 8760; i++)
         {
             var day = Weather.DayOfYear(w.Month[i], w.Day[i]);
-            // The timesteps' stamps, then the hour's.
-            foreach (var n in vars.Select(v => v.perHour).Where(n => n > 0).Distinct().OrderByDescending(n => n))
+            foreach (var n in perHour)
                 for (var k = 0; k < n; k++)
                 {
                     sb.Append($"2,{day},{w.Month[i]},{w.Day[i]},0,{w.Hour[i]},{(60.0 * k / n).ToString("0.00", Inv)},{(60.0 * (k + 1) / n).ToString("0.00", Inv)},{Weather.Weekdays[(w.FirstWeekday + day - 1) % 7]}\n");
