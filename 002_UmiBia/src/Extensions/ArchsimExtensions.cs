@@ -41,19 +41,19 @@ namespace Umi.Bia.Extensions
 
         public static void LinkToZoneAbove(this Zone below, Zone above, string slabConstruction)
         {
-            // The lower zone's floor and the upper zone's roof become one shared slab: each is
+            // The lower zone's roof and the upper zone's floor become one shared slab: each is
             // re-typed to face the other and names the other as its boundary object.
-            var foundationFloor = below.faces.FirstOrDefault(f => f.TypeRhino == FaceType.Floor);
-            var roof = above.faces.FirstOrDefault(f => f.TypeRhino == FaceType.Roof);
+            var lowerRoof = below.faces.FirstOrDefault(f => f.TypeRhino == FaceType.Roof);
+            var upperFloor = above.faces.FirstOrDefault(f => f.TypeRhino == FaceType.Floor);
 
             // If either face is missing, neither zone is changed, so a half-linked pair never
             // comes about.
-            if (foundationFloor != null && roof != null)
+            if (lowerRoof != null && upperFloor != null)
             {
-                foundationFloor.SetOrientationAndMaterial_IDF(FaceType.Ceiling, slabConstruction, "Surface", false, false, "0");
-                foundationFloor.OutsideBoundaryConditionObject = roof.Id;
-                roof.SetOrientationAndMaterial_IDF(FaceType.Floor, slabConstruction, "Surface", false, false, "0");
-                roof.OutsideBoundaryConditionObject = foundationFloor.Id;
+                lowerRoof.SetOrientationAndMaterial_IDF(FaceType.Ceiling, slabConstruction, "Surface", false, false, "0");
+                lowerRoof.OutsideBoundaryConditionObject = upperFloor.Id;
+                upperFloor.SetOrientationAndMaterial_IDF(FaceType.Floor, slabConstruction, "Surface", false, false, "0");
+                upperFloor.OutsideBoundaryConditionObject = lowerRoof.Id;
             }
         }
 
