@@ -74,9 +74,10 @@ namespace Umi.Bia
             simulationLock.Wait(ct);
             try
             {
-                // A new run starts only when none is stored. Otherwise the existing task is
+                // A new run starts only when none is stored or the stored one has ended, as a run
+                // cancelled before it started never clears itself. Otherwise the existing task is
                 // returned unchanged.
-                if (CurrentSimulation == null)
+                if (CurrentSimulation == null || CurrentSimulation.IsCompleted)
                 {
                     CurrentSimulation = Task.Run(() =>
                     {
@@ -115,7 +116,7 @@ namespace Umi.Bia
                         {
                             // The stored run is cleared whether the body returned or threw, so the
                             // next call can start a fresh run.
-                            simulationLock.Wait(ct);
+                            simulationLock.Wait();
                             CurrentSimulation = null;
                             simulationLock.Release();
                         }
