@@ -154,8 +154,8 @@ namespace Umi.Bia
         /// <param name="floorArea"> Total area of flat underside of floor above, if floor is sloped then use sloped area </param>
         public double WorkingAreaM2(double floorArea)
         {
-            // Example: 100 m2 of floor with a coefficient of 0.42 gives 42 m2.
-            return floorArea * OccupancyCoefficient;
+            // Example: 100 m2 of floor with a coefficient of 0.42 gives 58 m2.
+            return floorArea * (1 - OccupancyCoefficient);
         }
     }
 }

@@ -106,6 +106,8 @@ public class BiaTests : IDisposable
         Assert.Equal(0.0119 * 3000 / 11.27 * 16 * 3600 / 1e6 * 365, stored.GrossYield, 9);
         // Six trays of 0.6 m in each 4 m floor.
         Assert.Equal(200 * 6 * 0.42, stored.GrowingArea, 9);
+        // The floor that the trays leave free.
+        Assert.Equal(200 * (1 - 0.42), stored.WorkingAreaM2, 9);
         var crop = ResultsCache.Instance.ByCrop(VegetableManager.Instance, 100, 0.5, 0.2).Single(c => c.Vegetable.Name == "LightGreenCrops");
         Assert.Equal(30 * 200 * 16 * 365 / 1000.0, crop.EnergyLightingKWh, 3);
         Assert.Equal(stored.GrossYield * stored.GrowingArea * 0.67 * 0.95, crop.ProductionKg, 6);
