@@ -94,6 +94,8 @@ public class ComponentTests : IDisposable
         var c = Solve(new GetSeriesComponent(), ("Obj", new object[] { a, b }), ("Db", db), ("Name", new object[] { "Heating", "Cooling" }));
         Assert.Equal("{1;0}2 {1;1}1", Out(c, 0));
         Assert.Equal("{1;0}kWh {1;1}kWh", Out(c, 1));
+        // An object wired twice takes its first position.
+        Assert.Equal("{0;0}2", Out(Solve(new GetSeriesComponent(), ("Obj", new object[] { b, b }), ("Db", db), ("Name", "Heating")), 0));
     }
 
     [Fact]

@@ -106,8 +106,8 @@ namespace UmiGH.Components
         }
 
         /// <summary>
-        /// Orders ids by their position in the input list. Duplicate input ids make ToDictionary
-        /// throw.
+        /// Orders ids by their position in the input list. Duplicate input ids take the position of
+        /// their first occurrence.
         /// </summary>
         private class ObjectIdOrderer : IComparer<string>
         {
@@ -116,7 +116,8 @@ namespace UmiGH.Components
             public ObjectIdOrderer(IEnumerable<string> objectIds)
             {
                 this.idIndexes = objectIds.Select((id, index) => new { Id = id, Index = index })
-                    .ToDictionary(x => x.Id, x => x.Index);
+                    .GroupBy(x => x.Id)
+                    .ToDictionary(g => g.Key, g => g.First().Index);
             }
 
             public int Compare(string x, string y)
