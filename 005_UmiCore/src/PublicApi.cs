@@ -199,7 +199,7 @@ namespace Umi.Core
                 // they are in Save.
                 if (Directory.Exists(auxDir))
                 {
-                    foreach (var auxPath in Directory.EnumerateFileSystemEntries(auxDir))
+                    foreach (var auxPath in Directory.EnumerateFiles(auxDir))
                     {
                         AddAuxiliaryFile(auxPath);
                     }

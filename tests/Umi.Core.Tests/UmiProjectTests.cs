@@ -21,6 +21,8 @@ public class UmiProjectTests : TempDir
 
         var workspace = Path.Combine(Dir, "ws");
         UmiProject.ExtractInto(workspace, bundle);
+        // A folder in the auxiliary directory is no auxiliary file; the project saves again with it there.
+        Directory.CreateDirectory(Path.Combine(workspace, "sdl-common", "folder"));
         var read = new UmiProject();
         var warnings = new List<string>();
         read.PopulateFrom(workspace, warnings);
@@ -31,6 +33,7 @@ public class UmiProjectTests : TempDir
         Assert.Equal("b1", read.Database.GetObjects().Single().Name);
         Assert.Equal(new[] { "notes.csv", "project-settings.json" }, read.AuxiliaryFiles.Select(Path.GetFileName).OrderBy(n => n));
         Assert.Equal("{\"x\":1}", File.ReadAllText(read.AuxiliaryFiles.Single(f => f.EndsWith(".json"))));
+        read.Save(bundle);
     }
 
     [Fact]
