@@ -78,21 +78,38 @@ namespace UrbanDaylight
         }
         private void button_PARAMOK_Click(object sender, EventArgs e)
         {
-            // Double.Parse throws on text it cannot read in the current culture. Fields before the
-            // failing one are already written, and Close is not reached.
-            setCon.EnvelopeMeshing = Double.Parse(textBox_ENVR.Text);
-            setCon.MeshingRadianceFile = Double.Parse(textBox_ENVRS.Text);
-            setCon.FLRR = Double.Parse(textBox_FLRR.Text);
-            setCon.F2F = Double.Parse(textBox_F2F.Text);
+            // Every field is read in the current culture before any setting is written; if one
+            // cannot be read, nothing is changed and the dialog stays open.
+            double envr, envrs, flrr, f2f, blnd, blsc, wwrn, wwrs, wwre, wwrw, luxTarget, luxMax;
+            if (!Double.TryParse(textBox_ENVR.Text, out envr) ||
+                !Double.TryParse(textBox_ENVRS.Text, out envrs) ||
+                !Double.TryParse(textBox_FLRR.Text, out flrr) ||
+                !Double.TryParse(textBox_F2F.Text, out f2f) ||
+                !Double.TryParse(textBox_BLND.Text, out blnd) ||
+                !Double.TryParse(textBox_BLSC.Text, out blsc) ||
+                !Double.TryParse(textBox_WWRN.Text, out wwrn) ||
+                !Double.TryParse(textBox_WWRS.Text, out wwrs) ||
+                !Double.TryParse(textBox_WWRE.Text, out wwre) ||
+                !Double.TryParse(textBox_WWRW.Text, out wwrw) ||
+                !Double.TryParse(textBox_LUXTARGET.Text, out luxTarget) ||
+                !Double.TryParse(textBox_LUXMAX.Text, out luxMax))
+            {
+                MessageBox.Show("Please enter a numeric value in every field.");
+                return;
+            }
+            setCon.EnvelopeMeshing = envr;
+            setCon.MeshingRadianceFile = envrs;
+            setCon.FLRR = flrr;
+            setCon.F2F = f2f;
             setCon.F2FSTRICT = checkBox_F2F_strict.Checked;
-            setCon.BlindThreshold = Double.Parse(textBox_BLND.Text);
-            setCon.BlindShadingCoefficient = Double.Parse(textBox_BLSC.Text);
-            setCon.WWRN = Double.Parse(textBox_WWRN.Text);
-            setCon.WWRS = Double.Parse(textBox_WWRS.Text);
-            setCon.WWRE = Double.Parse(textBox_WWRE.Text);
-            setCon.WWRW = Double.Parse(textBox_WWRW.Text);
-            setCon.LUXTARGET = Double.Parse(textBox_LUXTARGET.Text);
-            setCon.LUXMAX = Double.Parse(textBox_LUXMAX.Text);
+            setCon.BlindThreshold = blnd;
+            setCon.BlindShadingCoefficient = blsc;
+            setCon.WWRN = wwrn;
+            setCon.WWRS = wwrs;
+            setCon.WWRE = wwre;
+            setCon.WWRW = wwrw;
+            setCon.LUXTARGET = luxTarget;
+            setCon.LUXMAX = luxMax;
 
             // Any text that is not a listed file name, including typed text, is saved as SUN.
             if (comboBoxOCCschedule.Text != "SUN" & schedDict.ContainsKey(comboBoxOCCschedule.Text.ToUpper()))
