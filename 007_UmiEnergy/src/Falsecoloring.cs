@@ -55,6 +55,7 @@ namespace Umi.Energy
         {
             // Maps 0 and 1 to progress 0 and 0.5 to progress 1 along a cosine curve; for example
             // 0.25 gives 0.5.
+            value = Math.Max(0, Math.Min(1, value));
             var progress = (Math.Cos(((value * 2) - 1) * Math.PI) + 1) / 2;
 
             // Below 0.5 the colour blends from blue toward yellow, above it from red toward
