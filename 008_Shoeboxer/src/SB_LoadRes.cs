@@ -709,7 +709,7 @@ namespace Shoeboxer
             {
                 for (int i = 0; i < wwraArr.Length; i++)
                 {
-                    string pathBase = basedir + "/" + (wwraArr[i] * 100).ToString();
+                    string pathBase = basedir + "/" + (Math.Round(wwraArr[i] * 100)).ToString();
 
                     string datafile = pathBase + "/SAMPLE" + j + "/SAMPLE" + j + ".csv";
                     string path = System.IO.File.ReadAllText(datafile);
