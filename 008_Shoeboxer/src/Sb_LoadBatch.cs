@@ -82,7 +82,8 @@ namespace Shoeboxer
 
         private void b2_MouseDownEvent(object sender)
         {
-            if ((inputForm == null) && (Batch != null))
+            if ((inputForm == null) && (Batch != null) && Batch.Any() && Batch[0].BuildingGroups.Any()
+                && Batch[0].BuildingGroups[0].ThermalModels.Any())
             {
                 // The dialog lists outputs from the first thermal model of the first group of the
                 // first model, so that path must exist. ZRsettings goes by ref so the dialog works
