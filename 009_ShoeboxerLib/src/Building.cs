@@ -256,7 +256,7 @@ namespace ShoeboxerLib
             }
             catch (OperationCanceledException) { throw; }
             catch (AggregateException ex) when (ex.InnerException is OperationCanceledException) { throw; }
-            catch (Exception e) { Rhino.RhinoApp.WriteLine("buildFacadeSensors" + e.Message); };
+            catch (Exception e) when (!throwIfNotNetworked) { Rhino.RhinoApp.WriteLine("buildFacadeSensors" + e.Message); };
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace ShoeboxerLib
                     }
                 }
             }
-            catch { RhinoApp.WriteLine("translateEnv2AFRad"); }
+            catch { RhinoApp.WriteLine("translateEnv2AFRad"); throw; }
         }
 
         /// <summary>
