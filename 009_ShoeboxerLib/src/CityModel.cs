@@ -25,6 +25,7 @@ public class serializableCityModel
     public serializableCityModel(CityModel c)
     {
         setCont = c.setCont;
+        projectLibrary = c.projectLibrary;
         foreach (BuildingGroup buildingGroup in c.BuildingGroups)
         {
             BuildingGroups.Add(new BuildingGroupSerializable(buildingGroup));
