@@ -124,10 +124,10 @@ namespace ShoeboxerLib
             }
             catch (Exception e)
             {
-                // All four calls share one try block, so a failure logs once and leaves the
-                // failing orientation and every later one null. Those orientations then add no
-                // sensors.
+                // All four calls share one try block, so a failure logs once and is then passed
+                // on to the caller instead of returning a partial sensor list.
                 Rhino.RhinoApp.WriteLine("KMeans.Cluster failed" + e.Message);
+                throw;
             }
 
             // Extract data from result for each cluster
