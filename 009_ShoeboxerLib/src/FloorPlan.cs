@@ -312,7 +312,7 @@ public class FloorPlan
             // The sensor sits 0.1 off the edge. If that point lands inside the plate, the normal
             // is flipped so it faces outward.
             Point3d point3d2 = point3d + vector3d2 * 0.1;
-            if (FlrPlate.IsPointInside(point3d2, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, strictlyIn: true))
+            if (FlrPlate.ClosestPoint(point3d2).DistanceTo(point3d2) < RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)
             {
                 vector3d2.Reverse();
             }
@@ -339,7 +339,7 @@ public class FloorPlan
                 Vector3d vector3d4 = Vector3d.CrossProduct(vector3d3, Vector3d.ZAxis);
                 vector3d4.Unitize();
                 Point3d point3d4 = point3d3 + vector3d4 * 0.1;
-                if (FlrPlate.IsPointInside(point3d4, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, strictlyIn: true))
+                if (FlrPlate.ClosestPoint(point3d4).DistanceTo(point3d4) < RhinoDoc.ActiveDoc.ModelAbsoluteTolerance)
                 {
                     vector3d4.Reverse();
                 }
