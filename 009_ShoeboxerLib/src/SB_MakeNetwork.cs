@@ -163,13 +163,13 @@ public class SB_MakeNetwork
     /// <returns><see langword="true"/> if any part of a overlaps b</returns>
     private static bool DoIntersect(BoundingBox a, BoundingBox b)
     {
-        // Strict comparisons, so boxes that only touch at a face do not count as intersecting.
-        return a.Min.X < b.Max.X &&
-               a.Max.X > b.Min.X &&
-               a.Min.Y < b.Max.Y &&
-               a.Max.Y > b.Min.Y &&
-               a.Min.Z < b.Max.Z &&
-               a.Max.Z > b.Min.Z;
+        // Inclusive comparisons, so boxes that only touch at a face count as intersecting.
+        return a.Min.X <= b.Max.X &&
+               a.Max.X >= b.Min.X &&
+               a.Min.Y <= b.Max.Y &&
+               a.Max.Y >= b.Min.Y &&
+               a.Min.Z <= b.Max.Z &&
+               a.Max.Z >= b.Min.Z;
     }
 
     private class BuildSensors

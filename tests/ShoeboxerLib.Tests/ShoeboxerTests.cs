@@ -79,6 +79,15 @@ public class ShoeboxerTests : IDisposable
     }
 
     [Fact]
+    public void Network_MakesAWallTouchingABlockageAdiabatic()
+    {
+        var a = new Building(Box(0, 0, 20, 10, 8), "A", "g", 0, "a", Settings());
+        SB_MakeNetwork.Run(new List<Building> { a }, new List<Brep> { Box(20, 0, 30, 10, 8) }, new[] { a.EnvBrep }.CreateScene(), LibraryDefaults.loadDefualtLibrary(), () => { });
+
+        Assert.Equal(80, a.geoProperties.AdiabaticArea, 6);
+    }
+
+    [Fact]
     public void Radiation_IsClusteredPerOrientation_AndTheShoeboxesWeighedByArea()
     {
         var s = Settings();
