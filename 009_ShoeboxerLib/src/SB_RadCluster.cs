@@ -162,9 +162,10 @@ public class SB_RadCluster
                     proc.StartInfo.RedirectStandardOutput = true;
                     proc.Start();
                     // Both streams are read to the end before waiting, so the child cannot stall
-                    // on a full pipe; stderr is read first, so heavy stdout could still block.
-                    var err = proc.StandardError.ReadToEnd();
+                    // on a full pipe; stderr is read in the background while stdout is read here.
+                    var errTask = proc.StandardError.ReadToEndAsync();
                     var output = proc.StandardOutput.ReadToEnd();
+                    var err = errTask.Result;
                     proc.WaitForExit();
 
                     RhinoApp.WriteLine(output);
@@ -261,6 +262,7 @@ public class SB_RadCluster
         catch
         {
             RhinoApp.WriteLine("load results failed");
+            if (throwOnError) throw;
         }
     }
 
@@ -317,7 +319,14 @@ public class SB_RadCluster
             Task task = null;
             OF.Shown += (s, e) => task = Task.Run(() => { Run(report, cts.Token); }, cts.Token);
             OF.ShowDialog();
-            task.Wait();
+            try
+            {
+                task.Wait();
+            }
+            catch (AggregateException ae)
+            {
+                RhinoApp.WriteLine("UMI energy: run ended (" + ae.InnerException?.Message + ")");
+            }
         }
     }
 
@@ -352,7 +361,8 @@ public class SB_RadCluster
         finally
         {
             // The form is closed by its own thread, on success, error or cancellation.
-            if (OF != null) OF.BeginInvoke(new Action(() =>OF.TryClose()));
+            var form = OF;
+            if (form != null) form.BeginInvoke(new Action(() =>form.TryClose()));
         }
     }
 
