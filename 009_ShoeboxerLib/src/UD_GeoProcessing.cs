@@ -82,9 +82,9 @@ namespace ShoeboxerLib
             else
             {
                 // For example, h 11 and floor2floor 3 give 4 floors and 2.75, below 3, so 11 / 3 =
-                // 3.67. Zero floors give infinity.
-                len = h / floors;
-                if (floor2floor > len)
+                // 3.67. A height below one floor gives h itself.
+                len = h / Math.Max(floors, 1);
+                if (floor2floor > len && floors > 1)
                     len = h / (floors - 1);
 
             }

@@ -62,6 +62,9 @@ public class ShoeboxerTests : IDisposable
         s.ForEach(x => x.setOrientation());
         Assert.Equal(new[] { 10, 5, 10, 5 }, new[] { Orientation.North, Orientation.East, Orientation.South, Orientation.West }.Select(o => s.Count(x => x.Orient == o)));
         Assert.All(s, x => Assert.Equal(0.85, x.node.Z, 6));
+        // Lower than one storey: one floor of its own height.
+        var low = new Building(Box(0, 0, 20, 10, 3), "L", "g", 0, "l", Settings());
+        Assert.Equal(3, low.geoProperties.Floor2FloorDistanceReal);
     }
 
     [Fact]
