@@ -102,7 +102,7 @@ namespace Umi.Energy.Shoeboxer
             try
             {
                 return curves
-                    .Select(s => s.DuplicateShallow())
+                    .Select(s => s.DuplicateCurve())
                     .OfType<Curve>()
                     .ToList();
             }
