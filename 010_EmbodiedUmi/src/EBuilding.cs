@@ -544,7 +544,7 @@ namespace EmbodiedUmi
                     Plane floorplane2 = new Plane(centerpt2, Vector3d.ZAxis);
 
                     Intersection.BrepPlane(b, floorplane2, 0.1, out Curve[] iCurves, out Point3d[] iPoints);
-                    var iBreps2 = Brep.CreatePlanarBreps(iCurves, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * 2.1);
+                    var iBreps2 = Brep.CreatePlanarBreps(iCurves, RhinoDoc.ActiveDoc.ModelAbsoluteTolerance * 2.1) ?? new Brep[0];
 
                     /* If intersections find out which plane and shift it on the z axis */
                     for (int j = 0; j < iCurves.Length; j++)
