@@ -48,6 +48,8 @@ public partial class SettingBox : UserControl {
 			typeof(SettingBox),
 			new FrameworkPropertyMetadata(new System.Windows.Media.SolidColorBrush(System.Windows.Media.Colors.Black)));
 
+	private bool isSettingText;
+
 	public SettingBox() {
 		this.InitializeComponent();
 	}
@@ -86,13 +88,14 @@ public partial class SettingBox : UserControl {
 	}
 
 	/// <summary>
-	/// Setting Text here re-enters OnTextChanged, which assigns Setting again; the cycle ends once
-	/// Text is set to the string it already holds.
+	/// Setting Text here re-enters OnTextChanged, which leaves Setting alone while isSettingText
+	/// is set.
 	/// </summary>
 	protected void OnSettingChanged(DisplaySetting<double> newSetting) {
 		this.DefaultText = newSetting.DefaultValue.ToString() ?? "";
 
 		// Only a concrete value is shown as text; every other case leaves the box empty.
+		this.isSettingText = true;
 		this.Text = newSetting.Case switch {
 			DisplaySetting<double>.SettingCase.ConsistentConcrete
 				=> newSetting.CurrentValue.ToString() ?? "",
@@ -103,6 +106,7 @@ public partial class SettingBox : UserControl {
 
 			_ => string.Empty
 		};
+		this.isSettingText = false;
 
 		// The default hint appears only for AllDefault, so an empty box under NoSelection shows
 		// nothing.
@@ -110,16 +114,25 @@ public partial class SettingBox : UserControl {
 	}
 
 	protected void OnTextChanged(string newText) {
+		if (this.isSettingText) {
+			return;
+		}
+
 		// Clearing the box puts the selection back to AllDefault rather than storing a value.
 		if (string.IsNullOrEmpty(newText)) {
 			this.Setting = new DisplaySetting<double> { Case = DisplaySetting<double>.SettingCase.AllDefault };
 			return;
 		}
 
+		if (!double.TryParse(newText, out var value)) {
+			this.OnSettingChanged(this.Setting);
+			return;
+		}
+
 		// Any non-empty text becomes one concrete value for the whole selection.
 		this.Setting = new DisplaySetting<double> {
 			Case = DisplaySetting<double>.SettingCase.ConsistentConcrete,
-			CurrentValue = double.Parse(newText)
+			CurrentValue = value
 		};
 	}
 
