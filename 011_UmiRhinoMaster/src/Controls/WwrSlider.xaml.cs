@@ -52,6 +52,11 @@ public partial class WwrSlider : UserControl {
 	/// </summary>
 	private bool inDrag;
 
+	/// <summary>
+	/// True while the bound setting is being mapped onto the slider.
+	/// </summary>
+	private bool applyingSetting;
+
 	public WwrSlider() {
 		this.InitializeComponent();
 	}
@@ -104,6 +109,7 @@ public partial class WwrSlider : UserControl {
 	/// default brush.
 	/// </summary>
 	protected void OnSettingChanged(DisplaySetting<double> newSetting) {
+		this.applyingSetting = true;
 		switch (newSetting.Case) {
 			case DisplaySetting<double>.SettingCase.ConsistentConcrete:
 				this.Value = newSetting.CurrentValue;
@@ -120,12 +126,16 @@ public partial class WwrSlider : UserControl {
 				this.Value = null;
 				break;
 		}
+		this.applyingSetting = false;
 	}
 
 	/// <summary>
 	/// Maps the slider back onto a setting; a null value becomes NoSelection.
 	/// </summary>
 	protected void OnSliderValueChanged(double? newValue) {
+		if (this.applyingSetting) {
+			return;
+		}
 		if (newValue != null) {
 			this.Setting = new DisplaySetting<double> {
 				Case = DisplaySetting<double>.SettingCase.ConsistentConcrete,
