@@ -16,6 +16,8 @@ namespace Umi.RhinoMaster.GeometryPreviewing
         private readonly ConcurrentDictionary<Guid, IReadOnlyCollection<IPreview>> featuresByBuildingId =
             new ConcurrentDictionary<Guid, IReadOnlyCollection<IPreview>>();
 
+        private readonly object drawLock = new object();
+
         private IEnumerable<IPreview> AllPreviews =>
             featuresByBuildingId.Values.SelectMany(x => x);
 
@@ -38,8 +40,11 @@ namespace Umi.RhinoMaster.GeometryPreviewing
                 // can skip a redraw.
                 if (!featuresByBuildingId.TryRemove(id, out var removedFeatures))
                     continue;
-                foreach (var f in removedFeatures)
-                    f.Dispose();
+                lock (drawLock)
+                {
+                    foreach (var f in removedFeatures)
+                        f.Dispose();
+                }
                 isAnythingRemoved = true;
             }
 
@@ -49,8 +54,11 @@ namespace Umi.RhinoMaster.GeometryPreviewing
         protected override void PostDrawObjects(DrawEventArgs e)
         {
             base.PostDrawObjects(e);
-            foreach (var feature in AllPreviews)
-                feature.Draw(e);
+            lock (drawLock)
+            {
+                foreach (var feature in AllPreviews)
+                    feature.Draw(e);
+            }
         }
     }
 }
