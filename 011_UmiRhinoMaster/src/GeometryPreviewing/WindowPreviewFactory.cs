@@ -160,6 +160,11 @@ namespace Umi.RhinoMaster.GeometryPreviewing
 
         private IEnumerable<Brep> CreateSkylight(BrepFace roof, double wwr)
         {
+            // NaN or zero WWR produces no skylight.
+            if (double.IsNaN(wwr) || wwr == 0)
+            {
+                yield break;
+            }
             if (!roof.TryGetPlane(out Plane facePlane, Eps))
             {
                 yield break;
