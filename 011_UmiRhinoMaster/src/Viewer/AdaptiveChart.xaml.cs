@@ -132,6 +132,10 @@ namespace Umi.RhinoMaster.Viewer
 				if (hr.ChartElementType == ChartElementType.DataPoint)
 				{
 					var point = (DataPoint)hr.Object;
+					if (point == null)
+					{
+						return;
+					}
 					var tag = (DataPointTag)(point.Tag);
 					var id = tag.CorrespondingObjectId;
 					// Zooms the active document to the building behind the clicked point, with a
