@@ -51,7 +51,7 @@ namespace Umi.Mobility.RhinoCommands
                 true,
                 ObjectType.Brep | ObjectType.Extrusion, //nothing is also ok and just means don't filter
                 out var objs);
-            if (result != Result.Success)
+            if (result != Result.Success && result != Result.Nothing)
             {
                 return result;
             }
@@ -59,9 +59,15 @@ namespace Umi.Mobility.RhinoCommands
             // An empty set turns off the filter below, so every UMI building is reported.
             var selectedIds = new HashSet<Guid>(objs?.Select(o => o.ObjectId) ?? Enumerable.Empty<Guid>());
 
-            // If the selection holds no UMI buildings, this sequence is empty and BuildReportData
-            // throws.
-            var data = BuildReportData(UmiContext.Current.Buildings.All.Where(b => !selectedIds.Any() || selectedIds.Contains(b.Id)));
+            // If the selection holds no UMI buildings, this sequence is empty and the command
+            // stops with a message.
+            var buildings = UmiContext.Current.Buildings.All.Where(b => !selectedIds.Any() || selectedIds.Contains(b.Id)).ToList();
+            if (!buildings.Any())
+            {
+                RhinoApp.WriteLine("No UMI buildings found to create a mobility report for.");
+                return Result.Failure;
+            }
+            var data = BuildReportData(buildings);
 
             if (data == null)
             {
