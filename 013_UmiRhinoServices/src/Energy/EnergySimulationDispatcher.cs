@@ -335,9 +335,16 @@ namespace Umi.RhinoServices.Energy
                                 RhinoApp.InvokeOnUiThread(saveAction);
 
                                 // Waits for both the ProjectSaved event and the save action
-                                // itself; only the first wait can be cancelled.
-                                saveEvent.Wait(ct);
-                                resetEvent.WaitOne();
+                                // itself; only the first wait can be cancelled, and the save
+                                // action is still awaited so the handle outlives it.
+                                try
+                                {
+                                    saveEvent.Wait(ct);
+                                }
+                                finally
+                                {
+                                    resetEvent.WaitOne();
+                                }
                             }
 
                             // Don't store as UmiObject until Wrap occurs - this is our indication that simulation has finished.
