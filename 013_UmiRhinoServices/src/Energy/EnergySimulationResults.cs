@@ -152,7 +152,7 @@ namespace Umi.RhinoServices.Energy
         private void ThrowIfNotSameLength(params double[][] series)
         {
             var distinctLengths = series
-                .Where(s => s != null)
+                .Where(s => s != null && s.Length > 0)
                 .Select(s => s.Length)
                 .Distinct()
                 .ToArray();
