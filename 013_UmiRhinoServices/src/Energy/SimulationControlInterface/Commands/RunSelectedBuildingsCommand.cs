@@ -16,6 +16,10 @@ namespace Umi.RhinoServices.Energy.SimulationControlInterface.Commands
     {
       UmiEvents.UmiEventSource.Instance.ProjectOpened += OnProjectOpened;
       UmiEvents.UmiEventSource.Instance.ProjectClosed += OnProjectClosed;
+      if (UmiContext.Current != null)
+      {
+        OnProjectOpened(this, UmiContext.Current);
+      }
     }
 
     public string DisplayText => "Simulate selected buildings";
