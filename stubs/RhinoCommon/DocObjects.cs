@@ -69,6 +69,8 @@ namespace Rhino.DocObjects
         public Color Color { get; set; } = Color.Black;
         public int Index { get; internal set; } = -1;
         public bool IsVisible { get; set; } = true;
+        /// <summary>No layer is ever deleted here.</summary>
+        public bool IsDeleted => false;
         public string FullPath
         {
             get

@@ -84,7 +84,9 @@ namespace Umi.RhinoServices.Extensions
 
         public static Layer CreateLayer(this RhinoDoc d, string name, Layer parent, Color color, bool retrieveExisting = false)
         {
-            var existingLayer = d.Layers.FindName(name);
+            var existingLayer = d.Layers.FirstOrDefault(l => !l.IsDeleted
+                && string.Equals(l.Name, name, StringComparison.OrdinalIgnoreCase)
+                && l.ParentLayerId == (parent == null ? Guid.Empty : parent.Id));
 
             if (existingLayer != null)
             {
