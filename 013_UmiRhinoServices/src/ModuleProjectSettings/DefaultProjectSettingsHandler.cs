@@ -47,14 +47,10 @@ namespace Umi.RhinoServices.ModuleProjectSettings
 
         public void Serialize(object settings, Stream stream)
         {
-            try
-            {
-                // Disposing the writer flushes the JSON and closes the given stream.
-                using var writer = new JsonTextWriter(new StreamWriter(stream));
-                new JsonSerializer { Formatting = Formatting.Indented }
-                    .Serialize(writer, settings);
-            }
-            catch { }
+            // Disposing the writer flushes the JSON and closes the given stream.
+            using var writer = new JsonTextWriter(new StreamWriter(stream));
+            new JsonSerializer { Formatting = Formatting.Indented }
+                .Serialize(writer, settings);
         }
     }
 }
