@@ -224,8 +224,8 @@ namespace UrbanDaylightLib
             ix_double = x_point_location * this.iddx;
             iy_double = y_point_location * this.iddy;
 
-            // Centring shift, e.g. resx = 11 gives 5.5.
-            ix_double += 0.5 * ((double)(this.resx));
+            // Centring shift, e.g. resx = 11 gives 5.
+            ix_double += 0.5 * ((double)(this.resx - 1));
 
             // Truncation toward zero lets indices just below 0 pass the range check as 0.
             ix_v0 = (int)ix_double;//index
@@ -263,7 +263,7 @@ namespace UrbanDaylightLib
             ix_double = x_point_location * this.iddx;
             iy_double = y_point_location * this.iddy;
 
-            ix_double += 0.5 * ((double)(this.resx));
+            ix_double += 0.5 * ((double)(this.resx - 1));
 
             ix_v0 = (int)ix_double;//index
             iy_v0 = (int)iy_double;

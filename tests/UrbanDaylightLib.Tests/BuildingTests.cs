@@ -92,6 +92,16 @@ public class BuildingTests
     }
 
     [Fact]
+    public void TheImpulseLookupReadsTheMiddleColumnStraightBehindTheFacade()
+    {
+        var grid = new LuxData(100) { val = new double[13, 13] };
+        for (int i = 0; i < 13; i++) grid.val[i, 0] = i;
+        grid.SetDimensions(6, 6);
+
+        Assert.Equal(6 * 0.07 * 100 * 1.397, grid.xyz_inter_ideal_AFinLUX(100, 0, 0), 9);
+    }
+
+    [Fact]
     public void QuadSensorAreaUsesBothTrianglesOfTheQuad()
     {
         var m = new Mesh();
