@@ -236,9 +236,9 @@ namespace UrbanDaylightLib
             ix_double = x_point_location * this.iddx;
             iy_double = y_point_location * this.iddy;
 
-            // Shifts x by half the column count, e.g. resx = 11 gives 5.5, so x = 0 lands between
-            // columns 5 and 6.
-            ix_double += 0.5 * ((double)(this.resx));
+            // Shifts x by half the last column index, e.g. resx = 11 gives 5, so x = 0 lands on
+            // column 5.
+            ix_double += 0.5 * ((double)(this.resx - 1));
 
             // The cast truncates toward zero, so fractional indices between -1 and 0 become 0 and
             // still pass the range check.
