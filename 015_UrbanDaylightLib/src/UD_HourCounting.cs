@@ -249,7 +249,7 @@ namespace UrbanDaylightLib
             int[] summerD = new int[_xyIllArr[0].Length];
             int[] winterD = new int[_xyIllArr[0].Length];
             int[] relativeD1 = new int[_xyIllArr[0].Length];
-            for (int i = 0; i < _xyIllArr.Count; i++)
+            for (int i = Math.Max(START, 0); i < Math.Min(STOP, _xyIllArr.Count); i++)
                 {
                 for (int j = 0; j < _xyIllArr[i].Length; j++)
                     {
