@@ -39,22 +39,39 @@ namespace UrbanDaylight
 
         private void button_PARAMOK_Click(object sender, EventArgs e)
         {
-            // Fields are assigned one at a time, so if a later Parse throws on empty or
-            // non-numeric text, the earlier fields keep their new values and Close is never
-            // reached. Parse and ToString both use the current culture, so decimals round-trip.
-            setCon.MESHRES = Double.Parse(textBox_MESHRES.Text);
-            setCon.RADRES = Double.Parse(textBox_RADRES.Text);
-            setCon.SENOFF = Double.Parse(textBox_SENOFF.Text);
-            // Integer fields: text like "8.5" throws here.
-            setCon.START = Int32.Parse(textBox_START.Text);
-            setCon.STOP = Int32.Parse(textBox_STOP.Text);
-            setCon.AB = Int32.Parse(textBox_AB.Text);
-            setCon.AD = Int32.Parse(textBox_AD.Text);
-            setCon.AS = Int32.Parse(textBox_AS.Text);
-            setCon.AR = Int32.Parse(textBox_AR.Text);
-            setCon.AA = Double.Parse(textBox_AA.Text);
-            setCon.TCOLD = Double.Parse(textBoxTCOLD.Text);
-            setCon.THOT = Double.Parse(textBoxTHOT.Text);
+            // Every field is read before any setting is written; if one cannot be read, nothing is
+            // changed and the dialog stays open. Parsing and ToString both use the current
+            // culture, so decimals round-trip. Integer fields refuse text like "8.5".
+            double meshRes, radRes, senOff, aa, tCold, tHot;
+            int start, stop, ab, ad, @as, ar;
+            if (!Double.TryParse(textBox_MESHRES.Text, out meshRes) ||
+                !Double.TryParse(textBox_RADRES.Text, out radRes) ||
+                !Double.TryParse(textBox_SENOFF.Text, out senOff) ||
+                !Int32.TryParse(textBox_START.Text, out start) ||
+                !Int32.TryParse(textBox_STOP.Text, out stop) ||
+                !Int32.TryParse(textBox_AB.Text, out ab) ||
+                !Int32.TryParse(textBox_AD.Text, out ad) ||
+                !Int32.TryParse(textBox_AS.Text, out @as) ||
+                !Int32.TryParse(textBox_AR.Text, out ar) ||
+                !Double.TryParse(textBox_AA.Text, out aa) ||
+                !Double.TryParse(textBoxTCOLD.Text, out tCold) ||
+                !Double.TryParse(textBoxTHOT.Text, out tHot))
+            {
+                MessageBox.Show("Please enter a numeric value in every field.");
+                return;
+            }
+            setCon.MESHRES = meshRes;
+            setCon.RADRES = radRes;
+            setCon.SENOFF = senOff;
+            setCon.START = start;
+            setCon.STOP = stop;
+            setCon.AB = ab;
+            setCon.AD = ad;
+            setCon.AS = @as;
+            setCon.AR = ar;
+            setCon.AA = aa;
+            setCon.TCOLD = tCold;
+            setCon.THOT = tHot;
             setCon.PROJDIR = textBoxProjDir.Text;
             setCon.EPWPATH = textBoxWeatherPath.Text;
 
