@@ -204,7 +204,7 @@ namespace Umi.Mobility.RhinoCommands
                 ObjectType.Brep, //filter on breps only
                 out var objs);
 
-            if (result != Result.Success)
+            if (result != Result.Success && result != Result.Nothing)
             {
                 //user canceled
                 return new List<IUmiBuilding>();
