@@ -365,7 +365,7 @@ namespace UrbanDaylightLib
         /// h is split into nl equal storeys, with nl = h/floor2floor rounded to even on .5, and one
         /// storey is dropped if that makes them lower than floor2floor. With h 10 and floor2floor 3
         /// this gives 3.33; with h 11 it gives 11/4 = 2.75, which is below 3, so the result is 11/3
-        /// = 3.67.
+        /// = 3.67. A height below one storey gives h itself.
         /// </summary>
         public static double getRealLen(double h, double floor2floor, bool strict)
             {
@@ -377,8 +377,8 @@ namespace UrbanDaylightLib
                 }
             else
                 {
-                fntfl = h / nl;
-                if (floor2floor > fntfl)
+                fntfl = h / Math.Max(nl, 1);
+                if (floor2floor > fntfl && nl > 1)
                     {
                     fntfl = h / (nl - 1);
                     }
