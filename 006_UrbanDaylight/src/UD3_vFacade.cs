@@ -70,7 +70,7 @@ namespace UrbanDaylight
                     if (a.Value is Building)
                     {
                         Building bldg = a.Value as Building;
-                        BLDG.Add(bldg);
+                        BLDG.Add(bldg.Copy());
                     }
                     else { return; }
 
@@ -91,8 +91,8 @@ namespace UrbanDaylight
 
             for (int i = 0; i < BLDG.Count; i++)
             {
-                // Building is a reference type, since it is used with 'as', so this changes the
-                // same objects the upstream component produced.
+                // Each building is a copy, so the objects the upstream component produced keep
+                // their own window ratios.
                 BLDG[i] = vFacade(BLDG[i], TOP, BOT);
             }
 

@@ -75,7 +75,7 @@ namespace UrbanDaylight
                         return;
                     }
                     Building building = dc.Value as Building;
-                    bldgs.Add(building);
+                    bldgs.Add(building.Copy());
                 }
             }
       
@@ -149,8 +149,8 @@ namespace UrbanDaylight
 
             }
 
-            // The WWR values are written into the Building objects received on BLDG, and those
-            // same objects are output.
+            // The WWR values are written into copies of the Building objects received on BLDG,
+            // and the copies are output.
             DA.SetDataList(0, bldgs);
         }
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)

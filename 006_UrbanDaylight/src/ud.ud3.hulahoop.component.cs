@@ -67,7 +67,7 @@ namespace UrbanDaylight
                         return;
                     }
                     Building building = dc.Value as Building;
-                    bldgs.Add(building);
+                    bldgs.Add(building.Copy());
                 }
             }
 

@@ -21,6 +21,8 @@ namespace UrbanDaylightLib
         public double WWR { get; set; }
         // Facade irradiance per simulated hour, taken from the envelope face the sensor lies on.
         public double[] rad;
+
+        internal AfSensor Copy() => (AfSensor)MemberwiseClone();
     }
 
     /// <summary>One storey: the plate cut at workplane height, its sensor mesh and its facade sensors.</summary>
@@ -37,6 +39,15 @@ namespace UrbanDaylightLib
         public double SDA, CDAavg;
         internal double[][] vi_ill;
         internal List<(int af, double weight)>[] vi_links;
+
+        internal Floor Copy()
+        {
+            var copy = (Floor)MemberwiseClone();
+            copy.af_sensors = af_sensors.Select(a => a.Copy()).ToList();
+            copy.DA = (double[])DA.Clone();
+            copy.CDA = (double[])CDA.Clone();
+            return copy;
+        }
     }
 
     /// <summary>
@@ -94,6 +105,17 @@ namespace UrbanDaylightLib
                 ct.ThrowIfCancellationRequested();
                 Floors.Add(BuildFloor(plate, f2f));
             }
+        }
+
+        /// <summary>
+        /// A copy whose floors hold their own facade sensors and results, so a facade component
+        /// sets window ratios without changing the building it was handed.
+        /// </summary>
+        public Building Copy()
+        {
+            var copy = (Building)MemberwiseClone();
+            copy.Floors = Floors.Select(f => f.Copy()).ToList();
+            return copy;
         }
 
         public string ProjectName => "Env" + Index;

@@ -153,20 +153,21 @@ public class ComponentTests : IClassFixture<SolvedProject>
     }
 
     [Fact]
-    public void VFacadeGradesTheWwrFromBottomToTopFloor()
+    public void VFacadeGradesTheWwrFromBottomToTopFloorOfACopyThatAnotherFacadeLeavesAlone()
     {
         var b = NewBuilding(10);
+        var given = Sensors(b).Select(s => s.WWR).ToList();
         var c = Solve(new UD3_vFacade(), ("BLDG", b), ("TOP", 0.6), ("BOT", 0.2));
+        Solve(new UD3_HulaHoop(), ("BLDG", b), ("DEG", 90.0), ("MIN", 0.2), ("MAX", 0.8));
 
-        Assert.Same(b, Values<Building>(c, 0).Single());
-        Assert.Equal(new[] { 0.2, 0.4, 0.6 }, b.Floors.Select(f => Math.Round(f.af_sensors.Select(s => s.WWR).Distinct().Single(), 9)));
+        Assert.Equal(new[] { 0.2, 0.4, 0.6 }, Values<Building>(c, 0).Single().Floors.Select(f => Math.Round(f.af_sensors.Select(s => s.WWR).Distinct().Single(), 9)));
+        Assert.Equal(given, Sensors(b).Select(s => s.WWR));
     }
 
     [Fact]
     public void CosineFacadeOpensTheCrestsOfTheWaveAlongEachEdge()
     {
-        var b = NewBuilding();
-        Solve(new UD3_CosineFacade(), ("BLDG", b), ("FREQ", 3.0), ("BAL", 0.5));
+        var b = Values<Building>(Solve(new UD3_CosineFacade(), ("BLDG", NewBuilding()), ("FREQ", 3.0), ("BAL", 0.5)), 0).Single();
 
         Assert.Equal(Enumerable.Repeat(new[] { 0.0, 1, 0 }, 8).SelectMany(x => x), Sensors(b).Select(s => s.WWR));
     }
@@ -174,8 +175,7 @@ public class ComponentTests : IClassFixture<SolvedProject>
     [Fact]
     public void HulaHoopSetsTheWwrByOrientationToTheRotatedNorth()
     {
-        var b = NewBuilding();
-        Solve(new UD3_HulaHoop(), ("BLDG", b), ("DEG", 90.0), ("MIN", 0.2), ("MAX", 0.8));
+        var b = Values<Building>(Solve(new UD3_HulaHoop(), ("BLDG", NewBuilding()), ("DEG", 90.0), ("MIN", 0.2), ("MAX", 0.8)), 0).Single();
 
         Assert.All(Sensors(b), s => Assert.Equal(0.5 + 0.3 * s.normal.X, s.WWR, 9));
         Assert.Contains(Sensors(b), s => s.WWR > 0.79);
