@@ -183,7 +183,12 @@ namespace ShoeboxerLib
 
                 Rhino.Runtime.HostUtils.DisplayOleAlerts(false);// suppress the bugging RadiantHeatKernel prompt");
 
-                var backgroundThead = new Thread(() => Run(WindowBehaviorEnergyPlus.Show, cts.Token));
+                // A run cancelled by closing the form ends here: nothing else catches on this thread.
+                var backgroundThead = new Thread(() =>
+                {
+                    try { Run(WindowBehaviorEnergyPlus.Show, cts.Token); }
+                    catch (OperationCanceledException) { }
+                });
                 // Started once the form is shown: Run reports to its progress bar, which needs the window.
                 OF.Shown += (s, e) => backgroundThead.Start();
 
