@@ -106,7 +106,7 @@ namespace UrbanDaylightLib
         public LuxData ideal;
         /// <summary>
         /// Creates bins 0, 10, ..., 700, keeps for each the hour whose facade value is nearest the
-        /// bin centre, sums all bins, smooths three times and scales to a peak of 1. Both files are
+        /// bin centre, sums the bins that got one, smooths three times and scales to a peak of 1. Both files are
         /// read in step for 8760 lines; a shorter file yields a null line and throws.
         /// </summary>
         public bool ParseFiles(string _pointfile, string _file0, string _file1)
@@ -167,7 +167,9 @@ namespace UrbanDaylightLib
             sr_fit_as_string.Close();
             sr_af_as_string.Close();
 
-            // Every bin calls Build, so a bin that got no hour has null sdat and throws there.
+            // A bin that got no hour has no data to build and is dropped.
+            foreach (int key in new List<int>(this.dat.Keys))
+                if (this.dat[key].facadevalue < 0) this.dat.Remove(key);
             this.ideal = null;
             foreach (LuxData data in this.dat.Values)
             {

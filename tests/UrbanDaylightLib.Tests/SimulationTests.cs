@@ -88,4 +88,17 @@ public class SimulationTests : TempDir
         Assert.Contains("bin_directory\t\t" + @"C:\UD\bin\DAYSIM\bin_windows\", hea);
         Assert.Contains("material_directory\t" + @"C:\UD\bin\DAYSIM\materials\", hea);
     }
+
+    [Fact]
+    public void ImpulseHoursThatFillOneBrightnessBinParseToThatBinAlone()
+    {
+        File.WriteAllLines(Dir + "/pts", new[] { "0 0 0 0 0 1", "1 0 0 0 0 1", "0 1 0 0 0 1", "1 1 0 0 0 1" });
+        File.WriteAllLines(Dir + "/fit", Enumerable.Repeat("6 21 12.5 0 1 2 3 4", 8760));
+        File.WriteAllLines(Dir + "/af", Enumerable.Repeat("6 21 12.5 0 350", 8760));
+        var lux = new Lux();
+
+        Assert.True(lux.ParseFiles(Dir + "/pts", Dir + "/fit", Dir + "/af"));
+        Assert.Equal(new[] { 350 }, lux.dat.Keys);
+        Assert.Equal(1, lux.ideal.Maxv(), 9);
+    }
 }
