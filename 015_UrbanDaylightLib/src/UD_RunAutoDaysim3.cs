@@ -269,8 +269,8 @@ DDS_file @DDS_file@
                 string path = Environment.GetEnvironmentVariable("PATH");
 
                 // This changes the PATH of the whole host process, not just the child tools. It
-                // appends the tool folders again on every call.
-                Environment.SetEnvironmentVariable("PATH", path + @";C:\UD\bin\DAYSIM\bin_windows\;C:\UD\bin\Radiance\bin\;C:\UD\bin\DAYSIM;");
+                // appends the tool folders once, on the first call.
+                if (!path.Contains(@";C:\UD\bin\DAYSIM\bin_windows\;")) Environment.SetEnvironmentVariable("PATH", path + @";C:\UD\bin\DAYSIM\bin_windows\;C:\UD\bin\Radiance\bin\;C:\UD\bin\DAYSIM;");
                 Environment.SetEnvironmentVariable("RAYPATH", @"C:\UD\bin\DAYSIM\lib\;C:\UD\bin\Radiance\lib\");
 
 
@@ -297,9 +297,9 @@ DDS_file @DDS_file@
                 try
                 {
                     psiDAY.FileName = "radfiles2daysim";
-                    // The path mixes "\\" and "/" separators. A workingDir that contains spaces is
-                    // passed without quotes and is split into several arguments.
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea -m -g";
+                    // The path mixes "\\" and "/" separators. It is quoted, as workingDir may
+                    // contain spaces.
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\" -m -g";
                     var proc = Process.Start(psiDAY);
                     // Each tool is waited on before the next one starts, so the steps never
                     // overlap. A failed start is logged and the sequence continues with the next
@@ -315,7 +315,7 @@ DDS_file @DDS_file@
                 try
                 {
                     psiDAY.FileName = "gen_dc";
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea -dif -af test_dif.amb";
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\" -dif -af test_dif.amb";
                     var proc = Process.Start(psiDAY);
                     proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
@@ -328,7 +328,7 @@ DDS_file @DDS_file@
                 try
                 {
                     psiDAY.FileName = "gen_dc";
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea -dir -af test_dif.amb";
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\" -dir -af test_dif.amb";
                     var proc = Process.Start(psiDAY);
                     proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
@@ -343,7 +343,7 @@ DDS_file @DDS_file@
                     // FileName is not set here, so this step runs with the value left by the
                     // previous block, "gen_dc". Moving or removing that block changes which
                     // program gets the "-paste" flag.
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea -paste";
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\" -paste";
                     var proc = Process.Start(psiDAY);
                     proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
@@ -356,7 +356,7 @@ DDS_file @DDS_file@
                 try
                 {
                     psiDAY.FileName = "ds_illum";
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea";
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\"";
                     var proc = Process.Start(psiDAY);
                     proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
@@ -370,7 +370,7 @@ DDS_file @DDS_file@
                 try
                 {
                     psiDAY.FileName = "gen_directsunlight";
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea";
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\"";
                     var proc = Process.Start(psiDAY);
                     proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
@@ -383,7 +383,7 @@ DDS_file @DDS_file@
                 try
                 {
                     psiDAY.FileName = "gen_dc";
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea -paste";
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\" -paste";
                     var proc = Process.Start(psiDAY);
                     proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
@@ -665,7 +665,7 @@ DDS_file @DDS_file@
                 //**************** Run DAYSIM
                 string path = Environment.GetEnvironmentVariable("PATH");
 
-                Environment.SetEnvironmentVariable("PATH", path + @";C:\UD\bin\DAYSIM\bin_windows\;C:\UD\bin\Radiance\bin\;C:\UD\bin\DAYSIM;");
+                if (!path.Contains(@";C:\UD\bin\DAYSIM\bin_windows\;")) Environment.SetEnvironmentVariable("PATH", path + @";C:\UD\bin\DAYSIM\bin_windows\;C:\UD\bin\Radiance\bin\;C:\UD\bin\DAYSIM;");
                 Environment.SetEnvironmentVariable("RAYPATH", @"C:\UD\bin\DAYSIM\lib\;C:\UD\bin\Radiance\lib\");
 
 
@@ -685,7 +685,7 @@ DDS_file @DDS_file@
                 try
                 {
                     psiDAY.FileName = "radfiles2daysim";
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea -m -g";
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\" -m -g";
                     var proc = Process.Start(psiDAY);
                     proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
@@ -698,7 +698,7 @@ DDS_file @DDS_file@
                 try
                 {
                     psiDAY.FileName = "gen_dc";
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea -dif -af test_dif.amb";
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\" -dif -af test_dif.amb";
                     var proc = Process.Start(psiDAY);
                     proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
@@ -711,7 +711,7 @@ DDS_file @DDS_file@
                 try
                 {
                     psiDAY.FileName = "gen_dc";
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea -dir -af test_dif.amb";
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\" -dir -af test_dif.amb";
                     var proc = Process.Start(psiDAY);
                     proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
@@ -723,7 +723,7 @@ DDS_file @DDS_file@
 
                 try
                 {
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea -paste";
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\" -paste";
                     var proc = Process.Start(psiDAY);
                     proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
@@ -736,7 +736,7 @@ DDS_file @DDS_file@
                 try
                 {
                     psiDAY.FileName = "ds_illum";
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea";
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\"";
                     var proc = Process.Start(psiDAY);
                     proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
@@ -750,7 +750,7 @@ DDS_file @DDS_file@
                 try
                 {
                     psiDAY.FileName = "gen_directsunlight";
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea";
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\"";
                     var proc = Process.Start(psiDAY);
                     proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();
@@ -763,7 +763,7 @@ DDS_file @DDS_file@
                 try
                 {
                     psiDAY.FileName = "gen_dc";
-                    psiDAY.Arguments = workingDir + "/" + projectName + ".hea -paste";
+                    psiDAY.Arguments = "\"" + workingDir + "/" + projectName + ".hea\" -paste";
                     var proc = Process.Start(psiDAY);
                     proc.StandardOutput.ReadToEnd();
                     proc.WaitForExit();

@@ -72,12 +72,15 @@ public class SimulationTests : TempDir
     }
 
     [Fact]
-    public void OutdoorRunWritesACompleteHeader()
+    public void OutdoorRunsWriteACompleteHeaderAndAddTheToolFoldersToThePathOnce()
     {
         string path = Environment.GetEnvironmentVariable("PATH"), dir = Directory.CreateDirectory(Path.Combine(Dir, "out")).FullName;
         try
         {
             UD_RunAutoDaysim3.runDAYSIM(dir, "Out", 0, new OutdoorSolverSettings());
+            string once = Environment.GetEnvironmentVariable("PATH");
+            UD_RunAutoDaysim3.runDAYSIM(dir, "Out", 0, new OutdoorSolverSettings());
+            Assert.Equal(once, Environment.GetEnvironmentVariable("PATH"));
         }
         finally
         {
