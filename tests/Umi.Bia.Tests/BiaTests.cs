@@ -171,6 +171,8 @@ public class BiaTests : IDisposable
         var group = new CropGroupResults(new[] { cucumber, pepper });
 
         Assert.Equal(3000 / 0.1301 * 0.00023 / 1000, cucumber.CarbonWater, 12);
+        // The produced mass's baseline is the site's, for that mass instead of the consumers' supply.
+        Assert.Equal(cucumber.CarbonBaseline * cucumber.ProductionKg / (cucumber.Vegetable.PerCapitaSupply * 10), cucumber.CarbonBaselineProduction, 9);
         // FAO-56: the slope of the saturation vapour pressure curve at 20 C is 0.145 kPa/C.
         Assert.Equal(0.1447, cucumber.DeltaSaturationVaporPressureGradient, 4);
         Assert.Equal(60 / (0.0136 * 365), cucumber.PhotosyntheticallyActiveRadiation, 9);

@@ -70,9 +70,10 @@ public class CropResults
                           vegetable.PerCapitaSupply * consumers * vegetable.WaterUseImported * vegetable.EFWaterOrigin +
                           vegetable.PerCapitaSupply * consumers / 1000 * vegetable.FoodMiles *
                           EmissionFactorTruck) / 1000; //kgCO2
-        // This scales the whole-site baseline by production in tonnes. For example, 2000 kg makes
-        // it twice CarbonBaseline.
-        CarbonBaselineProduction = ProductionKg / 1000 * CarbonBaseline;
+        // The same baseline for the produced mass alone.
+        CarbonBaselineProduction = (ProductionKg * vegetable.PerKgEnergyUse * vegetable.EFEnergyOrigin +
+                                    ProductionKg * vegetable.WaterUseImported * vegetable.EFWaterOrigin +
+                                    ProductionKg / 1000 * vegetable.FoodMiles * EmissionFactorTruck) / 1000;
         // Dividing by 1000 converts the kWh times per-kWh factor product into the same units as
         // the baseline.
         CarbonEnergyCooling = EnergyCoolingKWh * carbonPerKilowattHour / 1000;
