@@ -47,8 +47,6 @@ namespace EmbodiedUmi
                 // by zero.
                 if (thisenergy != 0)
                 {
-                    // TotalweightL is accumulated only in FromSLTemplate. AddMaterial leaves it at
-                    // 0, which makes this ratio infinite.
                     thisE += (thisenergy / item.Mat.GetEenergyAtYear(0) * (thisquantity * thisdensity / this.TotalweightL));
                 }
                 
@@ -144,7 +142,7 @@ namespace EmbodiedUmi
         }
 
         /// <summary>
-        /// Does not update TotalweightL or TotalweightH, unlike FromSLTemplate.
+        /// Adds to TotalweightL and TotalweightH, as FromSLTemplate does.
         /// </summary>
         public void AddMaterial(EMaterial m, double lq, double hq)
         {
@@ -155,6 +153,8 @@ namespace EmbodiedUmi
             w.WeightL = lq * m.Density;
             w.WeightH = hq * m.Density;
            
+            TotalweightL += w.WeightL;
+            TotalweightH += w.WeightH;
             this.Materials.Add(w);
         }
 
