@@ -220,10 +220,10 @@ namespace Umi.Mobility
                 }
                 return t;
             };
-            // If no split parameters remain, Split may return null or an empty array. Callers
-            // cannot rely on the original curve being returned.
-            return curve.Split(splitAt.Select(splitBy).Where(p => p.HasValue).Select(p => p.Value))
-                .Cast<LineCurve>();
+            // If no split parameters remain, Split may return null or an empty array; the curve
+            // is then its own single segment.
+            var segments = curve.Split(splitAt.Select(splitBy).Where(p => p.HasValue).Select(p => p.Value));
+            return segments == null || segments.Length == 0 ? new[] { curve } : segments.Cast<LineCurve>();
         }
 
         /// <summary>
